@@ -1,0 +1,16 @@
+namespace GarneRel.RaldaRel.Common.Configuration
+{
+	/// <summary>
+	/// Google payment service specific configuration section.
+	/// </summary>
+	public class GooglePaymentServiceConfigurationSection :
+		ServiceConfigurationSection
+
+	{
+		/// <summary>
+		/// Section name.
+		/// </summary>
+		public const string SectionName =
+			"googlePaymentServiceConfiguration";
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace GarneRel.RaldaRel.Common
+{
+    #region PaymentExecption
+    public class PaymentExecption : ApplicationException
+    {
+        public PaymentExecption(string message) : base(message) { }
+    }
+    #endregion
+}
