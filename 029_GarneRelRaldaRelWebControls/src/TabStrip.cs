@@ -19,7 +19,7 @@ namespace GarneRel.RaldaRel.WebControls
         private const string JSINCLUDE_NAME = "__TabStrip__Javascript";
         private const string STYLESHEET_NAME = "__TabStrip__Stylesheet";
 
-        private TabCollection tabs;
+        private TabCollection tabs = new TabCollection();
 
         public string TabActiveBackColor
         {
@@ -131,8 +131,7 @@ namespace GarneRel.RaldaRel.WebControls
         }
 
         /// <summary>
-        /// Tabs declared inside the markup fill this collection. It is null when no tabs are
-        /// declared, and the hierarchy code then throws.
+        /// Tabs declared inside the markup fill this collection.
         /// </summary>
         [PersistenceMode(PersistenceMode.InnerDefaultProperty)]
         public TabCollection Tabs

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+
+namespace RaldaRel.Tests
+{
+    /// <summary>
+    /// Runs requests through ASP.NET in its own application domain, over a web folder made from the
+    /// given files, with the program's assemblies in bin/.
+    /// </summary>
+    public class AspNetHost : MarshalByRefObject
+    {
+        public static AspNetHost Create(string webConfig, params string[] pathAndContent)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "raldarel-web-" + Guid.NewGuid().ToString("N"));
+            string bin = Path.Combine(dir, "bin");
+            Directory.CreateDirectory(bin);
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+                File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+            File.WriteAllText(Path.Combine(dir, "web.config"), webConfig);
+            for (int i = 0; i < pathAndContent.Length; i += 2)
+                File.WriteAllText(Path.Combine(dir, pathAndContent[i]), pathAndContent[i + 1]);
+            return (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", dir);
+        }
+
+        /// <summary>Runs a GET of page?query and returns the status and the body.</summary>
+        public string Get(string page, string query, out int status)
+        {
+            var output = new StringWriter();
+            var request = new Request(page, query, output);
+            HttpRuntime.ProcessRequest(request);
+            status = request.Status;
+            return output.ToString();
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
+        class Request : SimpleWorkerRequest
+        {
+            public int Status;
+            public Request(string page, string query, TextWriter output) : base(page, query, output) { }
+            public override void SendStatus(int statusCode, string statusDescription)
+            {
+                Status = statusCode;
+                base.SendStatus(statusCode, statusDescription);
+            }
+        }
+    }
+}

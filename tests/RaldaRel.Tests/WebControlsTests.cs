@@ -1,0 +1,41 @@
+using GarneRel.RaldaRel.WebControls;
+using Xunit;
+
+namespace RaldaRel.Tests
+{
+    public class WebControlsTests
+    {
+        const string WebConfig = "<configuration><system.web><compilation debug=\"true\"/><pages>" +
+            "<controls><add tagPrefix=\"rr\" namespace=\"GarneRel.RaldaRel.WebControls\" assembly=\"RaldaRel\"/></controls>" +
+            "</pages></system.web></configuration>";
+
+        [Fact]
+        public void TabStripRendersTabsAndShowsOnlyTheActiveOne()
+        {
+            var host = AspNetHost.Create(WebConfig, "tabs.aspx",
+                "<%@ Page Language=\"C#\" %><html><head runat=\"server\"><title>t</title></head><body><form runat=\"server\">" +
+                "<rr:TabStrip ID=\"ts\" runat=\"server\"><rr:Tab runat=\"server\" TabTitle=\"First\">one</rr:Tab>" +
+                "<rr:Tab runat=\"server\" TabTitle=\"Second\" Active=\"true\">two</rr:Tab></rr:TabStrip></form></body></html>");
+            int status;
+            string html = host.Get("tabs.aspx", "", out status);
+            Assert.True(200 == status, html);
+            Assert.Contains("TabHelper.onTabClick(this,1)", html);
+        }
+    
+        [Fact]
+        public void OlderGridPagesWithRowNumbersAndItsPagerTemplate()
+        {
+            var host = AspNetHost.Create(WebConfig, "grid.aspx",
+                "<%@ Page Language=\"C#\" %><script runat=\"server\">void Page_Load(object s, EventArgs e) {" +
+                " g.DataSource = new[] { \"a\", \"b\", \"c\", \"d\", \"e\" }; g.DataBind(); }</script>" +
+                "<html><body><form runat=\"server\"><rr:RENBELIXGridView ID=\"g\" runat=\"server\" AllowPaging=\"true\"" +
+                " PageSize=\"2\" PageSizeList=\"2,4\" ShowRowNumber=\"true\"/></form></body></html>");
+            int status;
+            string html = host.Get("grid.aspx", "", out status);
+            Assert.True(200 == status, html);
+            Assert.Contains("Show rows:", html);
+            Assert.Contains(">2.<", html);
+            Assert.Matches("lblTotalNumberOfPages[^>]*>3<", html);
+        }
+    }
+}
