@@ -1,10 +1,15 @@
 #!/bin/bash
-# Builds everything and runs the tests; ends with "N passed, N failed".
+# Builds everything, starts MariaDB and the SQL Server stand-in, creates the test database from CreateDB.sql with
+# stubs/sqlcmd, and runs the tests; ends with "N passed, N failed".
 cd "$(dirname "$0")"
-export MONO_IOMAP=all
+export MONO_IOMAP=all PATH="$PWD/stubs/sqlcmd:$PATH"
+stubs/scripts/services.sh || { echo "0 passed, 1 failed"; exit 1; }
+mariadb -e "DROP DATABASE IF EXISTS raldarel_test"
+sqlcmd -E -S localhost -v DatabaseName="raldarel_test" -i 020_InstRENBELIX/CreateDB.sql -b || { echo "0 passed, 1 failed"; exit 1; }
 out=$(mktemp)
 dotnet test RaldaRel.slnx 2>&1 | tee "$out"
 rc=${PIPESTATUS[0]}
+stubs/scripts/services.sh stop
 line=$(grep -E "(Passed|Failed)! +- +Failed: +[0-9]+, +Passed: +[0-9]+" "$out" | tail -1)
 failed=$(echo "$line" | sed -E 's/.*Failed: +([0-9]+),.*/\1/')
 passed=$(echo "$line" | sed -E 's/.*Passed: +([0-9]+),.*/\1/')

@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace GarneRel.RaldaRel.Common
+namespace RaldaRel.OpenSource.Core
 {
     public static class DBHelper
     {

@@ -8,3 +8,39 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
     {
     }
 }
+
+namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
+{
+    /// <summary>Where configuration sections are read from.</summary>
+    public interface IConfigurationSource
+    {
+        ConfigurationSection GetSection(string sectionName);
+    }
+
+    /// <summary>The application's own configuration file.</summary>
+    public class SystemConfigurationSource : IConfigurationSource
+    {
+        public ConfigurationSection GetSection(string sectionName)
+        {
+            return ConfigurationManager.GetSection(sectionName) as ConfigurationSection;
+        }
+    }
+
+    /// <summary>A configuration file of its own, read like an application's configuration file.</summary>
+    public class FileConfigurationSource : IConfigurationSource
+    {
+        private readonly System.Configuration.Configuration configuration;
+
+        public FileConfigurationSource(string configurationFilepath)
+        {
+            ExeConfigurationFileMap map = new ExeConfigurationFileMap();
+            map.ExeConfigFilename = configurationFilepath;
+            configuration = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+        }
+
+        public ConfigurationSection GetSection(string sectionName)
+        {
+            return configuration.GetSection(sectionName);
+        }
+    }
+}

@@ -11,6 +11,19 @@ namespace RaldaRel.Tests
     /// </summary>
     public class AspNetHost : MarshalByRefObject
     {
+        static AspNetHost web;
+
+        /// <summary>The test web application, configured by the tests' web.config.</summary>
+        public static AspNetHost Web
+        {
+            get
+            {
+                if (web == null)
+                    web = Create(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web.config")));
+                return web;
+            }
+        }
+
         public static AspNetHost Create(string webConfig, params string[] pathAndContent)
         {
             string dir = Path.Combine(Path.GetTempPath(), "raldarel-web-" + Guid.NewGuid().ToString("N"));
@@ -32,6 +45,19 @@ namespace RaldaRel.Tests
             HttpRuntime.ProcessRequest(request);
             status = request.Status;
             return output.ToString();
+        }
+
+        /// <summary>Runs code in the web application's domain; a failure comes back with its whole text.</summary>
+        public void Run(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                throw new Exception(e.ToString());
+            }
         }
 
         public override object InitializeLifetimeService()

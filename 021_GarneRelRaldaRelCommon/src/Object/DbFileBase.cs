@@ -7,7 +7,7 @@ using System.Web.Caching;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Web;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     #region DbFileBase
 
@@ -75,6 +75,14 @@ namespace GarneRel.RaldaRel.Common.Object
             CreateFile(host, key, localFileSpec);
             // return the name of the file
             return localFileSpec;
+        }
+
+        /// <summary>
+        /// Forgets the cached time stamp of a key on the current site, so the next GetFile reads the database.
+        /// </summary>
+        public void ClearCache(object key)
+        {
+            Utils.Cache.Remove(string.Format("{0}_{1}_{2}", SiteNavigation.GetHost(), GetType(), key.ToString()));
         }
 
         /// <summary>
