@@ -1,6 +1,7 @@
 namespace RaldaRel.OpenSource.Core
 {
     using System;
+    using System.IO;
     using System.Web;
     using System.Web.Caching;
 
@@ -24,6 +25,23 @@ namespace RaldaRel.OpenSource.Core
         public static string GetTemplatePath()
         {
             return HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory;
+        }
+
+        /// <summary>
+        /// Gets the folder of the running program (the installer's folder, or the web application's bin).
+        /// </summary>
+        public static string GetInstallPath()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+        }
+
+        /// <summary>
+        /// Creates a folder and its parents when missing.
+        /// </summary>
+        public static void EnsurePathExist(string path)
+        {
+            if (!Directory.Exists(path))
+                Directory.CreateDirectory(path);
         }
     }
 }

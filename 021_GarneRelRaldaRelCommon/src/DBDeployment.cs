@@ -1,10 +1,18 @@
 using System;
 
-namespace GarneRel.RaldaRel.Common
+namespace RaldaRel.OpenSource.Core
 {
     public class DBDeployment
     {
         public static void CreateRENBELIXDatabase(string server, string dbName, string path)
+        {
+            CreateRENBELIXDatabase(server, dbName, path, false);
+        }
+
+        /// <summary>
+        /// Creates the database; with showOutput, sqlcmd's messages go to this program's console.
+        /// </summary>
+        public static void CreateRENBELIXDatabase(string server, string dbName, string path, bool showOutput)
         {
             // Every value is wrapped in double quotes in the sqlcmd arguments, so double quotes
             // are removed first. For dbName, single quotes and brackets are also removed.
@@ -14,12 +22,12 @@ namespace GarneRel.RaldaRel.Common
             // {1} names both the database and its files, and {2} is the folder. Example: path
             // C:\Data with dbName Shop gives C:\Data\Shop.mdf and C:\Data\Shop_log.ldf. The -b
             // option makes sqlcmd stop on a script error.
-            string argsFormat = "-E -S \"{0}\" -v DatabaseName=\"{1}\" PrimaryFilePhysicalName=\"{2}\\{1}.mdf\" PrimaryLogFilePhysicalName=\"{2}\\{1}_log.ldf\" DBDataPath=\"{2}\" -i \"" + GarneRel.RaldaRel.Common.Utils.GetInstallPath() + "\\CreateDB.sql\" -b";
+            string argsFormat = "-E -S \"{0}\" -v DatabaseName=\"{1}\" PrimaryFilePhysicalName=\"{2}\\{1}.mdf\" PrimaryLogFilePhysicalName=\"{2}\\{1}_log.ldf\" DBDataPath=\"{2}\" -i \"" + Utils.GetInstallPath() + "\\CreateDB.sql\" -b";
             // The FTData folder must exist before CreateDB.sql runs. Example: C:\Data\FTData\Shop.
             string dataPath = String.Format(@"{0}\FTData\{1}", path, dbName);
             Utils.EnsurePathExist(dataPath);
 
-            RunCmd runCmd = new RunCmd();
+            RunCmd runCmd = new RunCmd(showOutput);
             runCmd.RunProcess("sqlcmd", String.Format(argsFormat, server,dbName,path));
         }
 
@@ -27,7 +35,7 @@ namespace GarneRel.RaldaRel.Common
         {
             server = RemoveChars(server, "\"");
             dbName = RemoveChars(dbName, "\"'[]");
-            string argsFormat = "-E -S \"{0}\" -v DatabaseName=\"{1}\" -i \"" + GarneRel.RaldaRel.Common.Utils.GetInstallPath() + "\\DeleteDB.sql\"";
+            string argsFormat = "-E -S \"{0}\" -v DatabaseName=\"{1}\" -i \"" + Utils.GetInstallPath() + "\\DeleteDB.sql\"";
             RunCmd runCmd = new RunCmd();
             runCmd.RunProcess("sqlcmd", String.Format(argsFormat, server, dbName));
         }
