@@ -1,5 +1,6 @@
 namespace RaldaRel.OpenSource.Core
 {
+    using System;
     using System.Configuration;
     using System.Web;
 
@@ -26,6 +27,67 @@ namespace RaldaRel.OpenSource.Core
                     return host;
             }
             return DefaultHost;
+        }
+
+        /// <summary>
+        /// Gets the URL of an application-relative path ("Images/a.gif") on this site.
+        /// </summary>
+        public static string ResolveUrl(string url)
+        {
+            string root = HttpRuntime.AppDomainAppVirtualPath ?? "/";
+            return root.TrimEnd('/') + "/" + url.TrimStart('~', '/');
+        }
+
+        /// <summary>
+        /// Gets the absolute URL of an application-relative path on the current request's site.
+        /// </summary>
+        public static string ResolveAbsoluteUrl(bool secure, string url)
+        {
+            Uri request = HttpContext.Current.Request.Url;
+            return (secure ? "https" : "http") + "://" + request.Authority + (url.StartsWith("/") ? url : ResolveUrl(url));
+        }
+
+        /// <summary>
+        /// Gets the absolute URL of a path on a site, from the site's store URL.
+        /// </summary>
+        public static string ResolveAbsoluteUrl(string host, params string[] parts)
+        {
+            StoreConfigurationSection store = (StoreConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, StoreConfigurationSection.SectionName);
+            return store.URL.TrimEnd('/') + "/" + ConcatenatePartsToUrl(parts);
+        }
+
+        /// <summary>
+        /// Gets the URL of a file of the web application from its physical path.
+        /// </summary>
+        public static string UnMapPath(string physicalPath)
+        {
+            string root = HttpRuntime.AppDomainAppPath ?? string.Empty;
+            string relative = physicalPath.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? physicalPath.Substring(root.Length) : physicalPath;
+            return ResolveUrl(relative.Replace('\\', '/'));
+        }
+
+        /// <summary>
+        /// Gets the rewritten URL of a store page, such as Store/Product/&lt;sku&gt;.aspx.
+        /// </summary>
+        public static string GetRewriterUrl(string type, string name)
+        {
+            return ResolveUrl(ConcatenatePartsToUrl("Store", type, name) + ".aspx");
+        }
+
+        /// <summary>
+        /// Gets the absolute rewritten URL of a store page on a site.
+        /// </summary>
+        public static string GetHostRewriterUrl(string host, string type, string name)
+        {
+            return ResolveAbsoluteUrl(host, ConcatenatePartsToUrl("Store", type, name) + ".aspx");
+        }
+
+        /// <summary>
+        /// Joins the non-empty parts with "/".
+        /// </summary>
+        public static string ConcatenatePartsToUrl(params string[] names)
+        {
+            return string.Join("/", Array.FindAll(names, n => !string.IsNullOrEmpty(n)));
         }
     }
 }

@@ -8,7 +8,7 @@ namespace RaldaRel.OpenSource.Core {
 	using System;
 	
 	[global::System.Data.Linq.Mapping.DatabaseAttribute(Name="raldarel")]
-	public class RENBELIXDataContext : System.Data.Linq.DataContext {
+	public partial class RENBELIXDataContext : System.Data.Linq.DataContext {
 		
 		private static System.Data.Linq.Mapping.MappingSource mappingSource = new AttributeMappingSource();
 		

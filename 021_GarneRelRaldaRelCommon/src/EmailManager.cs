@@ -6,11 +6,9 @@ using System.Collections.Generic;
 
 using System.Web;
 
-using GarneRel.RaldaRel.Common.Configuration;
 
-using GarneRel.RaldaRel.Common.Object;
 
-namespace GarneRel.RaldaRel.Common
+namespace RaldaRel.OpenSource.Core
 {
     /// <summary>
     /// This class is used to send out email based on template. Template can either be a

@@ -1,9 +1,7 @@
 using System.Web;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using GarneRel.RaldaRel.Common.Configuration;
-using GarneRel.RaldaRel.Common.Object;
 
-namespace GarneRel.RaldaRel.Common
+namespace RaldaRel.OpenSource.Core
 {
     public static class FileController
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace GarneRel.RaldaRel.Common
+namespace RaldaRel.OpenSource.Core
 {
     #region PaymentExecption
     public class PaymentExecption : ApplicationException

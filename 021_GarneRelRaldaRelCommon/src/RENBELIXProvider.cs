@@ -1,8 +1,7 @@
-namespace GarneRel.RaldaRel.Common
+namespace RaldaRel.OpenSource.Core
 {
     using System.Configuration.Provider;
     using System.Collections.Generic;
-    using GarneRel.RaldaRel.Common.Configuration;
 
     /// <summary>
     /// Providers report their own settings as a list of ProviderAttribute.

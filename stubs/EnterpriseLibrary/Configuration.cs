@@ -44,3 +44,64 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
         }
     }
 }
+
+namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
+{
+    using System.Collections.Generic;
+
+    /// <summary>A configuration element keyed by its name.</summary>
+    public class NamedConfigurationElement : ConfigurationElement
+    {
+        public NamedConfigurationElement()
+        {
+        }
+
+        public NamedConfigurationElement(string name)
+        {
+            Name = name;
+        }
+
+        [ConfigurationProperty("name", IsRequired = true, IsKey = true)]
+        public string Name
+        {
+            get { return (string)this["name"]; }
+            set { this["name"] = value; }
+        }
+    }
+
+    /// <summary>The elements of a collection, in order, by index or by name.</summary>
+    public class NamedElementCollection<T> : ConfigurationElementCollection, IEnumerable<T>
+        where T : NamedConfigurationElement, new()
+    {
+        public T Get(int index)
+        {
+            return (T)BaseGet(index);
+        }
+
+        public T Get(string name)
+        {
+            return (T)BaseGet(name);
+        }
+
+        public void Add(T element)
+        {
+            BaseAdd(element);
+        }
+
+        public new IEnumerator<T> GetEnumerator()
+        {
+            for (int i = 0; i < Count; i++)
+                yield return Get(i);
+        }
+
+        protected override ConfigurationElement CreateNewElement()
+        {
+            return new T();
+        }
+
+        protected override object GetElementKey(ConfigurationElement element)
+        {
+            return ((T)element).Name;
+        }
+    }
+}

@@ -161,6 +161,21 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return dataSet;
         }
 
+        public DataSet ExecuteDataSet(string storedProcedureName, params object[] parameterValues)
+        {
+            return ExecuteDataSet(GetStoredProcCommand(storedProcedureName, parameterValues));
+        }
+
+        public int ExecuteNonQuery(string storedProcedureName, params object[] parameterValues)
+        {
+            return ExecuteNonQuery(GetStoredProcCommand(storedProcedureName, parameterValues));
+        }
+
+        public object ExecuteScalar(string storedProcedureName, params object[] parameterValues)
+        {
+            return ExecuteScalar(GetStoredProcCommand(storedProcedureName, parameterValues));
+        }
+
         /// <summary>Fills the command's parameters with those the server declares for the procedure.</summary>
         protected abstract void DeriveParameters(DbCommand discoveryCommand);
     }

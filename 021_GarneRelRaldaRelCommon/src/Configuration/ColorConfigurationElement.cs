@@ -1,4 +1,4 @@
-namespace GarneRel.RaldaRel.Common.Configuration
+namespace RaldaRel.OpenSource.Core
 {
     using System.Configuration;
     using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;

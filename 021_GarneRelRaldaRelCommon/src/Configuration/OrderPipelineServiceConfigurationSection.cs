@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace GarneRel.RaldaRel.Common.Configuration
+namespace RaldaRel.OpenSource.Core
 {
     /// <summary>
     /// Represent the orderPipelineServiceConfiguration section

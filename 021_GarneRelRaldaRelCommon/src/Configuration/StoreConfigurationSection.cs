@@ -1,4 +1,4 @@
-namespace GarneRel.RaldaRel.Common.Configuration
+namespace RaldaRel.OpenSource.Core
 {
     using System.Configuration;
     using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
@@ -246,7 +246,7 @@ namespace GarneRel.RaldaRel.Common.Configuration
         /// </summary>
         public static StoreConfigurationSection GetSection()
         {
-            return (StoreConfigurationSection) SqlConfigurationController.GetSection(StoreConfigurationSection.SectionName);
+            return (StoreConfigurationSection) ConfigurationController.SiteConfigurationController.GetSection(StoreConfigurationSection.SectionName);
         }
         #endregion Convenient Static Methods
 

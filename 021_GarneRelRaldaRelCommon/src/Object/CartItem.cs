@@ -5,7 +5,7 @@ using System.Web;
 using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
 	/// <summary>
 	/// Represents an item in cart.

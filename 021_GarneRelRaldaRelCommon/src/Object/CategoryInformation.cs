@@ -1,4 +1,4 @@
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
   using System;
   using System.Collections.Generic;

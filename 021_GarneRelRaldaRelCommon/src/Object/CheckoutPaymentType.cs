@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     public class CheckoutPaymentType : ILoadFromDataRow
     {
@@ -18,6 +18,14 @@ namespace GarneRel.RaldaRel.Common.Object
         /// </summary>
         public CheckoutPaymentTypeEnum TypeEnum { get { return (CheckoutPaymentTypeEnum)checkoutPaymentTypeId; } }
         #region ILoadFromDataRow Members
+
+        /// <summary>
+        /// Whether the payment type carries a card (online or taken offline).
+        /// </summary>
+        public static bool IsCreditCardPayment(CheckoutPaymentTypeEnum type)
+        {
+            return type == CheckoutPaymentTypeEnum.CreditCard || type == CheckoutPaymentTypeEnum.OfflineCreditCard;
+        }
 
         public bool LoadFromDataRow(DataRow row)
         {

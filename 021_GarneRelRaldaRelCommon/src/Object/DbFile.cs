@@ -4,10 +4,9 @@ using System.Web;
 using System.Data;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using GarneRel.Common;
 using System.IO;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     public class DbFile : DbFileBase
     {

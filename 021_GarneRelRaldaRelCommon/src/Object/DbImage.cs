@@ -1,4 +1,4 @@
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     using System;
     using System.Data;
@@ -11,7 +11,6 @@ namespace GarneRel.RaldaRel.Common.Object
     using System.Drawing.Imaging;
     using Microsoft.Practices.EnterpriseLibrary.Data;
     using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
-    using Microsoft.Practices.EnterpriseLibrary.Logging;
 
     /// <summary>
     /// Image stored in the database with its MIME type and update time. GetFile keeps copies on

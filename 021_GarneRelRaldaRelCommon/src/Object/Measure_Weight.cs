@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-namespace GarneRel.RaldaRel.Common.Object {
+namespace RaldaRel.OpenSource.Core {
     /// <summary>
     /// Each method hides the Measure member with "new" and passes this stored procedure name. A
     /// call made through a Measure reference reaches the base version instead.

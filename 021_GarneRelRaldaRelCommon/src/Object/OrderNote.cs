@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-namespace GarneRel.RaldaRel.Common.Object {
+namespace RaldaRel.OpenSource.Core {
     /// <summary>
     /// A read-only note kept on an order. Its fields are set only through LoadFromDataRow.
     /// </summary>

@@ -1,10 +1,9 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using GarneRel.RaldaRel.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     /// <summary>
     /// PaymentTransaction is a representation of an actual or attempted transaction in the payment

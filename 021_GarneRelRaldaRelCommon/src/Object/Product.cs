@@ -7,9 +7,8 @@ using System.Collections.Specialized;
 using System.Text;
 using System.Web;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using GarneRel.RaldaRel.Common.Configuration;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
 	public class Product:ILoadFromDataRow
 	{
@@ -1097,7 +1096,7 @@ namespace GarneRel.RaldaRel.Common.Object
 		public static string GetProductSummaryHtml(string host,string sku)
 		{
 			Product p=Load(host,sku);
-			UIConfigurationSection ui=(UIConfigurationSection)SqlConfigurationController.GetSection(host,"uiConfiguration");
+			UIConfigurationSection ui=(UIConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host,"uiConfiguration");
 			int tableWidth=ui.ProductSummaryImageWidth+10;
 			return "<table style='width:"
 				+(tableWidth).ToString()+"px; height:"

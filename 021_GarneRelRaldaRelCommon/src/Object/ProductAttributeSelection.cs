@@ -1,6 +1,6 @@
 using System;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
 	/// <summary>
 	/// Represents the attribute selections for an item in cart.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Data = Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     /// <summary>
     /// Descriptor loaded from a database row. DescriptorId and SortOrder have no setters; only
@@ -165,7 +165,7 @@ namespace GarneRel.RaldaRel.Common.Object
         /// </summary>
         public static List<CreditCardType> GetAll(bool enabledOnly)
         {
-            Data.Database db = Controller.DBController.CreateDatabase();
+            Data.Database db = DBController.CreateDatabase();
             DataSet ds = db.ExecuteDataSet(db.GetStoredProcCommand("RENBELIX_CreditCard_Type_GetAll", enabledOnly));
             return new RecordList<CreditCardType>(ds.Tables[0]);
         }
@@ -193,7 +193,7 @@ namespace GarneRel.RaldaRel.Common.Object
         public static void Update(int creditCardTypeId, bool enabled)
         {
             // The arguments are positional and must match the stored procedure's parameter order.
-            Data.Database db = Controller.DBController.CreateDatabase();
+            Data.Database db = DBController.CreateDatabase();
             db.ExecuteNonQuery(db.GetStoredProcCommand("RENBELIX_CreditCard_Type_Update",
                 creditCardTypeId, enabled));
         }

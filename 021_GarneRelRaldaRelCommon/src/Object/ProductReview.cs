@@ -7,9 +7,8 @@ using System.Web;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using GarneRel.RaldaRel;
-using GarneRel.RaldaRel.Common.Object;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     /// <summary>
     /// 商品点评对象，商品点评对象列表对商店目录和商店前台操作

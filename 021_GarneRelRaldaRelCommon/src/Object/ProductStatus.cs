@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using Data = Microsoft.Practices.EnterpriseLibrary.Data;
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
 	/// <summary>
 	/// Summary description for ProductStatus.
@@ -49,7 +49,7 @@ namespace GarneRel.RaldaRel.Common.Object
         {
 			// An instance method, so a caller needs a ProductStatus object to list all statuses.
 			// The object's own fields are not used.
-			Data.Database db = Controller.DBController.CreateDatabase();
+			Data.Database db = DBController.CreateDatabase();
 
             DataSet ds = db.ExecuteDataSet(
                 db.GetStoredProcCommand("RENBELIX_ProductStatus_GetAll"));

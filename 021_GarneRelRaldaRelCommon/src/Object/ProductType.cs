@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
     /// <summary>
     /// 商品类别，这个类别和数据库相关联

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using Data = Microsoft.Practices.EnterpriseLibrary.Data;
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
 	/// <summary>
 	/// Summary description for TaxType.
@@ -60,7 +60,7 @@ namespace GarneRel.RaldaRel.Common.Object
 			// GetAll is an instance method, so a caller needs a TaxType instance, such as new
 			// TaxType(). The instance's own fields are not used, and each call queries the
 			// database.
-			Data.Database db = Controller.DBController.CreateDatabase();
+			Data.Database db = DBController.CreateDatabase();
 
             DataSet ds = db.ExecuteDataSet(
                 db.GetStoredProcCommand("RENBELIX_TaxType_GetAll"));

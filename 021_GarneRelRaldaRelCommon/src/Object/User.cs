@@ -6,7 +6,7 @@ using System.Web.Security;
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-namespace GarneRel.RaldaRel.Common.Object
+namespace RaldaRel.OpenSource.Core
 {
 	/// <summary>
 	/// Represents a user.
