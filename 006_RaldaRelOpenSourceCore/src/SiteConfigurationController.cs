@@ -11,7 +11,7 @@ namespace ConfigurationController
 
     /// <summary>
     /// Finds each site's database and configuration by the site's name (the host). Every connection string of
-    /// the application names a site; a site's sections are read from RENBELIX.config beside the application's
+    /// the application (not of the machine's configuration) names a site; a site's sections are read from RENBELIX.config beside the application's
     /// configuration file, or from the application's configuration when that file is absent.
     /// </summary>
     public static class SiteConfigurationController
@@ -73,11 +73,11 @@ namespace ConfigurationController
                 string file = Path.Combine(folder, SiteConfigurationFile);
                 IConfigurationSource source = File.Exists(file) ? (IConfigurationSource)new FileConfigurationSource(file) : new SystemConfigurationSource();
                 Dictionary<string, IConfigurationSource> sources = new Dictionary<string, IConfigurationSource>(StringComparer.OrdinalIgnoreCase);
-                // The sites are the connection strings of the application's own configuration file.
+                // The sites are the connection strings of the application, not those of the machine's configuration.
+                ConnectionStringSettingsCollection machine = ConfigurationManager.OpenMachineConfiguration().ConnectionStrings.ConnectionStrings;
                 foreach (ConnectionStringSettings settings in ConfigurationManager.ConnectionStrings)
                 {
-                    string definedIn = settings.ElementInformation.Source;
-                    if (definedIn != null && string.Equals(Path.GetDirectoryName(definedIn), folder, StringComparison.OrdinalIgnoreCase))
+                    if (machine[settings.Name] == null)
                         sources[settings.Name] = source;
                 }
                 cfgSrcs = sources;

@@ -19,7 +19,11 @@ namespace RaldaRel.Tests
             get
             {
                 if (web == null)
-                    web = Create(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web.config")));
+                {
+                    string store = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "store", "web");
+                    web = Create(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web.config")),
+                        "RENBELIX.config", File.ReadAllText(Path.Combine(store, "RENBELIX.config.demo")));
+                }
                 return web;
             }
         }
@@ -31,10 +35,37 @@ namespace RaldaRel.Tests
             Directory.CreateDirectory(bin);
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                 File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
-            File.WriteAllText(Path.Combine(dir, "web.config"), webConfig);
+            File.WriteAllText(Path.Combine(dir, "web.config"), webConfig.Replace("%KeyFile%", CreateKeyFile(dir)));
             for (int i = 0; i < pathAndContent.Length; i += 2)
                 File.WriteAllText(Path.Combine(dir, pathAndContent[i]), pathAndContent[i + 1]);
             return (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", dir);
+        }
+
+        /// <summary>Writes a key file as the installer does.</summary>
+        static string CreateKeyFile(string dir)
+        {
+            string file = Path.Combine(dir, "RaldarelMaster.key");
+            using (var rijndael = System.Security.Cryptography.Rijndael.Create())
+            using (var stream = File.Create(file))
+                new Microsoft.Practices.EnterpriseLibrary.Security.Cryptography.KeyReaderWriter().Write(stream,
+                    Microsoft.Practices.EnterpriseLibrary.Security.Cryptography.ProtectedKey.CreateFromEncryptedKey(
+                        System.Security.Cryptography.ProtectedData.Protect(rijndael.Key, null, System.Security.Cryptography.DataProtectionScope.LocalMachine),
+                        System.Security.Cryptography.DataProtectionScope.LocalMachine));
+            return file;
+        }
+
+        /// <summary>Runs code inside a request of the web application (GET page?query from 127.0.0.1).</summary>
+        public void RunInRequest(string page, string query, Action action)
+        {
+            HttpContext.Current = new HttpContext(new SimpleWorkerRequest(page, query, new StringWriter()));
+            try
+            {
+                Run(action);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
         }
 
         /// <summary>Runs a GET of page?query and returns the status and the body.</summary>
