@@ -386,7 +386,7 @@ namespace RaldaRel.OpenSource.Core
 			// The SQL filter on the bare id is only a coarse first pass; "42" also matches "142".
 			// The token regex below then requires "%%42%%" exactly.
 			var containers = from b in dc.Blocks
-							 where b.BlockId != blockContainerId && b.Data != null && b.Data.ToString().Contains(BlockId.ToString())
+							 where (blockContainerId == null || b.BlockId != blockContainerId) && b.Data != null && b.Data.ToString().Contains(BlockId.ToString())
 							 select b.Data;
 			foreach (XElement c in containers)
 			{

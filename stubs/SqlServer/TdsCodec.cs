@@ -355,8 +355,10 @@ namespace SqlServerStandIn
 
             switch (p.Type)
             {
-                case 0xE7: case 0xEF: case 0x63: case 0xF1:
+                case 0xE7: case 0xEF: case 0x63:
                     return Encoding.Unicode.GetString(data);
+                case 0xF1:
+                    return Encoding.Unicode.GetString(data).TrimStart('\uFEFF');
                 case 0xA7: case 0xAF: case 0x23:
                     return Encoding.Latin1.GetString(data);
                 case 0xA5: case 0xAD: case 0x22:

@@ -284,6 +284,8 @@ namespace SqlServerStandIn
         void ExecuteSql(List<RpcParameter> parameters, TdsWriter w)
         {
             string sql = (string)parameters[0].Value;
+            if (Environment.GetEnvironmentVariable("SQLSERVER_TRACE") != null)
+                Console.WriteLine(sql + " | " + string.Join(", ", parameters.Skip(2).Select(p => p.Name + "=" + p.Value)));
             var values = new List<MySqlParameter>();
             int timeout = 0;
             for (int i = 2; i < parameters.Count; i++)
@@ -439,7 +441,7 @@ namespace SqlServerStandIn
                     w.Done(doneToken, DoneMore, 0, 0);
                     return;
                 }
-                sql = Rewrite(sql);
+                sql = RewriteIdentity(Rewrite(sql));
             }
             try
             {
@@ -485,12 +487,33 @@ namespace SqlServerStandIn
             return Regex.IsMatch(sql, @"SqlQueryNotification|\bCONVERSATION\b|sys\.(services|service_queues|conversation_endpoints)", RegexOptions.IgnoreCase);
         }
 
+        /// <summary>
+        /// LINQ to SQL reads a new row's identity with "SELECT CONVERT(Int,SCOPE_IDENTITY()) AS [value]" after its INSERT:
+        /// it becomes a separate statement selecting the table's auto-increment column, so the value stays an INT.
+        /// </summary>
+        string RewriteIdentity(string sql)
+        {
+            Match insert = Regex.Match(sql, @"^\s*INSERT\s+INTO\s+\[?(\w+)\]?", RegexOptions.IgnoreCase);
+            Match identity = Regex.Match(sql, @"\s*SELECT\s+CONVERT\s*\(\s*Int\s*,\s*LAST_INSERT_ID\(\)\s*\)\s+AS\s+(\[\w+\])\s*$", RegexOptions.IgnoreCase);
+            if (!insert.Success || !identity.Success)
+                return sql;
+            var lookup = new MySqlCommand("SELECT COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() " +
+                "AND TABLE_NAME = @table AND EXTRA LIKE '%auto_increment%'", db);
+            lookup.Parameters.AddWithValue("@table", insert.Groups[1].Value);
+            string column = (string)lookup.ExecuteScalar();
+            if (column == null)
+                return sql;
+            return sql.Substring(0, identity.Index) + ";\nSELECT `" + column + "` AS " + identity.Groups[1].Value + " FROM `" +
+                insert.Groups[1].Value + "` WHERE `" + column + "` = LAST_INSERT_ID()";
+        }
+
         /// <summary>The few rewrites from SQL Server's dialect that the callers need.</summary>
         public static string Rewrite(string sql)
         {
             sql = Regex.Replace(sql, @"\[dbo\]\.|\bdbo\.", "", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bSCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b", "LAST_INSERT_ID()", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bSCHEMA_NAME\s*\(\s*\)", "DATABASE()", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bCONVERT\s*\(\s*NVarChar\s*\(\s*MAX\s*\)\s*,\s*(\[\w+\]\.\[\w+\])\s*\)", "$1", RegexOptions.IgnoreCase);
             Match top = Regex.Match(sql, @"^(\s*SELECT\s+)TOP\s*\(?\s*(\d+)\s*\)?\s", RegexOptions.IgnoreCase);
             if (top.Success)
                 sql = top.Groups[1].Value + sql.Substring(top.Length) + " LIMIT " + top.Groups[2].Value;
