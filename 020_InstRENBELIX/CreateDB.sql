@@ -1076,10 +1076,13 @@ END //
 -- A category's products counted with its subcategories'.
 CREATE PROCEDURE RENBELIX_Category_GetStatistics(IN categoryId INT)
 BEGIN
-    SELECT COUNT(DISTINCT p.productId) AS productCount, CAST(SUM(p.quantity) AS INT) AS productQuantity
+    DECLARE productCount INT;
+    DECLARE productQuantity INT;
+    SELECT COUNT(DISTINCT p.productId), SUM(p.quantity) INTO productCount, productQuantity
     FROM RENBELIX_Category c JOIN RENBELIX_Category sub ON sub.fullPath = c.fullPath OR sub.fullPath LIKE CONCAT(c.fullPath, '/%')
     JOIN RENBELIX_Product_Category pc ON pc.categoryId = sub.categoryId JOIN RENBELIX_Product p ON p.productId = pc.productId
     WHERE c.categoryId = categoryId;
+    SELECT productCount, productQuantity;
 END //
 
 -- Payment transactions
@@ -1353,10 +1356,16 @@ END //
 CREATE PROCEDURE RENBELIX_Task_IsScheduledToRun(IN taskName VARCHAR(150), IN intervalMinutes INT, IN startAt DATETIME)
 BEGIN
     DECLARE due BOOLEAN DEFAULT FALSE;
+    DECLARE lastRun DATETIME;
     IF startAt IS NULL OR NOW() >= startAt THEN
-        INSERT INTO RENBELIX_Task (taskName, lastRun) VALUES (taskName, NOW())
-            ON DUPLICATE KEY UPDATE lastRun = IF(lastRun <= NOW() - INTERVAL intervalMinutes MINUTE, NOW(), lastRun);
-        SET due = ROW_COUNT() > 0;
+        SELECT t.lastRun INTO lastRun FROM RENBELIX_Task t WHERE t.taskName = taskName FOR UPDATE;
+        IF lastRun IS NULL THEN
+            INSERT INTO RENBELIX_Task (taskName, lastRun) VALUES (taskName, NOW());
+            SET due = TRUE;
+        ELSEIF lastRun <= NOW() - INTERVAL intervalMinutes MINUTE THEN
+            UPDATE RENBELIX_Task t SET t.lastRun = NOW() WHERE t.taskName = taskName;
+            SET due = TRUE;
+        END IF;
     END IF;
     SELECT due;
 END //

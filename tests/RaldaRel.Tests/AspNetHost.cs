@@ -57,15 +57,7 @@ namespace RaldaRel.Tests
         /// <summary>Runs code inside a request of the web application (GET page?query from 127.0.0.1).</summary>
         public void RunInRequest(string page, string query, Action action)
         {
-            HttpContext.Current = new HttpContext(new SimpleWorkerRequest(page, query, new StringWriter()));
-            try
-            {
-                Run(action);
-            }
-            finally
-            {
-                HttpContext.Current = null;
-            }
+            Execute(new HttpContext(new SimpleWorkerRequest(page, query, new StringWriter())), action);
         }
 
         /// <summary>Runs a GET of page?query and returns the status and the body.</summary>
@@ -78,9 +70,15 @@ namespace RaldaRel.Tests
             return output.ToString();
         }
 
-        /// <summary>Runs code in the web application's domain; a failure comes back with its whole text.</summary>
+        /// <summary>Runs code in the web application's domain, outside a request; a failure comes back with its whole text.</summary>
         public void Run(Action action)
         {
+            Execute(null, action);
+        }
+
+        static void Execute(HttpContext context, Action action)
+        {
+            HttpContext.Current = context;
             try
             {
                 action();
@@ -88,6 +86,10 @@ namespace RaldaRel.Tests
             catch (Exception e)
             {
                 throw new Exception(e.ToString());
+            }
+            finally
+            {
+                HttpContext.Current = null;
             }
         }
 

@@ -78,7 +78,7 @@ namespace RaldaRel.Tests
             Assert.Contains("Data Source=127.0.0.1;Initial Catalog=" + db + ";User ID=raldarel", config);
             Assert.Contains("host=\"mail.example.com\"", config);
             Assert.Contains("from=\"shop@example.com\"", config);
-            Assert.Contains("pickupDirectoryLocation=\"" + Path.GetFullPath(Path.Combine(root, "web")) + "/App_Data/Mail\"", config);
+            Assert.Contains("initializeData=\"" + Path.GetFullPath(Path.Combine(root, "web")) + "/App_Data/trace.log\"", config);
 
             Assert.NotEqual(0, Install("127.0.0.1", db, Path.Combine(root, "data"), key, "other.example.com"));
             Assert.Equal(config, File.ReadAllText(WebFile("web.config")));

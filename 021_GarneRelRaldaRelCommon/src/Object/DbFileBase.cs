@@ -78,6 +78,17 @@ namespace RaldaRel.OpenSource.Core
         }
 
         /// <summary>
+        /// With noTimeStampCheck, a file already written under the key's name is used without asking the database.
+        /// </summary>
+        public string GetFile(string host, object key, bool noTimeStampCheck)
+        {
+            string localFileSpec = Path.Combine(GetFilePath(host), key.ToString());
+            if (noTimeStampCheck && File.Exists(localFileSpec))
+                return localFileSpec;
+            return GetFile(host, key);
+        }
+
+        /// <summary>
         /// Forgets the cached time stamp of a key on the current site, so the next GetFile reads the database.
         /// </summary>
         public void ClearCache(object key)

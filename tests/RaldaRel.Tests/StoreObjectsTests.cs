@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web;
+using RaldaRel.OpenSource.Core;
+using Xunit;
+
+namespace RaldaRel.Tests
+{
+    /// <summary>The other joined classes (J24): carts, products, users, cards, e-mail, stored binaries, tasks, transactions.</summary>
+    public class StoreObjectsTests
+    {
+        /// <summary>Cart.Get keeps the cart for the rest of the request, so each read is a request of its own.</summary>
+        static Cart GetCart(string userName)
+        {
+            HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("cart.aspx", "", new StringWriter()));
+            return Cart.Get(userName);
+        }
+
+        [Fact]
+        public void CartItemsAreAddedMergedUpdatedAndMigrated()
+        {
+            AspNetHost.Web.Run(() =>
+            {
+                string visitor = "anon" + Guid.NewGuid().ToString("N");
+                int shirt = Cart.AddItem(visitor, 1, "1,3", 1, null);
+                Assert.Equal(shirt, Cart.AddItem(visitor, 1, "1,3", 2, null));
+                int book = Cart.AddItem(visitor, 2, "", 1, null);
+                Cart cart = GetCart(visitor);
+                Assert.Equal(3, cart.CartItems.Single(i => i.CartItemId == shirt).Quantity);
+                Assert.Equal(3 * 25m + 35m, cart.SubTotal);
+
+                Cart.UpdateItemQuantities(new Dictionary<int, int> { { shirt, 1 }, { book, 0 } });
+                Cart.Migrate(visitor, visitor + "-member");
+                Assert.Null(GetCart(visitor));
+                Assert.Equal("Color: Red, Size: M", GetCart(visitor + "-member").CartItems.Single().AttributeSelectionsText);
+            });
+        }
+
+        [Fact]
+        public void ProductLoadsWithItsLookupsImagesDescriptorsAndCategories()
+        {
+            AspNetHost.Web.Run(() =>
+            {
+                Product book = Product.Load("BOOK-001");
+                Assert.Equal(35m, book.OurPrice);
+                Assert.Equal("Paper Press", book.Manufacturer.Name);
+                Assert.True(book.TaxType.IsExempt);
+                Assert.Equal("Cover", book.Images.Single().Title);
+                Assert.Equal("About", book.ProductDescriptors.Single().Title);
+                Assert.Equal("Books", Product.GetCategories("BOOK-001").Single().Name);
+                Assert.True(Product.Load("EBOOK-001").ShipType.IsDownloadable);
+                Assert.Equal("Apparel/Shirts", Product.GetCategories("SHIRT-001").Single().FullPath);
+            });
+        }
+
+        [Fact]
+        public void UserWithBillingAddressAndEncryptedCardsAndCleanUpOfOrderCards()
+        {
+            AspNetHost.Web.Run(() =>
+            {
+                string name = "user" + Guid.NewGuid().ToString("N");
+                User.AddUser(name, true, 2, null, "Ann", "Lee", null, "3 Hill Road", null, "Cork", "Cork", "T12", 4, "555", null, DateTime.Now);
+                User user = User.GetUser(name);
+                Assert.Equal("Ireland", user.Address.Country.Name);
+
+                CreditCard.Add(name, 2, "5500000000000004", "Ann Lee", "2031", "01", "321", "555");
+                CreditCard card = CreditCard.Get(name).Single();
+                Assert.Equal("5500000000000004", card.CardNumber);
+                Assert.NotEqual(card.CardNumber, card.EncryptedCardNumber);
+                Assert.Equal("MasterCard", card.CreditCardType.Type);
+
+                CreditCard.CleanUp(SiteNavigation.DefaultHost);
+                Assert.EndsWith("0004", CreditCard.Get(name).Single().CardNumber);
+            });
+        }
+
+        [Fact]
+        public void TemplatedMailIsSentWithTokensReplaced()
+        {
+            AspNetHost.Web.Run(() =>
+            {
+                string folder = Environment.GetEnvironmentVariable("MAIL_FOLDER") ?? "/tmp/raldarel-mail";
+                int before = Directory.GetFiles(folder).Length;
+                var tokens = new System.Collections.Specialized.NameValueCollection { { "Order.OrderNumber", "100001" }, { "Store.Name", "Demo" }, { "Order.DetailHtml", "<b>items</b>" } };
+                EmailManager.Send(SiteNavigation.DefaultHost, "OrderReceived", tokens, "shop@example.com", new[] { "buyer@example.com" }, null);
+                string mail = File.ReadAllText(Directory.GetFiles(folder).OrderBy(File.GetLastWriteTime).Last());
+                Assert.Equal(before + 1, Directory.GetFiles(folder).Length);
+                Assert.Contains("Subject: Your Demo order 100001", mail);
+                Assert.Contains("buyer@example.com", mail);
+            });
+        }
+
+        [Fact]
+        public void StoredImagesFilesAndBinariesAreWrittenToTheSiteFolders()
+        {
+            AspNetHost.Web.RunInRequest("image.aspx", "", () =>
+            {
+                string image = DbImage.GetFile(SiteNavigation.DefaultHost, 1, 0, 0, false);
+                Assert.Equal(DbImage.Get(1).Bits, File.ReadAllBytes(Path.Combine(DbImage.GetImagePath(), image)));
+                Assert.NotEqual(image, DbImage.GetFile(SiteNavigation.DefaultHost, 1, 1, 1, false));
+
+                string file = new DbFile().GetFile(SiteNavigation.DefaultHost, "terms.txt");
+                Assert.Equal("Goods can be returned within 30 days.", File.ReadAllText(file));
+                Assert.Null(new DbFile().GetFile(SiteNavigation.DefaultHost, "missing.txt"));
+
+                int id = Binary.Add(new byte[] { 1, 2, 3 }, "cert.pfx");
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(new Binary().GetFile(SiteNavigation.DefaultHost, id)));
+                Binary.Delete(id);
+            });
+        }
+
+        [Fact]
+        public void TaskRunsOncePerIntervalAndTransactionsAreKeptWithTheOrder()
+        {
+            AspNetHost.Web.Run(() =>
+            {
+                string task = "task" + Guid.NewGuid().ToString("N");
+                Assert.True(Task.IsScheduledToRun(SiteNavigation.DefaultHost, task, 60, null));
+                Assert.False(Task.IsScheduledToRun(SiteNavigation.DefaultHost, task, 60, null));
+                Assert.False(Task.IsScheduledToRun(SiteNavigation.DefaultHost, task + "later", 60, DateTime.Now.AddDays(1)));
+
+                var auth = new PaymentTransaction { PaymentGatewayType = PaymentGatewayType.AuthorizeNet, PaymentTransactionType = PaymentTransactionType.Authorize,
+                    Amount = 92.5m, TransactionDate = DateTime.Now, Success = true, AuthorizationCode = "T1,A1", Response = "Approved" };
+                auth.Add(SiteNavigation.DefaultHost, "100001");
+                Assert.Equal("T1,A1", Order.Get("100001").GetLastAuthorizationTransaction().AuthorizationCode);
+                Assert.ThrowsAny<Exception>(() => auth.Add(SiteNavigation.DefaultHost, "no such order"));
+            });
+        }
+    }
+}
