@@ -1062,7 +1062,9 @@ END //
 -- Categories
 CREATE PROCEDURE RENBELIX_Category_GetAll()
 BEGIN
-    SELECT c.categoryId, c.parentCategoryId, c.name, c.description, c.fullPath, FALSE AS isFeatured, 0 AS featuredSortOrder
+    DECLARE isFeatured BOOLEAN DEFAULT FALSE;
+    DECLARE featuredSortOrder INT DEFAULT 0;
+    SELECT c.categoryId, c.parentCategoryId, c.name, c.description, c.fullPath, isFeatured, featuredSortOrder
     FROM RENBELIX_Category c ORDER BY c.fullPath;
 END //
 

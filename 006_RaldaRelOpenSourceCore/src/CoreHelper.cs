@@ -1,6 +1,8 @@
 namespace RaldaRel.OpenSource.Core
 {
     using System.Collections.Generic;
+    using System.IO;
+    using System.Web;
 
     /// <summary>
     /// Helpers over the site's configuration.
@@ -18,6 +20,16 @@ namespace RaldaRel.OpenSource.Core
                 foreach (OrderPipelineConfigurationElement element in section.ProcessorConfigurations)
                     names.Add(element.Name);
             return names;
+        }
+
+        /// <summary>
+        /// Gets the folder of the current site's generated images, Images\&lt;host&gt; of the web application.
+        /// </summary>
+        public static string GetImagePath()
+        {
+            string path = Path.Combine(Path.Combine(HttpRuntime.AppDomainAppPath, "Images"), SiteNavigation.GetHost());
+            Utils.EnsurePathExist(path);
+            return path;
         }
     }
 }

@@ -15,6 +15,14 @@ namespace RaldaRel.OpenSource.Core
         public const string DefaultHost = "raldarel";
 
         /// <summary>
+        /// The page a request with bad parameters is sent to.
+        /// </summary>
+        public static string BadRequestPage
+        {
+            get { return ResolveUrl("BadRequest.aspx"); }
+        }
+
+        /// <summary>
         /// Gets the name of the current site: the request's host when a connection string of that name exists.
         /// </summary>
         public static string GetHost()
@@ -88,6 +96,15 @@ namespace RaldaRel.OpenSource.Core
         public static string ConcatenatePartsToUrl(params string[] names)
         {
             return string.Join("/", Array.FindAll(names, n => !string.IsNullOrEmpty(n)));
+        }
+
+        /// <summary>
+        /// Gets a URL of this application relative to its root ("/shop/Store/a.aspx?x=1" gives "Store/a.aspx?x=1").
+        /// </summary>
+        public static string GetRelativePathToApplicatonRoot(string url)
+        {
+            string root = (HttpRuntime.AppDomainAppVirtualPath ?? "/").TrimEnd('/') + "/";
+            return url.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? url.Substring(root.Length) : url.TrimStart('/');
         }
     }
 }

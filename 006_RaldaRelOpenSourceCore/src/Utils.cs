@@ -238,5 +238,51 @@ namespace RaldaRel.OpenSource.Core
             new XmlSerializer(value.GetType()).Serialize(writer, value);
             return XElement.Parse(writer.ToString());
         }
+
+        #region Request parameters
+
+        /// <summary>
+        /// Gets a query-string or form value of the current request; null when absent.
+        /// </summary>
+        public static string GetParameter(string name)
+        {
+            return GetParameter(name, null);
+        }
+
+        public static string GetParameter(string name, string defaultValue)
+        {
+            string value = HttpContext.Current.Request[name];
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
+        }
+
+        /// <summary>
+        /// Gets a whole-number parameter; 0 when absent or not a number.
+        /// </summary>
+        public static int GetIntParameter(string name)
+        {
+            return GetIntParameter(name, 0);
+        }
+
+        public static int GetIntParameter(string name, int defaultValue)
+        {
+            int value;
+            return int.TryParse(GetParameter(name), out value) ? value : defaultValue;
+        }
+
+        public static int? GetNullableIntParameter(string name)
+        {
+            int value;
+            return int.TryParse(GetParameter(name), out value) ? (int?)value : null;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Turns text into a piece of a URL or file name: runs of other characters than letters and digits become "-".
+        /// </summary>
+        public static string GetUrlableString(string text)
+        {
+            return Regex.Replace(text, @"[^\p{L}\p{Nd}]+", "-").Trim('-');
+        }
     }
 }

@@ -1,8 +1,12 @@
 namespace RaldaRel.OpenSource.Core
 {
+    using System;
+    using System.Collections.Generic;
     using System.Diagnostics;
+    using System.IO;
     using System.Web;
     using System.Web.Caching;
+    using System.Xml;
 
     /// <summary>
     /// Helpers of the web application.
@@ -40,6 +44,43 @@ namespace RaldaRel.OpenSource.Core
         {
             StoreConfigurationSection store = (StoreConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(StoreConfigurationSection.SectionName);
             return store == null ? null : store.WholesaleRoleName;
+        }
+
+        private static readonly Dictionary<string, string> knownMimes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { ".jpg", "image/jpeg" }, { ".jpeg", "image/jpeg" }, { ".gif", "image/gif" }, { ".png", "image/png" },
+            { ".bmp", "image/bmp" }, { ".ico", "image/x-icon" }, { ".css", "text/css" }, { ".js", "application/x-javascript" },
+            { ".txt", "text/plain" }, { ".htm", "text/html" }, { ".html", "text/html" }, { ".xml", "text/xml" },
+            { ".pdf", "application/pdf" }, { ".zip", "application/zip" }, { ".swf", "application/x-shockwave-flash" }
+        };
+
+        /// <summary>
+        /// Gets the content type of a file by its extension; null for an unknown one.
+        /// </summary>
+        public static string GetKnownMime(string path)
+        {
+            string mime;
+            return knownMimes.TryGetValue(Path.GetExtension(path) ?? string.Empty, out mime) ? mime : null;
+        }
+
+        /// <summary>
+        /// Lets browsers and proxies keep a response for a day.
+        /// </summary>
+        public static void SetCacheable(HttpCachePolicy cache)
+        {
+            cache.SetCacheability(HttpCacheability.Public);
+            cache.SetExpires(DateTime.Now.AddDays(1));
+            cache.SetMaxAge(TimeSpan.FromDays(1));
+        }
+
+        /// <summary>
+        /// Loads a theme's configuration, App_Themes\&lt;theme&gt;\Theme.xml of the web application.
+        /// </summary>
+        public static XmlDocument LoadThemeConfigXml(string theme)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(Path.Combine(Path.Combine(Path.Combine(HttpRuntime.AppDomainAppPath, "App_Themes"), theme), "Theme.xml"));
+            return document;
         }
     }
 }

@@ -65,7 +65,7 @@ namespace RaldaRel.OpenSource.HttpHandlers
                 return;
             }
 
-            string fullFileName = string.Format(@"{0}\{1}", Core.CoreHelper.GetImagePath(), fileName);
+            string fullFileName = System.IO.Path.Combine(Core.CoreHelper.GetImagePath(), fileName);
             if (!System.IO.File.Exists(fullFileName))
             {
                 var cfg = Core.UIConfigurationSection.GetSection();

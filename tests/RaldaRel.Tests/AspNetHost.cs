@@ -13,7 +13,10 @@ namespace RaldaRel.Tests
     {
         static AspNetHost web;
 
-        /// <summary>The test web application, configured by the tests' web.config.</summary>
+        /// <summary>
+        /// The store's web folder (web/) as the installer leaves it on this machine: its web.config pointed at the test
+        /// database, a key file and this folder; the demo store's RENBELIX.config.
+        /// </summary>
         public static AspNetHost Web
         {
             get
@@ -21,8 +24,11 @@ namespace RaldaRel.Tests
                 if (web == null)
                 {
                     string store = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "store", "web");
-                    web = Create(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web.config")),
-                        "RENBELIX.config", File.ReadAllText(Path.Combine(store, "RENBELIX.config.demo")));
+                    string config = File.ReadAllText(Path.Combine(store, "web.config"))
+                        .Replace("Data Source=localhost;Initial Catalog=raldarel.public;", "Data Source=127.0.0.1;Initial Catalog=raldarel_test;")
+                        .Replace("protectedKeyFilename=\"RaldarelMaster.key\"", "protectedKeyFilename=\"%KeyFile%\"");
+                    web = Create(config, "RENBELIX.config", File.ReadAllText(Path.Combine(store, "RENBELIX.config.demo")),
+                        "App_Themes/Default/Theme.xml", File.ReadAllText(Path.Combine(store, "App_Themes", "Default", "Theme.xml")));
                 }
                 return web;
             }
@@ -33,11 +39,15 @@ namespace RaldaRel.Tests
             string dir = Path.Combine(Path.GetTempPath(), "raldarel-web-" + Guid.NewGuid().ToString("N"));
             string bin = Path.Combine(dir, "bin");
             Directory.CreateDirectory(bin);
+            Directory.CreateDirectory(Path.Combine(dir, "App_Data"));
             foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
                 File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
-            File.WriteAllText(Path.Combine(dir, "web.config"), webConfig.Replace("%KeyFile%", CreateKeyFile(dir)));
+            File.WriteAllText(Path.Combine(dir, "web.config"), webConfig.Replace("%KeyFile%", CreateKeyFile(dir)).Replace("%InstallPath%", dir));
             for (int i = 0; i < pathAndContent.Length; i += 2)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, pathAndContent[i])));
                 File.WriteAllText(Path.Combine(dir, pathAndContent[i]), pathAndContent[i + 1]);
+            }
             return (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", dir);
         }
 
@@ -57,17 +67,51 @@ namespace RaldaRel.Tests
         /// <summary>Runs code inside a request of the web application (GET page?query from 127.0.0.1).</summary>
         public void RunInRequest(string page, string query, Action action)
         {
-            Execute(new HttpContext(new SimpleWorkerRequest(page, query, new StringWriter())), action);
+            Execute(new HttpContext(new PageRequest(page, query)), action);
         }
 
-        /// <summary>Runs a GET of page?query and returns the status and the body.</summary>
+        /// <summary>A request of a page in a folder of the application ("Store/Category/A.aspx").</summary>
+        class PageRequest : SimpleWorkerRequest
+        {
+            readonly string path, query;
+
+            public PageRequest(string page, string query) : base(page, query, new StringWriter())
+            {
+                path = "/" + page;
+                this.query = query;
+            }
+
+            public override string GetUriPath() { return path; }
+            public override string GetFilePath() { return path; }
+            public override string GetPathInfo() { return string.Empty; }
+            public override string GetRawUrl() { return string.IsNullOrEmpty(query) ? path : path + "?" + query; }
+        }
+
+        /// <summary>A response: status, headers and body.</summary>
+        [Serializable]
+        public class Response
+        {
+            public int Status;
+            public System.Collections.Generic.Dictionary<string, string> Headers = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            public byte[] Body;
+            public string Text { get { return System.Text.Encoding.UTF8.GetString(Body); } }
+        }
+
+        /// <summary>Runs a GET of page?query.</summary>
+        public Response Get(string page, string query)
+        {
+            var request = new Request(page, query);
+            HttpRuntime.ProcessRequest(request);
+            request.Done.WaitOne(30000);
+            request.Response.Body = request.Body.ToArray();
+            return request.Response;
+        }
+
         public string Get(string page, string query, out int status)
         {
-            var output = new StringWriter();
-            var request = new Request(page, query, output);
-            HttpRuntime.ProcessRequest(request);
-            status = request.Status;
-            return output.ToString();
+            Response response = Get(page, query);
+            status = response.Status;
+            return response.Text;
         }
 
         /// <summary>Runs code in the web application's domain, outside a request; a failure comes back with its whole text.</summary>
@@ -100,12 +144,41 @@ namespace RaldaRel.Tests
 
         class Request : SimpleWorkerRequest
         {
-            public int Status;
-            public Request(string page, string query, TextWriter output) : base(page, query, output) { }
+            public readonly Response Response = new Response();
+            public readonly MemoryStream Body = new MemoryStream();
+            public readonly System.Threading.ManualResetEvent Done = new System.Threading.ManualResetEvent(false);
+
+            public Request(string page, string query) : base(page, query, new StringWriter()) { }
+
             public override void SendStatus(int statusCode, string statusDescription)
             {
-                Status = statusCode;
-                base.SendStatus(statusCode, statusDescription);
+                Response.Status = statusCode;
+            }
+
+            public override void SendKnownResponseHeader(int index, string value)
+            {
+                Response.Headers[GetKnownResponseHeaderName(index)] = value;
+            }
+
+            public override void SendUnknownResponseHeader(string name, string value)
+            {
+                Response.Headers[name] = value;
+            }
+
+            public override void SendResponseFromMemory(byte[] data, int length)
+            {
+                Body.Write(data, 0, length);
+            }
+
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                byte[] data = File.ReadAllBytes(filename);
+                Body.Write(data, (int)offset, (int)(length < 0 ? data.Length - offset : length));
+            }
+
+            public override void EndOfRequest()
+            {
+                Done.Set();
             }
         }
     }
