@@ -138,7 +138,22 @@ CREATE TABLE RENBELIX_Product (
     showIfOutofStock BOOLEAN NOT NULL DEFAULT TRUE,
     defaultImageId INT NULL,
     useAttributeImageInCart BOOLEAN NOT NULL DEFAULT FALSE,
-    soldCount INT NOT NULL DEFAULT 0
+    soldCount INT NOT NULL DEFAULT 0,
+    FULLTEXT KEY (sku, productName, shortDescription)
+);
+
+CREATE TABLE RENBELIX_Product_Review_Status_lkp (productReviewStatusId INT PRIMARY KEY, status VARCHAR(50) NOT NULL);
+
+CREATE TABLE RENBELIX_Product_Review (
+    productReviewId INT AUTO_INCREMENT PRIMARY KEY,
+    productId INT NOT NULL,
+    userId INT NOT NULL,
+    productReviewStatusId INT NOT NULL,
+    rating INT NOT NULL,
+    nickname VARCHAR(100) NULL,
+    title VARCHAR(256) NULL,
+    comments LONGTEXT NOT NULL,
+    created DATETIME NOT NULL
 );
 
 CREATE TABLE RENBELIX_Product_Category (
@@ -1427,6 +1442,271 @@ BEGIN
         AND NOT EXISTS (SELECT 1 FROM RENBELIX_Product p WHERE p.manufacturerId = m.manufacturerId);
 END //
 
+-- Product writes: the packed categories ("id;featured;sortOrder"), images (ids and titles), descriptors (titles,
+-- descriptions, bullet flags) and attributes ("attributeId;value;adjustment;quantity;imageId[;value;...]") replace the
+-- product's own.
+CREATE PROCEDURE RENBELIX_Product_SetDetails(IN productId INT, IN categoriesValues LONGTEXT, IN imageIds LONGTEXT, IN imageTitleValues LONGTEXT,
+    IN descriptorTitleValues LONGTEXT, IN descriptorDescriptionValues LONGTEXT, IN isBulletedListValues LONGTEXT, IN attributeValues LONGTEXT)
+BEGIN
+    DECLARE n INT DEFAULT 1;
+    DECLARE v INT;
+    DECLARE record LONGTEXT;
+    DECLARE attributeId INT;
+    DECLARE pa INT;
+    DELETE c FROM RENBELIX_Product_Category c WHERE c.productId = productId;
+    WHILE n <= RENBELIX_Count(categoriesValues, ',') DO
+        SET record = RENBELIX_Split(categoriesValues, ',', n);
+        INSERT INTO RENBELIX_Product_Category (productId, categoryId, isFeatured, featuredSortOrder)
+            VALUES (productId, CAST(RENBELIX_Field(record, 1) AS INT), RENBELIX_Field(record, 2) = '1', CAST(RENBELIX_Field(record, 3) AS INT));
+        SET n = n + 1;
+    END WHILE;
+    DELETE i FROM RENBELIX_Product_Image i WHERE i.productId = productId;
+    SET n = 1;
+    WHILE n <= RENBELIX_Count(imageIds, ',') DO
+        INSERT INTO RENBELIX_Product_Image (productId, imageId, imageTitle, sortOrder)
+            VALUES (productId, CAST(RENBELIX_Split(imageIds, ',', n) AS INT), RENBELIX_Field(RENBELIX_Split(imageTitleValues, ',', n), 1), n);
+        SET n = n + 1;
+    END WHILE;
+    DELETE d FROM RENBELIX_Product_Descriptor d WHERE d.productId = productId;
+    SET n = 1;
+    WHILE n <= RENBELIX_Count(descriptorTitleValues, ',') DO
+        INSERT INTO RENBELIX_Product_Descriptor (productId, title, descriptor, isBulletedList, sortOrder)
+            VALUES (productId, RENBELIX_Field(RENBELIX_Split(descriptorTitleValues, ',', n), 1),
+                RENBELIX_Field(RENBELIX_Split(descriptorDescriptionValues, ',', n), 1), RENBELIX_Split(isBulletedListValues, ',', n) = '1', n);
+        SET n = n + 1;
+    END WHILE;
+    DELETE av FROM RENBELIX_Product_Attribute_Value av JOIN RENBELIX_Product_Attribute a ON a.productAttributeId = av.productAttributeId
+        WHERE a.productId = productId;
+    DELETE a FROM RENBELIX_Product_Attribute a WHERE a.productId = productId;
+    SET n = 1;
+    WHILE n <= RENBELIX_Count(attributeValues, ',') DO
+        SET record = RENBELIX_Split(attributeValues, ',', n);
+        SET attributeId = CAST(RENBELIX_Field(record, 1) AS INT);
+        INSERT INTO RENBELIX_Product_Attribute (productId, attributeId, sortOrder) VALUES (productId, attributeId, n);
+        SET pa = LAST_INSERT_ID();
+        SET v = 0;
+        WHILE 1 + v * 4 < RENBELIX_Count(record, ';') DO
+            INSERT INTO RENBELIX_Product_Attribute_Value (productAttributeId, value, priceAdjustment, quantity, imageId, sortOrder)
+            VALUES (pa, RENBELIX_Field(record, 2 + v * 4), CAST(RENBELIX_Field(record, 3 + v * 4) AS DECIMAL(19,4)),
+                CAST(RENBELIX_Field(record, 4 + v * 4) AS INT), CAST(RENBELIX_Field(record, 5 + v * 4) AS INT), v + 1);
+            SET v = v + 1;
+        END WHILE;
+        SET n = n + 1;
+    END WHILE;
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Add(IN productName VARCHAR(256), IN sku VARCHAR(100), IN shortDescription LONGTEXT, IN quantity INT,
+    IN price DECIMAL(19,4), IN retailPrice DECIMAL(19,4), IN salePrice DECIMAL(19,4), IN cost DECIMAL(19,4), IN manufacturerId INT,
+    IN manufacturerSKU VARCHAR(100), IN statusId INT, IN productTypeId INT, IN shipTypeId INT, IN shipEstimateId INT, IN taxTypeId INT,
+    IN weight DECIMAL(19,4), IN weightMeasureId INT, IN length DECIMAL(19,4), IN height DECIMAL(19,4), IN width DECIMAL(19,4),
+    IN dimensionMeasureId INT, IN sortOrder INT, IN timeCreated DATETIME, IN showIfOutofStock BOOLEAN, IN categoriesValues LONGTEXT,
+    IN defaultImageId INT, IN imageIds LONGTEXT, IN imageTitleValues LONGTEXT, IN descriptorTitleValues LONGTEXT,
+    IN descriptorDescriptionValues LONGTEXT, IN isBulletedListValues LONGTEXT, IN attributeValues LONGTEXT)
+BEGIN
+    DECLARE id INT;
+    INSERT INTO RENBELIX_Product (productName, sku, shortDescription, quantity, price, retailPrice, salePrice, cost, manufacturerId,
+        manufacturerSKU, statusId, productTypeId, shipTypeId, shipEstimateId, taxTypeId, weight, weightMeasureId, length, height, width,
+        dimensionMeasureId, sortOrder, timeCreated, showIfOutofStock, defaultImageId)
+    VALUES (productName, sku, shortDescription, quantity, price, retailPrice, salePrice, cost, manufacturerId, manufacturerSKU, statusId,
+        productTypeId, shipTypeId, shipEstimateId, taxTypeId, weight, weightMeasureId, length, height, width, dimensionMeasureId,
+        COALESCE(sortOrder, 0), COALESCE(timeCreated, NOW()), COALESCE(showIfOutofStock, TRUE), defaultImageId);
+    SET id = LAST_INSERT_ID();
+    CALL RENBELIX_Product_SetDetails(id, categoriesValues, imageIds, imageTitleValues, descriptorTitleValues, descriptorDescriptionValues,
+        isBulletedListValues, attributeValues);
+    SELECT id;
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Update(IN productId INT, IN productName VARCHAR(256), IN sku VARCHAR(100), IN shortDescription LONGTEXT,
+    IN quantity INT, IN price DECIMAL(19,4), IN retailPrice DECIMAL(19,4), IN salePrice DECIMAL(19,4), IN cost DECIMAL(19,4),
+    IN manufacturerId INT, IN manufacturerSKU VARCHAR(100), IN statusId INT, IN productTypeId INT, IN shipTypeId INT, IN shipEstimateId INT,
+    IN taxTypeId INT, IN weight DECIMAL(19,4), IN weightMeasureId INT, IN length DECIMAL(19,4), IN height DECIMAL(19,4),
+    IN width DECIMAL(19,4), IN dimensionMeasureId INT, IN sortOrder INT, IN timeCreated DATETIME, IN showIfOutofStock BOOLEAN,
+    IN categoriesValues LONGTEXT, IN defaultImageId INT, IN imageIds LONGTEXT, IN imageTitleValues LONGTEXT,
+    IN descriptorTitleValues LONGTEXT, IN descriptorDescriptionValues LONGTEXT, IN isBulletedListValues LONGTEXT, IN attributeValues LONGTEXT)
+BEGIN
+    UPDATE RENBELIX_Product p SET p.productName = productName, p.sku = sku, p.shortDescription = shortDescription, p.quantity = quantity,
+        p.price = price, p.retailPrice = retailPrice, p.salePrice = salePrice, p.cost = cost, p.manufacturerId = manufacturerId,
+        p.manufacturerSKU = manufacturerSKU, p.statusId = statusId, p.productTypeId = productTypeId, p.shipTypeId = shipTypeId,
+        p.shipEstimateId = shipEstimateId, p.taxTypeId = taxTypeId, p.weight = weight, p.weightMeasureId = weightMeasureId,
+        p.length = length, p.height = height, p.width = width, p.dimensionMeasureId = dimensionMeasureId, p.sortOrder = COALESCE(sortOrder, 0),
+        p.timeCreated = COALESCE(timeCreated, p.timeCreated), p.showIfOutofStock = COALESCE(showIfOutofStock, p.showIfOutofStock),
+        p.defaultImageId = defaultImageId
+    WHERE p.productId = productId;
+    CALL RENBELIX_Product_SetDetails(productId, categoriesValues, imageIds, imageTitleValues, descriptorTitleValues, descriptorDescriptionValues,
+        isBulletedListValues, attributeValues);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_AllProductCount()
+BEGIN
+    SELECT COUNT(*) FROM RENBELIX_Product p WHERE p.statusId = 1;
+END //
+
+-- One page of the active products matching a condition (in stock unless showOutofStock), ordered as asked.
+CREATE PROCEDURE RENBELIX_Product_Page(IN condition_ LONGTEXT, IN orderBy LONGTEXT, IN showOutofStock BOOLEAN, IN productsPerPage INT,
+    IN rowIndex INT, IN manufacturer VARCHAR(150), IN priceFrom DECIMAL(19,4), IN priceTo DECIMAL(19,4), OUT total INT)
+BEGIN
+    SET @showOutofStock = showOutofStock, @manufacturer = manufacturer, @priceFrom = priceFrom, @priceTo = priceTo;
+    SET @filter = CONCAT(' FROM RENBELIX_Product p JOIN RENBELIX_Manufacturer m ON m.manufacturerId = p.manufacturerId WHERE p.statusId = 1',
+        ' AND (COALESCE(@showOutofStock, TRUE) OR p.quantity IS NULL OR p.quantity > 0)',
+        ' AND (@manufacturer IS NULL OR m.name = @manufacturer)',
+        ' AND (@priceFrom IS NULL OR COALESCE(p.salePrice, p.price) >= @priceFrom) AND (@priceTo IS NULL OR COALESCE(p.salePrice, p.price) <= @priceTo)',
+        ' AND ', condition_);
+    CALL RENBELIX_Product_Ids();
+    SET @sql = CONCAT('SELECT COUNT(*) INTO @total', @filter);
+    PREPARE s FROM @sql; EXECUTE s; DEALLOCATE PREPARE s;
+    SET total = @total;
+    SET @sql = CONCAT('INSERT INTO tmp_product_ids (productId) SELECT p.productId', @filter, ' ORDER BY ', orderBy, ', p.productId LIMIT ',
+        GREATEST(COALESCE(rowIndex, 0), 0), ', ', GREATEST(COALESCE(productsPerPage, 10), 0));
+    PREPARE s FROM @sql; EXECUTE s; DEALLOCATE PREPARE s;
+    CALL RENBELIX_Product_Result(FALSE);
+END //
+
+-- A category path ("Apparel") takes its subcategories' products too.
+CREATE FUNCTION RENBELIX_InCategoryPath() RETURNS LONGTEXT DETERMINISTIC
+    RETURN 'EXISTS (SELECT 1 FROM RENBELIX_Product_Category pc JOIN RENBELIX_Category c ON c.categoryId = pc.categoryId WHERE pc.productId = p.productId AND (c.fullPath = @categoryPath OR c.fullPath LIKE CONCAT(@categoryPath, ''/%'')))' //
+
+CREATE FUNCTION RENBELIX_FeaturedOrder() RETURNS LONGTEXT DETERMINISTIC
+    RETURN '(SELECT MIN(IF(pc.isFeatured, pc.featuredSortOrder, 2147483647)) FROM RENBELIX_Product_Category pc WHERE pc.productId = p.productId), p.sortOrder' //
+
+CREATE PROCEDURE RENBELIX_Product_GetByCategoryPath_OrderByFeatured(IN CategoryPath VARCHAR(1000), IN showOutofStock BOOLEAN, IN ProductsPerPage INT,
+    IN rowIndex INT, IN Manufacturer VARCHAR(150), IN PriceFrom DECIMAL(19,4), IN PriceTo DECIMAL(19,4), OUT TotalProducts INT)
+BEGIN
+    SET @categoryPath = CategoryPath;
+    CALL RENBELIX_Product_Page(RENBELIX_InCategoryPath(), RENBELIX_FeaturedOrder(), showOutofStock, ProductsPerPage, rowIndex, Manufacturer,
+        PriceFrom, PriceTo, TotalProducts);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_GetByCategoryPath_OrderByProductName(IN CategoryPath VARCHAR(1000), IN showOutofStock BOOLEAN,
+    IN ProductsPerPage INT, IN rowIndex INT, IN Manufacturer VARCHAR(150), IN PriceFrom DECIMAL(19,4), IN PriceTo DECIMAL(19,4),
+    IN `ASC` BOOLEAN, OUT TotalProducts INT)
+BEGIN
+    SET @categoryPath = CategoryPath;
+    CALL RENBELIX_Product_Page(RENBELIX_InCategoryPath(), IF(COALESCE(`ASC`, TRUE), 'p.productName', 'p.productName DESC'), showOutofStock,
+        ProductsPerPage, rowIndex, Manufacturer, PriceFrom, PriceTo, TotalProducts);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_GetByCategoryPath_OrderByPrice(IN CategoryPath VARCHAR(1000), IN showOutofStock BOOLEAN,
+    IN ProductsPerPage INT, IN rowIndex INT, IN Manufacturer VARCHAR(150), IN PriceFrom DECIMAL(19,4), IN PriceTo DECIMAL(19,4),
+    IN `ASC` BOOLEAN, OUT TotalProducts INT)
+BEGIN
+    SET @categoryPath = CategoryPath;
+    CALL RENBELIX_Product_Page(RENBELIX_InCategoryPath(), IF(COALESCE(`ASC`, TRUE), 'COALESCE(p.salePrice, p.price)', 'COALESCE(p.salePrice, p.price) DESC'),
+        showOutofStock, ProductsPerPage, rowIndex, Manufacturer, PriceFrom, PriceTo, TotalProducts);
+END //
+
+-- List types (ProductListType): 0 featured in a category, 1 new (created in the last 60 days), 2 on sale.
+CREATE FUNCTION RENBELIX_InListType() RETURNS LONGTEXT DETERMINISTIC
+    RETURN 'CASE @listType WHEN 0 THEN EXISTS (SELECT 1 FROM RENBELIX_Product_Category pc WHERE pc.productId = p.productId AND pc.isFeatured) WHEN 1 THEN p.timeCreated >= NOW() - INTERVAL 60 DAY WHEN 2 THEN p.salePrice IS NOT NULL ELSE FALSE END' //
+
+CREATE PROCEDURE RENBELIX_Product_GetByListType_OrderByFeatured(IN listType INT, IN showOutofStock BOOLEAN, IN ProductsPerPage INT,
+    IN rowIndex INT, IN Manufacturer VARCHAR(150), IN PriceFrom DECIMAL(19,4), IN PriceTo DECIMAL(19,4), OUT TotalProducts INT)
+BEGIN
+    SET @listType = listType;
+    CALL RENBELIX_Product_Page(RENBELIX_InListType(), RENBELIX_FeaturedOrder(), showOutofStock, ProductsPerPage, rowIndex, Manufacturer,
+        PriceFrom, PriceTo, TotalProducts);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_GetByListType_OrderByProductName(IN listType INT, IN showOutofStock BOOLEAN, IN ProductsPerPage INT,
+    IN rowIndex INT, IN Manufacturer VARCHAR(150), IN PriceFrom DECIMAL(19,4), IN PriceTo DECIMAL(19,4), IN `ASC` BOOLEAN, OUT TotalProducts INT)
+BEGIN
+    SET @listType = listType;
+    CALL RENBELIX_Product_Page(RENBELIX_InListType(), IF(COALESCE(`ASC`, TRUE), 'p.productName', 'p.productName DESC'), showOutofStock,
+        ProductsPerPage, rowIndex, Manufacturer, PriceFrom, PriceTo, TotalProducts);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_GetByListType_OrderByPrice(IN listType INT, IN showOutofStock BOOLEAN, IN ProductsPerPage INT,
+    IN rowIndex INT, IN Manufacturer VARCHAR(150), IN PriceFrom DECIMAL(19,4), IN PriceTo DECIMAL(19,4), IN `ASC` BOOLEAN, OUT TotalProducts INT)
+BEGIN
+    SET @listType = listType;
+    CALL RENBELIX_Product_Page(RENBELIX_InListType(), IF(COALESCE(`ASC`, TRUE), 'COALESCE(p.salePrice, p.price)', 'COALESCE(p.salePrice, p.price) DESC'),
+        showOutofStock, ProductsPerPage, rowIndex, Manufacturer, PriceFrom, PriceTo, TotalProducts);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Search(IN categoryId INT, IN keywords VARCHAR(500), IN productsPerPage INT, IN rowIndex INT,
+    IN orderBy VARCHAR(50), IN `asc` BOOLEAN, IN showOutofStock BOOLEAN, OUT totalProducts INT)
+BEGIN
+    SET @categoryId = categoryId, @keywords = keywords;
+    CALL RENBELIX_Product_Page(CONCAT('(@categoryId IS NULL OR EXISTS (SELECT 1 FROM RENBELIX_Product_Category pc JOIN RENBELIX_Category c ',
+            'ON c.categoryId = pc.categoryId JOIN RENBELIX_Category parent ON c.fullPath = parent.fullPath OR c.fullPath LIKE CONCAT(parent.fullPath, ''/%'') ',
+            'WHERE pc.productId = p.productId AND parent.categoryId = @categoryId)) ',
+            'AND (@keywords IS NULL OR MATCH(p.sku, p.productName, p.shortDescription) AGAINST (@keywords IN BOOLEAN MODE))'),
+        CONCAT(CASE LOWER(COALESCE(orderBy, '')) WHEN 'price' THEN 'COALESCE(p.salePrice, p.price)' WHEN 'sku' THEN 'p.sku'
+            WHEN 'timecreated' THEN 'p.timeCreated' ELSE 'p.productName' END, IF(COALESCE(`asc`, TRUE), '', ' DESC')),
+        showOutofStock, productsPerPage, rowIndex, NULL, NULL, NULL, totalProducts);
+END //
+
+-- Product reviews: a page of the reviews, then the reviewed products' tables.
+CREATE PROCEDURE RENBELIX_Product_Review_Result(IN condition_ LONGTEXT, IN orderBy LONGTEXT, IN rowsPerPage INT, IN rowIndex INT, OUT total INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_review_ids;
+    CREATE TEMPORARY TABLE tmp_review_ids (position INT AUTO_INCREMENT PRIMARY KEY, productReviewId INT NOT NULL);
+    SET @sql = CONCAT('SELECT COUNT(*) INTO @total FROM RENBELIX_Product_Review r JOIN RENBELIX_Product p ON p.productId = r.productId WHERE ', condition_);
+    PREPARE s FROM @sql; EXECUTE s; DEALLOCATE PREPARE s;
+    SET total = @total;
+    SET @sql = CONCAT('INSERT INTO tmp_review_ids (productReviewId) SELECT r.productReviewId FROM RENBELIX_Product_Review r ',
+        'JOIN RENBELIX_Product p ON p.productId = r.productId WHERE ', condition_, ' ORDER BY ', orderBy, ', r.productReviewId DESC LIMIT ',
+        GREATEST(COALESCE(rowIndex, 0), 0), ', ', GREATEST(COALESCE(rowsPerPage, 2147483647), 0));
+    PREPARE s FROM @sql; EXECUTE s; DEALLOCATE PREPARE s;
+    SELECT r.productReviewId, r.productId, r.productReviewStatusId, r.userId, r.rating, r.nickname, r.title, r.comments, r.created
+        FROM RENBELIX_Product_Review r JOIN tmp_review_ids t ON t.productReviewId = r.productReviewId ORDER BY t.position;
+    CALL RENBELIX_Product_Ids();
+    INSERT INTO tmp_product_ids (productId) SELECT DISTINCT r.productId FROM RENBELIX_Product_Review r
+        JOIN tmp_review_ids t ON t.productReviewId = r.productReviewId;
+    CALL RENBELIX_Product_Result(FALSE);
+END //
+
+-- Status 2 is an approved review, the ones the store shows.
+CREATE PROCEDURE RENBELIX_Product_Review_Get(IN productId INT)
+BEGIN
+    DECLARE total INT;
+    SET @productId = productId;
+    CALL RENBELIX_Product_Review_Result('r.productId = @productId AND r.productReviewStatusId = 2', 'r.created DESC', NULL, 0, total);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Review_GetAll(IN productReviewStatusId INT, IN rowsPerPage INT, IN rowIndex INT, IN showOutofStock BOOLEAN,
+    IN orderBy VARCHAR(50), IN `asc` BOOLEAN, OUT total INT)
+BEGIN
+    SET @status = productReviewStatusId, @showOutofStock = showOutofStock;
+    CALL RENBELIX_Product_Review_Result('(@status IS NULL OR @status = 0 OR r.productReviewStatusId = @status) AND (COALESCE(@showOutofStock, TRUE) OR p.quantity IS NULL OR p.quantity > 0)',
+        CONCAT(CASE LOWER(COALESCE(orderBy, '')) WHEN 'rating' THEN 'r.rating' WHEN 'productname' THEN 'p.productName' WHEN 'nickname' THEN 'r.nickname'
+            ELSE 'r.created' END, IF(orderBy IS NULL OR `asc` = FALSE, ' DESC', '')), rowsPerPage, rowIndex, total);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Review_GetByCategory(IN categoryPath VARCHAR(1000), IN showOutofStock BOOLEAN)
+BEGIN
+    DECLARE total INT;
+    SET @categoryPath = categoryPath, @showOutofStock = showOutofStock;
+    CALL RENBELIX_Product_Review_Result(CONCAT('r.productReviewStatusId = 2 AND (COALESCE(@showOutofStock, TRUE) OR p.quantity IS NULL OR ',
+        'p.quantity > 0) AND ', RENBELIX_InCategoryPath()), 'r.created DESC', NULL, 0, total);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Review_Add(IN userName VARCHAR(256), IN productId INT, IN title VARCHAR(256), IN rating INT,
+    IN comments LONGTEXT, IN nickname VARCHAR(100), IN created DATETIME)
+BEGIN
+    DECLARE id INT;
+    CALL RENBELIX_User_Ensure(userName, NULL, id);
+    INSERT INTO RENBELIX_Product_Review (productId, userId, productReviewStatusId, rating, nickname, title, comments, created)
+        VALUES (productId, id, 1, rating, nickname, title, comments, COALESCE(created, NOW()));
+    SELECT LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Review_Update(IN productReviewId INT, IN productReviewStatusId INT, IN title VARCHAR(256), IN rating INT,
+    IN comments LONGTEXT, IN nickname VARCHAR(100))
+BEGIN
+    UPDATE RENBELIX_Product_Review r SET r.productReviewStatusId = productReviewStatusId, r.title = title, r.rating = rating,
+        r.comments = comments, r.nickname = nickname WHERE r.productReviewId = productReviewId;
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Review_UpdateStatus(IN productReviewId INT, IN productReviewStatusId INT)
+BEGIN
+    UPDATE RENBELIX_Product_Review r SET r.productReviewStatusId = productReviewStatusId WHERE r.productReviewId = productReviewId;
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Review_Delete(IN productReviewId INT)
+BEGIN
+    DELETE r FROM RENBELIX_Product_Review r WHERE r.productReviewId = productReviewId;
+END //
+
 DELIMITER ;
 
 -- The lookup rows that the code's constants and enums name.
@@ -1440,6 +1720,7 @@ INSERT INTO RENBELIX_CreditCard_Type_lkp (creditCardTypeId, type, shortType, ena
 INSERT INTO RENBELIX_ProductType_lkp (productTypeId, productType) VALUES (1, 'General'), (2, 'Registration Code (auto generated)'),
     (3, 'Gift Certificate'), (4, 'License Key (auto generated)');
 INSERT INTO RENBELIX_Product_Status_lkp (statusId, status) VALUES (1, 'Active'), (2, 'Inactive');
+INSERT INTO RENBELIX_Product_Review_Status_lkp (productReviewStatusId, status) VALUES (1, 'Pending'), (2, 'Approved'), (3, 'Rejected');
 INSERT INTO RENBELIX_TaxType_lkp (taxTypeId, type, isExempt) VALUES (1, 'Taxable', FALSE), (2, 'Tax Exempt', TRUE);
 INSERT INTO RENBELIX_ShipType_lkp (shipTypeId, type, isDownloadable) VALUES (1, 'Ship', FALSE), (2, 'Download/Service', TRUE);
 INSERT INTO RENBELIX_OrderPipeline_Processor (orderPipelineProcessorId, name, orderStatusIdSource, isDownloadBypass, isWebDriven, displayName)

@@ -3,6 +3,9 @@ using System.IO;
 using System.Web;
 using System.Web.Hosting;
 
+// The tests share one database and one web application, so test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RaldaRel.Tests
 {
     /// <summary>

@@ -56,6 +56,44 @@ namespace RaldaRel.Tests
         }
 
         [Fact]
+        public void ProductIsAddedWithItsDetailsListedFoundUpdatedAndReviewed()
+        {
+            AspNetHost.Web.RunInRequest("admin.aspx", "", () =>
+            {
+                string sku = "MUG-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                var size = new ProductAttribute(null, new List<ProductAttributeValue> { new ProductAttributeValue(null, "Big; tall", 5, 1.5m) });
+                var sizeAttribute = Product.Load("SHIRT-001").ProductAttributes.Single(a => a.Attribute.Name == "Size").Attribute;
+                size.Attribute = sizeAttribute;
+                int id = Product.Add("Zebra Mug " + sku, sku, "A mug", "4", 12m, "", "9.50", "", 1, "", 1, 1, 1, 1, 1, "1", 1, "", "", "", null, "7", "", "true",
+                    new[] { new CategoryInformation("Books", 3, true, 1) }, new[] { new ProductImage(2, "Side, view") { IsDefault = true } },
+                    new List<ProductDescriptor> { new ProductDescriptor("Care", "Hand wash", false) }, new List<ProductAttribute> { size });
+
+                Product mug = Product.Load(sku);
+                Assert.Equal(id, mug.ProductId);
+                Assert.Equal(9.50m, mug.OurPrice);
+                Assert.Equal("Side, view", mug.Images.Single().Title);
+                Assert.Equal("Big; tall", mug.ProductAttributes.Single().Values.Single().Value);
+                Assert.Equal(new[] { "Books" }, Product.GetCategories(sku).Select(c => c.Name));
+
+                int total;
+                List<Product> books = Product.GetProducts("Books", 10, 0, ProductSortBy.PriceDesc, null, null, 20m, false, out total);
+                Assert.Equal(2, total);
+                Assert.Equal(new[] { "EBOOK-001", sku }, books.Select(p => p.SKU));
+                Assert.Contains(Product.GetProducts(ProductListType.Sale, 10, 0, ProductSortBy.AlphabeticalDesc, null, null, null, true, out total), p => p.SKU == sku);
+                Assert.Equal(sku, Product.Search(0, "zebra", 10, 0, null).Single().SKU);
+
+                ProductReview.Add("reviewer", id, "Nice", 5, "Holds coffee.", "Rev", DateTime.Now);
+                Assert.Empty(ProductReview.GetByProductId(id));
+                ProductReview review = ProductReview.GetAll(1, 10, 0, null, null).First(r => r.Product.ProductId == id);
+                ProductReview.Update(review.ProductReviewId, 2);
+                Assert.Equal("Holds coffee.", ProductReview.GetByProductId(id).Single().Comments);
+
+                Product.Delete(id);
+                Assert.Null(Product.Load(sku));
+            });
+        }
+
+        [Fact]
         public void UserWithBillingAddressAndEncryptedCardsAndCleanUpOfOrderCards()
         {
             AspNetHost.Web.Run(() =>
