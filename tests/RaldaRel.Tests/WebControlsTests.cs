@@ -37,5 +37,28 @@ namespace RaldaRel.Tests
             Assert.Contains(">2.<", html);
             Assert.Matches("lblTotalNumberOfPages[^>]*>3<", html);
         }
+    
+        [Fact]
+        public void PagedGridShowsItsPagerTextsAndPagerFieldsKeepTheRequestedAddress()
+        {
+            var host = AspNetHost.Create(WebConfig.Replace("namespace=\"GarneRel.RaldaRel.WebControls\"", "namespace=\"RaldaRel.OpenSource.WebControls\""), "list.aspx",
+                "<%@ Page Language=\"C#\" %><script runat=\"server\">void Page_Load(object s, EventArgs e) {" +
+                " var data = new[] { \"a\", \"b\", \"c\", \"d\", \"e\" }; g.DataSource = data; g.DataBind(); lv.DataSource = data; lv.DataBind(); }</script>" +
+                "<html><body><form runat=\"server\"><rr:RENBELIXGridView ID=\"g\" runat=\"server\" AllowPaging=\"true\" PageSize=\"2\" PageSizeList=\"2,4\"/>" +
+                "<asp:ListView ID=\"lv\" runat=\"server\"><LayoutTemplate><asp:PlaceHolder ID=\"itemPlaceholder\" runat=\"server\"/></LayoutTemplate>" +
+                "<ItemTemplate>[<%# Container.DataItem %>]</ItemTemplate></asp:ListView>" +
+                "<asp:DataPager ID=\"dp\" runat=\"server\" PagedControlID=\"lv\" PageSize=\"2\" QueryStringField=\"page\"><Fields>" +
+                "<rr:RENBELIXNextPreviousPagerField QueryStringField=\"page\" ShowFirstPageButton=\"true\"/><rr:RENBELIXNumericPagerField QueryStringField=\"page\"/>" +
+                "</Fields></asp:DataPager></form></body></html>",
+                "Global.asax", "<%@ Application Language=\"C#\" %><script runat=\"server\">void Application_BeginRequest(object s, EventArgs e) {" +
+                " if (Request.Path.EndsWith(\"/Shirts.aspx\")) Context.RewritePath(\"~/list.aspx\"); }</script>");
+            int status;
+            string html = host.Get("Shirts.aspx", "cat=3&page=2", out status);
+            Assert.True(200 == status, html);
+            Assert.Contains("Show rows :&nbsp;", html);
+            Assert.Contains("title=\"Next Page\"", html);
+            Assert.Contains("href=\"/Shirts.aspx?cat=3&amp;page=3\"", html);
+            Assert.Contains("href=\"/Shirts.aspx?cat=3&amp;page=1\"", html);
+        }
     }
 }
