@@ -1,8 +1,6 @@
 namespace RaldaRel.OpenSource.Core
 {
     using System.Collections.Generic;
-    using System.IO;
-    using System.Web;
 
     /// <summary>
     /// Helpers over the site's configuration.
@@ -23,13 +21,11 @@ namespace RaldaRel.OpenSource.Core
         }
 
         /// <summary>
-        /// Gets the folder of the current site's generated images, Images\&lt;host&gt; of the web application.
+        /// Gets the folder of the current site's generated images: the site's image folder (DbImage.GetImagePath).
         /// </summary>
         public static string GetImagePath()
         {
-            string path = Path.Combine(Path.Combine(HttpRuntime.AppDomainAppPath, "Images"), SiteNavigation.GetHost());
-            Utils.EnsurePathExist(path);
-            return path;
+            return DbImage.GetImagePath();
         }
     }
 }

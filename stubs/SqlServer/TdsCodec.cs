@@ -78,6 +78,26 @@ namespace SqlServerStandIn
             Long(rows);
         }
 
+        /// <summary>A procedure's return status, always 0: MariaDB procedures return none.</summary>
+        public void ReturnStatus()
+        {
+            Byte(0x79);
+            Int(0);
+        }
+
+        /// <summary>An output parameter's value, in the type the client declared for it.</summary>
+        public void ReturnValue(int ordinal, RpcParameter p, object value)
+        {
+            Byte(0xAC);
+            UShort((ushort)ordinal);
+            BVarChar(p.Name);
+            Byte(0x01);
+            Int(0);
+            UShort(0x01);
+            Bytes(p.TypeInfo);
+            Value(p.Type, p.MaxLength, p.Scale, value);
+        }
+
         public void Error(int number, byte severity, string message)
         {
             var e = new TdsWriter();

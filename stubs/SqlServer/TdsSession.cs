@@ -299,23 +299,11 @@ namespace SqlServerStandIn
                 WaitForNotification(timeout);
             else if (!broker)
                 Execute(sql, values, w, true);
-            w.Byte(0x79);
-            w.Int(0);
+            w.ReturnStatus();
             // The broker set-up's only output is the new conversation's handle.
             for (int i = 2; i < parameters.Count; i++)
-            {
-                RpcParameter p = parameters[i];
-                if (!p.IsOutput)
-                    continue;
-                w.Byte(0xAC);
-                w.UShort((ushort)i);
-                w.BVarChar(p.Name);
-                w.Byte(0x01);
-                w.Int(0);
-                w.UShort(0x01);
-                w.Bytes(p.TypeInfo);
-                w.Value(p.Type, p.MaxLength, p.Scale, broker && p.Type == 0x24 ? (object)Guid.NewGuid() : p.Value);
-            }
+                if (parameters[i].IsOutput)
+                    w.ReturnValue(i, parameters[i], broker && parameters[i].Type == 0x24 ? (object)Guid.NewGuid() : parameters[i].Value);
             w.Done(0xFE, 0, 0, 0);
         }
 
@@ -378,26 +366,14 @@ namespace SqlServerStandIn
                     using (var reader = select.ExecuteReader())
                     {
                         reader.Read();
-                        w.Byte(0x79);
-                        w.Int(0);
+                        w.ReturnStatus();
                         for (int i = 0; i < outputs.Count; i++)
-                        {
-                            RpcParameter p = outputs[i].Key;
-                            w.Byte(0xAC);
-                            w.UShort((ushort)(i + 1));
-                            w.BVarChar(p.Name);
-                            w.Byte(0x01);
-                            w.Int(0);
-                            w.UShort(0x01);
-                            w.Bytes(p.TypeInfo);
-                            w.Value(p.Type, p.MaxLength, p.Scale, reader.IsDBNull(i) ? null : reader.GetValue(i));
-                        }
+                            w.ReturnValue(i + 1, outputs[i].Key, reader.IsDBNull(i) ? null : reader.GetValue(i));
                     }
                 }
                 else
                 {
-                    w.Byte(0x79);
-                    w.Int(0);
+                    w.ReturnStatus();
                 }
                 w.Done(0xFE, 0, 0, 0);
             }
