@@ -19,11 +19,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             this.factory = dbProviderFactory;
         }
 
-        public string ConnectionString
-        {
-            get { return connectionString; }
-        }
-
         public DbConnection CreateConnection()
         {
             DbConnection connection = factory.CreateConnection();
@@ -73,14 +68,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             return command;
         }
 
-        public DbCommand GetSqlStringCommand(string query)
-        {
-            DbCommand command = factory.CreateCommand();
-            command.CommandType = CommandType.Text;
-            command.CommandText = query;
-            return command;
-        }
-
         public void AddInParameter(DbCommand command, string name, DbType dbType, object value)
         {
             AddParameter(command, name, dbType, 0, ParameterDirection.Input, value);
@@ -91,7 +78,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             AddParameter(command, name, dbType, size, ParameterDirection.Output, DBNull.Value);
         }
 
-        public void AddParameter(DbCommand command, string name, DbType dbType, int size, ParameterDirection direction, object value)
+        private void AddParameter(DbCommand command, string name, DbType dbType, int size, ParameterDirection direction, object value)
         {
             DbParameter parameter = factory.CreateParameter();
             parameter.ParameterName = BuildParameterName(name);
