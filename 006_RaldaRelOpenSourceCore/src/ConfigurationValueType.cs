@@ -12,6 +12,7 @@ namespace RaldaRel.OpenSource.Core
         CountryCode = 6,
         CustomType = 3,
         File = 2,
+        Int = 7,
         Password = 4,
         ShippingMethodConfig = 5,
         String = 1

@@ -20,7 +20,7 @@ namespace RaldaRel.OpenSource.OrderTotal
         {
             var configurationAttributes = new List<ProviderAttribute>
                                               {
-                                                  new ProviderAttribute("enabled", "Enabled", ConfigurationValueType.Bool),
+                                                  new ProviderAttribute("enabled", "Enabled", ConfigurationValueType.Boolean),
                                                   new ProviderAttribute("sortOrder", "Sort Order", ConfigurationValueType.Int)
                                               };
             return configurationAttributes;

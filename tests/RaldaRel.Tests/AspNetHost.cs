@@ -22,19 +22,18 @@ namespace RaldaRel.Tests
         /// </summary>
         public static AspNetHost Web
         {
-            get
-            {
-                if (web == null)
-                {
-                    string store = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "store", "web");
-                    string config = File.ReadAllText(Path.Combine(store, "web.config"))
-                        .Replace("Data Source=localhost;Initial Catalog=raldarel.public;", "Data Source=127.0.0.1;Initial Catalog=raldarel_test;")
-                        .Replace("protectedKeyFilename=\"RaldarelMaster.key\"", "protectedKeyFilename=\"%KeyFile%\"");
-                    web = Create(config, "RENBELIX.config", File.ReadAllText(Path.Combine(store, "RENBELIX.config.demo")),
-                        "App_Themes/Default/Theme.xml", File.ReadAllText(Path.Combine(store, "App_Themes", "Default", "Theme.xml")));
-                }
-                return web;
-            }
+            get { return web ?? (web = Store(siteConfig => siteConfig)); }
+        }
+
+        /// <summary>The store's web folder as above, with its RENBELIX.config changed.</summary>
+        public static AspNetHost Store(Func<string, string> editSiteConfig)
+        {
+            string store = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "store", "web");
+            string config = File.ReadAllText(Path.Combine(store, "web.config"))
+                .Replace("Data Source=localhost;Initial Catalog=raldarel.public;", "Data Source=127.0.0.1;Initial Catalog=raldarel_test;")
+                .Replace("protectedKeyFilename=\"RaldarelMaster.key\"", "protectedKeyFilename=\"%KeyFile%\"");
+            return Create(config, "RENBELIX.config", editSiteConfig(File.ReadAllText(Path.Combine(store, "RENBELIX.config.demo"))),
+                "App_Themes/Default/Theme.xml", File.ReadAllText(Path.Combine(store, "App_Themes", "Default", "Theme.xml")));
         }
 
         public static AspNetHost Create(string webConfig, params string[] pathAndContent)
