@@ -25,8 +25,10 @@ namespace RaldaRel.Commercial.Payment
         string keyFileSpec;
         string certPassword;
         bool sendToProduction = false;
+        string gatewayHost;
 
-        string linkPointHost { get { return sendToProduction ? "secure.linkpt.net" : "staging.linkpt.net"; } }  
+        // The "gatewayHost" setting replaces either host.
+        string linkPointHost { get { return gatewayHost ?? (sendToProduction ? "secure.linkpt.net" : "staging.linkpt.net"); } }  
         private class LinkPointResponse
         {
             public string AVS { get; set; }
@@ -54,6 +56,7 @@ namespace RaldaRel.Commercial.Payment
             }
 
             Boolean.TryParse(config["sendToProduction"], out sendToProduction);
+            gatewayHost = config["gatewayHost"];
             
             var KeyFile = config["keyFile"];
             if (string.IsNullOrEmpty(KeyFile))
@@ -91,7 +94,7 @@ namespace RaldaRel.Commercial.Payment
 
         public override PaymentTransaction Authorize(Order order)
 		{
-			return LinkPointCreditCardTransaction(order, PaymentTransactionType.Authorization);
+			return LinkPointCreditCardTransaction(order, PaymentTransactionType.Authorize);
 		}
 
         public override PaymentTransaction Capture(Order order)
@@ -122,7 +125,7 @@ namespace RaldaRel.Commercial.Payment
         {
             return new List<ProviderAttribute> 
             {
-                new ProviderAttribute("sendToProduction", "Send To Production Site", ConfigurationValueType.Bool ),
+                new ProviderAttribute("sendToProduction", "Send To Production Site", ConfigurationValueType.Boolean ),
                 new ProviderAttribute("storeNumber", "Store Number", ConfigurationValueType.String, true),
                 new ProviderAttribute("keyFile", "Digital Certificate (PKCS12)", ConfigurationValueType.File, true),
                 new ProviderAttribute("certPassword", "Certificate Password", ConfigurationValueType.Password, true)
@@ -136,7 +139,7 @@ namespace RaldaRel.Commercial.Payment
 
             switch (type)
             {
-                case PaymentTransactionType.Authorization:
+                case PaymentTransactionType.Authorize:
                     orderType = "PREAUTH";
                     break;
                 case PaymentTransactionType.Sale:
@@ -216,7 +219,7 @@ namespace RaldaRel.Commercial.Payment
             }
 
             PaymentTransaction paymentTransaction = new PaymentTransaction();
-            paymentTransaction.PaymentGatewayType = PaymentGatewayType.LinkPointPGW;
+            paymentTransaction.PaymentGatewayType = PaymentGatewayType.LinkPoint;
             paymentTransaction.PaymentTransactionType = type;
             paymentTransaction.Amount = order.OrderTotalAmount;
 

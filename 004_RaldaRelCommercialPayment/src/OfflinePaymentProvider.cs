@@ -85,7 +85,7 @@ namespace RaldaRel.Commercial.Payment
             // Keys must match those read in Initialize so admin-entered values reach the provider.
             List<ProviderAttribute> ro = new List<ProviderAttribute>();
 
-            ro.Add(new ProviderAttribute("enabled", "Enabled", ConfigurationValueType.Option));
+            ro.Add(new ProviderAttribute("enabled", "Enabled", ConfigurationValueType.Boolean));
             ro.Add(new ProviderAttribute("displayName", "Display Name", ConfigurationValueType.String));
 
             return ro;

@@ -13,11 +13,13 @@ namespace RaldaRel.OpenSource.Payment
         private bool testTransaction = true;
         private string login;
         private string transactionKey;
+        private string gatewayUrl;
 
         private string getPostUrl()
         {
-            // Test mode posts to the test host; otherwise transactions go to the live gateway.
-            return testTransaction ? "https://test.authorize.net/gateway/transact.dll" : "https://secure.authorize.net/gateway/transact.dll";
+            // Test mode posts to the test host; otherwise transactions go to the live gateway. The
+            // "gatewayUrl" setting replaces either.
+            return gatewayUrl ?? (testTransaction ? "https://test.authorize.net/gateway/transact.dll" : "https://secure.authorize.net/gateway/transact.dll");
         }
 
         public override void Initialize(string name, NameValueCollection config)
@@ -40,6 +42,7 @@ namespace RaldaRel.OpenSource.Payment
             // boolean, so live mode is used unless "true" is given.
             bool.TryParse(config["testTransaction"], out testTransaction);
             transactionKey = config["transactionKey"];
+            gatewayUrl = config["gatewayUrl"];
             if (string.IsNullOrEmpty(transactionKey))
             {
                 throw new ProviderException("Transaction Key is empty");
@@ -170,7 +173,7 @@ namespace RaldaRel.OpenSource.Payment
         {
             List<Core.ProviderAttribute> result = new List<Core.ProviderAttribute>();
             result.Add(new Core.ProviderAttribute("testTransaction", "Test Transaction", Core.ConfigurationValueType.Boolean));
-            result.Add(new Core.ProviderAttribute("login", "API Login ID", Core.ConfigurationValueType.Text, true));
+            result.Add(new Core.ProviderAttribute("login", "API Login ID", Core.ConfigurationValueType.String, true));
             result.Add(new Core.ProviderAttribute("transactionKey", "Transaction Key", Core.ConfigurationValueType.Password, true));
             return result;
         }

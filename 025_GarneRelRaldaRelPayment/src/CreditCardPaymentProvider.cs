@@ -1,8 +1,7 @@
 using System.Configuration.Provider;
-using GarneRel.RaldaRel.Common;
-using GarneRel.RaldaRel.Common.Object;
+using RaldaRel.OpenSource.Core;
 
-namespace GarneRel.RaldaRel.Payment
+namespace RaldaRel.OpenSource.Payment
 {
     /// <summary>
     /// Every operation receives the whole order; Refund alone takes an explicit amount, so partial
@@ -15,5 +14,13 @@ namespace GarneRel.RaldaRel.Payment
         public abstract PaymentTransaction Sale(Order order);
 
         public abstract PaymentTransaction Refund(Order order, decimal amount);
+
+        /// <summary>
+        /// The name shown to shoppers.
+        /// </summary>
+        public virtual string DisplayName
+        {
+            get { return Name; }
+        }
     }
 }

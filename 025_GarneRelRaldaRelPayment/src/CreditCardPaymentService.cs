@@ -1,7 +1,7 @@
 using System.Configuration;
-using GarneRel.RaldaRel.Common.Configuration;
+using RaldaRel.OpenSource.Core;
 
-namespace GarneRel.RaldaRel.Payment
+namespace RaldaRel.OpenSource.Payment
 {
     /// <summary>
     /// Chooses the card-payment provider configured per site host, falling back to a provider that
@@ -11,12 +11,12 @@ namespace GarneRel.RaldaRel.Payment
     {
         public static CreditCardPaymentProvider GetProvider()
         {
-            return GetProvider(GarneRel.RaldaRel.Common.SiteNavigation.GetHost());
+            return GetProvider(SiteNavigation.GetHost());
         }
 
         public static CreditCardPaymentProvider GetProvider(string host)
         {
-            CreditCardPaymentServiceConfigurationSection cfg = (CreditCardPaymentServiceConfigurationSection)SqlConfigurationController.GetSection(host, "creditCardPaymentServiceConfiguration");
+            CreditCardPaymentServiceConfigurationSection cfg = (CreditCardPaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, "creditCardPaymentServiceConfiguration");
 
             if (null == cfg)
                 return NullCreditCardPaymentProvider.CreateInstance();

@@ -2,8 +2,9 @@
 using System.Collections.Generic;
 using System.Configuration.Provider;
 using System.Configuration;
+using RaldaRel.OpenSource.Core;
 
-namespace GarneRel.RaldaRel.Payment
+namespace RaldaRel.OpenSource.Payment
 {
     public class NullCreditCardPaymentProvider : CreditCardPaymentProvider
     {
@@ -12,22 +13,22 @@ namespace GarneRel.RaldaRel.Payment
             get { return "Don't accept Credit Card"; }
         }
 
-        public override GarneRel.RaldaRel.Common.Object.PaymentTransaction Authorize(GarneRel.RaldaRel.Common.Object.Order order)
+        public override PaymentTransaction Authorize(Order order)
         {
             throw new Exception("The method or operation is not implemented.");
         }
 
-        public override GarneRel.RaldaRel.Common.Object.PaymentTransaction Capture(GarneRel.RaldaRel.Common.Object.Order order)
+        public override PaymentTransaction Capture(Order order)
         {
             throw new Exception("The method or operation is not implemented.");
         }
 
-        public override GarneRel.RaldaRel.Common.Object.PaymentTransaction Sale(GarneRel.RaldaRel.Common.Object.Order order)
+        public override PaymentTransaction Sale(Order order)
         {
             throw new Exception("The method or operation is not implemented.");
         }
 
-        public override GarneRel.RaldaRel.Common.Object.PaymentTransaction Refund(GarneRel.RaldaRel.Common.Object.Order order, decimal amount)
+        public override PaymentTransaction Refund(Order order, decimal amount)
         {
             throw new Exception("The method or operation is not implemented.");
         }
@@ -35,9 +36,9 @@ namespace GarneRel.RaldaRel.Payment
         /// <summary>
         /// No settings to configure, so an empty list is returned rather than null.
         /// </summary>
-        public override List<GarneRel.RaldaRel.Common.Configuration.ProviderAttribute> GetConfigurationSettings()
+        public override List<ProviderAttribute> GetConfigurationSettings()
         {
-            return new List<GarneRel.RaldaRel.Common.Configuration.ProviderAttribute>();
+            return new List<ProviderAttribute>();
         }
 
         public static NullCreditCardPaymentProvider CreateInstance()

@@ -1,19 +1,44 @@
 #!/bin/bash
-# Starts MariaDB, the SQL Server stand-in on 127.0.0.1:${SQLSERVER_PORT:-1433} and the SMTP stand-in on 127.0.0.1:2525
-# (mail written to ${MAIL_FOLDER:-/tmp/raldarel-mail}) when they are not running, and makes the stand-in's MariaDB
-# account (raldarel/raldarel). "services.sh stop" stops the stand-ins it started.
+# Starts MariaDB, the SQL Server stand-in on 127.0.0.1:${SQLSERVER_PORT:-1433}, the SMTP stand-in on 127.0.0.1:2525
+# (mail written to ${MAIL_FOLDER:-/tmp/raldarel-mail}) and the gateway stand-ins (stubs/gateways: Authorize.Net on
+# 127.0.0.1:8441, LinkPoint on 127.0.0.1:1129 with its control port 1130) when they are not running, and makes the
+# stand-in's MariaDB account (raldarel/raldarel). LinkPoint's certificates (an authority that Mono trusts, the
+# server's for localhost, the store's client certificate client.p12 with password "linkpoint") are made once in
+# ${LINKPOINT_CERTS:-/var/tmp/raldarel-linkpoint}. "services.sh stop" stops the stand-ins it started.
 cd "$(dirname "$0")/../.."
 port=${SQLSERVER_PORT:-1433}
 pidfile=/tmp/raldarel-sqlserver.pid
-smtppid=/tmp/raldarel-smtp.pid
 if [ "$1" = "stop" ]; then
-  for f in $pidfile $smtppid; do [ -f $f ] && kill "$(cat $f)" 2>/dev/null; rm -f $f; done
+  for f in $pidfile /tmp/raldarel-standin-*.pid; do [ -f $f ] && kill "$(cat $f)" 2>/dev/null; rm -f $f; done
   exit 0
 fi
-if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
-  nohup stubs/smtp/smtp-folder 2525 "${MAIL_FOLDER:-/tmp/raldarel-mail}" >/tmp/raldarel-smtp.log 2>&1 &
-  echo $! > $smtppid
+# standin <name> <port> <command...>: starts a stand-in unless its port answers; its log is /tmp/raldarel-<name>.log.
+standin() {
+  local name=$1 standinport=$2
+  shift 2
+  if ! (exec 3<>/dev/tcp/127.0.0.1/$standinport) 2>/dev/null; then
+    nohup "$@" >/tmp/raldarel-$name.log 2>&1 &
+    echo $! > /tmp/raldarel-standin-$name.pid
+    for i in $(seq 20); do (exec 3<>/dev/tcp/127.0.0.1/$standinport) 2>/dev/null && break; sleep 0.25; done
+  fi
+}
+certs=${LINKPOINT_CERTS:-/var/tmp/raldarel-linkpoint}
+if [ ! -f $certs/client.p12 ]; then
+  mkdir -p $certs && (cd $certs &&
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=RaldaRel stand-in authority" -keyout ca.key -out ca.crt &&
+  openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout server.key -out server.csr &&
+  openssl x509 -req -in server.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 3650 -out server.crt \
+    -extfile <(printf "subjectAltName=DNS:localhost,IP:127.0.0.1\nextendedKeyUsage=serverAuth\n") &&
+  openssl req -newkey rsa:2048 -nodes -subj "/CN=1909000001" -keyout client.key -out client.csr &&
+  openssl x509 -req -in client.csr -CA ca.crt -CAkey ca.key -CAcreateserial -days 3650 -out client.crt \
+    -extfile <(printf "extendedKeyUsage=clientAuth\n") &&
+  openssl pkcs12 -export -inkey client.key -in client.crt -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 \
+    -passout pass:linkpoint -out client.p12) >/dev/null 2>&1 || exit 1
 fi
+cert-sync --user $certs/ca.crt >/dev/null || exit 1
+standin smtp 2525 stubs/smtp/smtp-folder 2525 "${MAIL_FOLDER:-/tmp/raldarel-mail}"
+standin authorizenet 8441 stubs/gateways/authorizenet 8441
+standin linkpoint 1129 stubs/gateways/linkpoint 1129 1130 $certs
 if ! mariadb -e "select 1" >/dev/null 2>&1; then
   service mariadb start >/dev/null 2>&1 || (mkdir -p /run/mysqld && chown mysql /run/mysqld && (mariadbd-safe >/dev/null 2>&1 &))
   for i in $(seq 30); do mariadb -e "select 1" >/dev/null 2>&1 && break; sleep 1; done

@@ -122,6 +122,14 @@ namespace RaldaRel.Tests
             Execute(null, action);
         }
 
+        /// <summary>Runs code in the web application's domain, outside a request, and gives back its value.</summary>
+        public T Run<T>(Func<T> func)
+        {
+            T value = default(T);
+            Execute(null, () => value = func());
+            return value;
+        }
+
         static void Execute(HttpContext context, Action action)
         {
             HttpContext.Current = context;

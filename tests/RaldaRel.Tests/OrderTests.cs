@@ -15,7 +15,7 @@ namespace RaldaRel.Tests
             return new Address("Bo", "Buyer", null, "2 Side; Street", null, "Springfield", "IL", "62701", 1, "555-0111", null);
         }
 
-        static string PlaceOrder(string buyer, CheckoutPaymentTypeEnum payment)
+        internal static string PlaceOrder(string buyer, CheckoutPaymentTypeEnum payment)
         {
             Cart.AddItem(buyer, 1, "1,4", 2, null);
             var card = new CreditCard(1, "4111111111111111", "Bo Buyer", "2030", "12", "123", "555-0111");

@@ -2,28 +2,9 @@ using System.Configuration;
 using System.Web;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
-namespace GarneRel.RaldaRel.Common.Configuration
+namespace RaldaRel.OpenSource.Core
 {
     #region Service Configuration Section
-
-    public abstract class ServiceConfigurationSection : SerializableConfigurationSection
-    {
-        private const string providersProperty = "providers";
-        private const string defaultProviderProperty = "defaultProvider";
-
-        [ConfigurationProperty(providersProperty, IsRequired = true)]
-        public ProviderSettingsCollection Providers
-        {
-            get { return (ProviderSettingsCollection)base[providersProperty]; }
-        }
-
-        [ConfigurationProperty(defaultProviderProperty, IsRequired = true)]
-        public string DefaultProvider
-        {
-            get { return (string)base[defaultProviderProperty]; }
-            set { base[defaultProviderProperty] = value; }
-        }
-    }
 
     public class ShippingServiceConfigurationSection : ServiceConfigurationSection
     {

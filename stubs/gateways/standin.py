@@ -1,0 +1,69 @@
+# Shared part of the payment and carrier stand-ins: an HTTP server on 127.0.0.1 whose requests go to an answer
+# function, and the control request "POST /control/approve-next" with which a test sets the next payment answer
+# approved (a payment stand-in answers unpaid otherwise).
+import http.server
+import socketserver
+import threading
+import urllib.parse
+
+
+class Approvals:
+    """Whether the next payment answer is approved; only the control request sets it, and one answer uses it."""
+
+    def __init__(self):
+        self.lock = threading.Lock()
+        self.next = False
+
+    def approve_next(self):
+        with self.lock:
+            self.next = True
+
+    def take(self):
+        with self.lock:
+            approved, self.next = self.next, False
+            return approved
+
+
+approvals = Approvals()
+
+
+def serve(port, answer):
+    """Serves HTTP on 127.0.0.1:port; answer(method, path, query, body) gives (status, content type, text)."""
+
+    class Handler(http.server.BaseHTTPRequestHandler):
+        def respond(self, method):
+            url = urllib.parse.urlsplit(self.path)
+            body = self.rfile.read(int(self.headers.get("Content-Length") or 0))
+            if method == "POST" and url.path == "/control/approve-next":
+                approvals.approve_next()
+                status, content_type, text = 200, "text/plain", "OK"
+            else:
+                status, content_type, text = answer(method, url.path, url.query, body)
+            data = text.encode("utf-8")
+            self.send_response(status)
+            self.send_header("Content-Type", content_type)
+            self.send_header("Content-Length", str(len(data)))
+            self.end_headers()
+            self.wfile.write(data)
+
+        def do_GET(self):
+            self.respond("GET")
+
+        def do_POST(self):
+            self.respond("POST")
+
+        def log_message(self, fmt, *args):
+            print(fmt % args, flush=True)
+
+    class Server(socketserver.ThreadingMixIn, http.server.HTTPServer):
+        daemon_threads = True
+        allow_reuse_address = True
+
+    Server(("127.0.0.1", port), Handler).serve_forever()
+
+
+def form(data):
+    """The fields of a form post or query string, one value each."""
+    if isinstance(data, bytes):
+        data = data.decode("latin-1")
+    return {k: v[0] for k, v in urllib.parse.parse_qs(data, keep_blank_values=True).items()}
