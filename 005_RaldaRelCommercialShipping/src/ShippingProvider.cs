@@ -12,6 +12,7 @@ using System.Text;
 using RaldaRel.OpenSource.Core;
 using RaldaRel.Commercial.Shipping.RateAvailableServicesWebReference;
 using RaldaRel.OpenSource.Shipping;
+using Address = RaldaRel.Commercial.Shipping.RateAvailableServicesWebReference.Address;
 
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
@@ -25,6 +26,7 @@ namespace RaldaRel.Commercial.Shipping
 		const string internationalUrlFormat = "{0}?API=IntlRate&XML=<IntlRateRequest USERID=\"{1}\"><Package ID=\"RENBELIX_Package\"><Pounds>{2}</Pounds><Ounces>{3}</Ounces><MailType>Package</MailType><Country>{4}</Country></Package></IntlRateRequest>";
 
 		bool useProduction;
+		string gatewayUrl;
 
 		bool enabled;
 		String userId;
@@ -68,6 +70,7 @@ namespace RaldaRel.Commercial.Shipping
 			// leaves it 0.
 			bool.TryParse(config["enabled"], out enabled);
 			bool.TryParse(config["useProduction"], out useProduction);
+			gatewayUrl = config["gatewayUrl"];
 
 			// Credentials and enabled methods are read only when the provider is enabled. When it
 			// is disabled, enabledMethods stays null, so GetAllShippingMethods and
@@ -101,13 +104,13 @@ namespace RaldaRel.Commercial.Shipping
 		public override List<ProviderAttribute> GetConfigurationSettings()
 		{
 			List<ProviderAttribute> settings = base.GetConfigurationSettings();
-			settings.Add(new ProviderAttribute("useProduction", "Send to Production Server", ConfigurationValueType.CheckBox));
-			settings.Add(new ProviderAttribute("userId", "User ID", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("shipFromPostalCode", "Ship From Postcal Code", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("shipFromCountryCode", "Ship From Country Code", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("handlingFee", "Handling Fee (e.g. 4.00) ", ConfigurationValueType.TextBox));
-			settings.Add(new ProviderAttribute("markupPercentage", "Markup Percentage (e.g. 10)", ConfigurationValueType.TextBox));
-			settings.Add(new ProviderAttribute("enabledShippingMethods", "Enabled Shipping Services", ConfigurationValueType.ListBox));
+			settings.Add(new ProviderAttribute("useProduction", "Send to Production Server", ConfigurationValueType.Boolean));
+			settings.Add(new ProviderAttribute("userId", "User ID", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("shipFromPostalCode", "Ship From Postcal Code", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("shipFromCountryCode", "Ship From Country Code", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("handlingFee", "Handling Fee (e.g. 4.00) ", ConfigurationValueType.String));
+			settings.Add(new ProviderAttribute("markupPercentage", "Markup Percentage (e.g. 10)", ConfigurationValueType.String));
+			settings.Add(new ProviderAttribute("enabledShippingMethods", "Enabled Shipping Services", ConfigurationValueType.ShippingMethodConfig));
 			return settings;
 		}
 
@@ -216,7 +219,8 @@ namespace RaldaRel.Commercial.Shipping
 
 		string GetUrl()
 		{
-			return useProduction ? productionUrl : testingUrl;
+			// The "gatewayUrl" setting replaces either address.
+			return gatewayUrl ?? (useProduction ? productionUrl : testingUrl);
 		}
 
 		static int CompareMethod(ShippingMethod m1, ShippingMethod m2)
@@ -230,6 +234,7 @@ namespace RaldaRel.Commercial.Shipping
 	public class FedexShippingProvider : ShippingProvider
 	{
 		bool useProduction;
+		string gatewayUrl;
 
 		bool enabled;
 		String userKey;
@@ -252,6 +257,7 @@ namespace RaldaRel.Commercial.Shipping
 
 			bool.TryParse(config["enabled"], out enabled);
 			bool.TryParse(config["useProduction"], out useProduction);
+			gatewayUrl = config["gatewayUrl"];
 
 			if (enabled)
 			{
@@ -296,16 +302,16 @@ namespace RaldaRel.Commercial.Shipping
 		public override List<ProviderAttribute> GetConfigurationSettings()
 		{
 			List<ProviderAttribute> settings = base.GetConfigurationSettings();
-			settings.Add(new ProviderAttribute("useProduction", "Send to Production Server", ConfigurationValueType.CheckBox));
-			settings.Add(new ProviderAttribute("userKey", "User Key", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("securityCode", "Security Code", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("accountNumber", "Account Number", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("meterNumber", "Meter Number", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("shipFromPostalCode", "Ship From Postcal Code", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("shipFromCountryCode", "Ship From Country Code", ConfigurationValueType.TextBox, true));
-			settings.Add(new ProviderAttribute("handlingFee", "Handling Fee (e.g. 4.00) ", ConfigurationValueType.TextBox));
-			settings.Add(new ProviderAttribute("markupPercentage", "Markup Percentage (e.g. 10)", ConfigurationValueType.TextBox));
-			settings.Add(new ProviderAttribute("enabledShippingMethods", "Enabled Shipping Services", ConfigurationValueType.ListBox));
+			settings.Add(new ProviderAttribute("useProduction", "Send to Production Server", ConfigurationValueType.Boolean));
+			settings.Add(new ProviderAttribute("userKey", "User Key", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("securityCode", "Security Code", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("accountNumber", "Account Number", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("meterNumber", "Meter Number", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("shipFromPostalCode", "Ship From Postcal Code", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("shipFromCountryCode", "Ship From Country Code", ConfigurationValueType.String, true));
+			settings.Add(new ProviderAttribute("handlingFee", "Handling Fee (e.g. 4.00) ", ConfigurationValueType.String));
+			settings.Add(new ProviderAttribute("markupPercentage", "Markup Percentage (e.g. 10)", ConfigurationValueType.String));
+			settings.Add(new ProviderAttribute("enabledShippingMethods", "Enabled Shipping Services", ConfigurationValueType.ShippingMethodConfig));
 			return settings;
 		}
 
@@ -390,10 +396,11 @@ namespace RaldaRel.Commercial.Shipping
 			request.RateRequestPackageSummary.TotalWeight.Units = WeightUnits.LB;
 
 			RateAvailableServicesService service = new RateAvailableServicesService();
-			// Without production, the web reference's default URL is used.
+			// Without production, the web reference's default URL is used; the "gatewayUrl" setting replaces the
+			// production address.
 			if (useProduction)
 			{
-				service.Url = "https://gateway.fedex.com:443/web-services";
+				service.Url = gatewayUrl ?? "https://gateway.fedex.com:443/web-services";
 			}
 
 			try

@@ -46,6 +46,7 @@ namespace RaldaRel.Commercial.Shipping
             // and uses the testing server.
             bool.TryParse(config["enabled"], out this.enabled);
             bool.TryParse(config["useProduction"], out this.useProduction);
+            this.gatewayUrl = config["gatewayUrl"];
 
             // Credentials, origin and pricing are read only when the provider is enabled;
             // otherwise enabledMethods stays null, and the methods that filter on it would throw.
@@ -109,7 +110,7 @@ namespace RaldaRel.Commercial.Shipping
             attributes.Add(new ProviderAttribute("handlingFee", "Handling Fee (e.g. 4.00) ", ConfigurationValueType.String));
             attributes.Add(new ProviderAttribute("markupPercentage", "Markup Percentage (e.g. 10)", ConfigurationValueType.String));
 
-            attributes.Add(new ProviderAttribute("enabledShippingMethods", "Enabled Shipping Services", ConfigurationValueType.List));
+            attributes.Add(new ProviderAttribute("enabledShippingMethods", "Enabled Shipping Services", ConfigurationValueType.ShippingMethodConfig));
 
             return attributes;
         }
@@ -281,8 +282,13 @@ namespace RaldaRel.Commercial.Shipping
 
         private string GetUrl()
         {
-            // Requests go to the testing server unless useProduction is true.
-            if (!useProduction)
+            // Requests go to the testing server unless useProduction is true; the "gatewayUrl" setting replaces
+            // either address.
+            if (gatewayUrl != null)
+            {
+                return gatewayUrl;
+            }
+            else if (!useProduction)
             {
                 return testingUrl;
             }
@@ -316,6 +322,7 @@ namespace RaldaRel.Commercial.Shipping
         private const string productionUrl = "https://onlinetools.ups.com/ups.app/xml/Rate";
         private const string testingUrl = "https://wwwcie.ups.com/ups.app/xml/Rate";
         private bool useProduction = false;
+        private string gatewayUrl;
         private bool enabled = false;
         private string accessKey;
         private string userId;

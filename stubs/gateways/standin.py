@@ -4,7 +4,9 @@
 import http.server
 import socketserver
 import threading
+import re
 import urllib.parse
+from decimal import Decimal
 
 
 class Approvals:
@@ -67,3 +69,24 @@ def form(data):
     if isinstance(data, bytes):
         data = data.decode("latin-1")
     return {k: v[0] for k, v in urllib.parse.parse_qs(data, keep_blank_values=True).items()}
+
+
+# Rating shared by the carrier stand-ins: a zone from the distance between two US zip codes, or from the country.
+COUNTRY_ZONES = {"CA": 1, "MX": 1, "GB": 2, "IE": 2, "DE": 2, "FR": 2, "AU": 3, "JP": 3}
+COUNTRY_NAMES = {"Canada": "CA", "Mexico": "MX", "United Kingdom": "GB", "Great Britain": "GB", "Ireland": "IE",
+                 "Germany": "DE", "France": "FR", "Australia": "AU", "Japan": "JP"}
+
+
+def us_zip(code):
+    """Whether a US zip code is valid: five digits (ZIP+4 allowed), not 00000."""
+    return bool(re.fullmatch(r"\d{5}(-\d{4})?", code or "")) and code[:5] != "00000"
+
+
+def zone(from_zip, to_zip):
+    """The US zone, 1 to 8, from the distance between the zip codes' first three digits."""
+    return 1 + min(7, abs(int(from_zip[:3]) - int(to_zip[:3])) // 100)
+
+
+def charge(base, per_pound, pounds, zone_number):
+    """A rate: the base price plus the price per pound times the weight and the zone."""
+    return (Decimal(base) + Decimal(per_pound) * Decimal(pounds) * zone_number).quantize(Decimal("0.01"))
