@@ -304,7 +304,7 @@ namespace RaldaRel.Commercial.Payment
             // A transaction is returned even on failure; callers must check Success instead of
             // relying on an exception.
             PaymentTransaction transaction = new PaymentTransaction();
-            transaction.PaymentGatewayType = PaymentGatewayType.Google;
+            transaction.PaymentGatewayType = PaymentGatewayType.Google_Checkout;
             transaction.PaymentTransactionType = PaymentTransactionType.Capture;
             // The recorded Amount is the full order total, and no amount goes into the charge
             // request itself.

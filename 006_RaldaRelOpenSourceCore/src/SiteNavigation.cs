@@ -23,6 +23,38 @@ namespace RaldaRel.OpenSource.Core
         }
 
         /// <summary>
+        /// The store's home page, as an absolute URL for outside services.
+        /// </summary>
+        public static string HomePage
+        {
+            get { return ResolveAbsoluteUrl(false, "Default.aspx"); }
+        }
+
+        /// <summary>
+        /// The shopper's cart page, as an absolute URL for outside services.
+        /// </summary>
+        public static string CartPage
+        {
+            get { return ResolveAbsoluteUrl(false, "Cart.aspx"); }
+        }
+
+        /// <summary>
+        /// The checkout page, as an absolute URL for outside services.
+        /// </summary>
+        public static string CheckoutPage
+        {
+            get { return ResolveAbsoluteUrl(false, "Checkout.aspx"); }
+        }
+
+        /// <summary>
+        /// The page PayPal returns the buyer to with the payment data transfer token, as an absolute URL.
+        /// </summary>
+        public static string PaypalPDTHandlerPage
+        {
+            get { return ResolveAbsoluteUrl(false, "PaypalPDTHandler.aspx"); }
+        }
+
+        /// <summary>
         /// Gets the name of the current site: the request's host when a connection string of that name exists.
         /// </summary>
         public static string GetHost()

@@ -18,6 +18,7 @@ namespace RaldaRel.OpenSource.Payment
         private bool enabled = false;
         private string businessEmail;
         private string PDTId;
+        private string gatewayUrl;
 
         public override void Initialize(string name, NameValueCollection config)
         {
@@ -33,6 +34,7 @@ namespace RaldaRel.OpenSource.Payment
             // TryParse writes false when the key is missing or not a boolean, so the initial true
             // is replaced and the live endpoint is used.
             bool.TryParse(config["useSandBox"], out this.useSandBox);
+            this.gatewayUrl = config["gatewayUrl"];
 
             // Credentials are read and required only for an enabled provider; a disabled one keeps
             // them null.
@@ -227,8 +229,8 @@ namespace RaldaRel.OpenSource.Payment
         private string GetPaypalUrl()
         {
             // Checkout, confirmation fetches and notification checks all go to the same endpoint;
-            // the cmd value selects the operation.
-            return this.useSandBox ? "https://www.sandbox.paypal.com/us/cgi-bin/webscr" : "https://www.paypal.com/us/cgi-bin/webscr";
+            // the cmd value selects the operation. The "gatewayUrl" setting replaces either address.
+            return this.gatewayUrl ?? (this.useSandBox ? "https://www.sandbox.paypal.com/us/cgi-bin/webscr" : "https://www.paypal.com/us/cgi-bin/webscr");
         }
     }
 }

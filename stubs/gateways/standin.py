@@ -30,7 +30,8 @@ approvals = Approvals()
 
 
 def serve(port, answer):
-    """Serves HTTP on 127.0.0.1:port; answer(method, path, query, body) gives (status, content type, text)."""
+    """Serves HTTP on 127.0.0.1:port; answer(method, path, query, body, headers) gives (status, content type, text), where the
+    text of a 302 is the address redirected to."""
 
     class Handler(http.server.BaseHTTPRequestHandler):
         def respond(self, method):
@@ -40,9 +41,14 @@ def serve(port, answer):
                 approvals.approve_next()
                 status, content_type, text = 200, "text/plain", "OK"
             else:
-                status, content_type, text = answer(method, url.path, url.query, body)
+                status, content_type, text = answer(method, url.path, url.query, body, self.headers)
+            if status == 302:
+                self.send_response(status)
+                self.send_header("Location", text)
+                text = ""
+            else:
+                self.send_response(status)
             data = text.encode("utf-8")
-            self.send_response(status)
             self.send_header("Content-Type", content_type)
             self.send_header("Content-Length", str(len(data)))
             self.end_headers()

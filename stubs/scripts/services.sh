@@ -1,9 +1,8 @@
 #!/bin/bash
 # Starts MariaDB, the SQL Server stand-in on 127.0.0.1:${SQLSERVER_PORT:-1433}, the SMTP stand-in on 127.0.0.1:2525
-# (mail written to ${MAIL_FOLDER:-/tmp/raldarel-mail}) and the gateway stand-ins (stubs/gateways: Authorize.Net on
-# 127.0.0.1:8441, LinkPoint on 127.0.0.1:1129 with its control port 1130) and the carrier stand-ins (USPS on
-# 127.0.0.1:8444, UPS on 8445, FedEx on 8446) when they are not running, and makes the
-# stand-in's MariaDB account (raldarel/raldarel). LinkPoint's certificates (an authority that Mono trusts, the
+# (mail written to ${MAIL_FOLDER:-/tmp/raldarel-mail}) and the stand-ins of stubs/gateways (Authorize.Net on
+# 127.0.0.1:8441, PayPal on 8442, Google Checkout on 8443, USPS on 8444, UPS on 8445, FedEx on 8446, LinkPoint on 1129
+# with its control port 1130) when they are not running, and makes the stand-in's MariaDB account (raldarel/raldarel). LinkPoint's certificates (an authority that Mono trusts, the
 # server's for localhost, the store's client certificate client.p12 with password "linkpoint") are made once in
 # ${LINKPOINT_CERTS:-/var/tmp/raldarel-linkpoint}. "services.sh stop" stops the stand-ins it started.
 cd "$(dirname "$0")/../.."
@@ -40,6 +39,8 @@ cert-sync --user $certs/ca.crt >/dev/null || exit 1
 standin smtp 2525 stubs/smtp/smtp-folder 2525 "${MAIL_FOLDER:-/tmp/raldarel-mail}"
 standin authorizenet 8441 stubs/gateways/authorizenet 8441
 standin linkpoint 1129 stubs/gateways/linkpoint 1129 1130 $certs
+standin paypal 8442 stubs/gateways/paypal 8442
+standin googlecheckout 8443 stubs/gateways/googlecheckout 8443
 standin usps 8444 stubs/gateways/usps 8444
 standin ups 8445 stubs/gateways/ups 8445
 standin fedex 8446 stubs/gateways/fedex 8446

@@ -1,4 +1,4 @@
-namespace GarneRel.RaldaRel.Common.Configuration
+namespace RaldaRel.OpenSource.Core
 {
 	/// <summary>
 	/// Google payment service specific configuration section.

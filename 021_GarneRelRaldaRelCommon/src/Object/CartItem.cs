@@ -48,6 +48,11 @@ namespace RaldaRel.OpenSource.Core
 		public int InstockQuantity { get { return instockQuantity; } }
 
 		/// <summary>
+		/// Gets the price of one unit of the item.
+		/// </summary>
+		public decimal UnitPrice { get { return product.FinalPrice; } }
+
+		/// <summary>
 		/// Gets total cost of the item.
 		/// </summary>
 		public decimal TotalPrice { get { return quantity * product.FinalPrice; } }
