@@ -139,6 +139,7 @@ CREATE TABLE RENBELIX_Product (
     defaultImageId INT NULL,
     useAttributeImageInCart BOOLEAN NOT NULL DEFAULT FALSE,
     soldCount INT NOT NULL DEFAULT 0,
+    billingCycle INT NULL,
     FULLTEXT KEY (sku, productName, shortDescription)
 );
 
@@ -339,7 +340,19 @@ CREATE TABLE RENBELIX_Order_Item (
     customField LONGTEXT NULL,
     attributeValueIds VARCHAR(500) NULL,
     attributes LONGTEXT NULL,
-    shipTrackingId INT NULL
+    shipTrackingId INT NULL,
+    billingCycle INT NULL,
+    nextBillingDate DATETIME NULL
+);
+
+-- Gift certificates issued for gift-certificate items
+CREATE TABLE RENBELIX_GiftCertificate (
+    giftCertificateId INT AUTO_INCREMENT PRIMARY KEY,
+    orderItemId INT NOT NULL,
+    code VARCHAR(50) NOT NULL UNIQUE,
+    amount DECIMAL(19,4) NOT NULL,
+    note LONGTEXT NULL,
+    created DATETIME NOT NULL
 );
 
 CREATE TABLE RENBELIX_Order_Total (
@@ -697,7 +710,8 @@ BEGIN
     SELECT p.checkoutPaymentTypeId, p.type FROM RENBELIX_CheckoutPaymentType_lkp p;
     IF detail THEN
         SELECT i.orderItemId, i.orderId, i.productId, i.imageId, i.quantity, i.sku, i.productName, i.productTypeId,
-            i.shipEstimate, i.price, i.originalPrice, i.customField, o.userId, i.attributes, i.shipTrackingId
+            i.shipEstimate, i.price, i.originalPrice, i.customField, o.userId, i.attributes, i.shipTrackingId, i.billingCycle,
+            i.nextBillingDate
         FROM RENBELIX_Order_Item i JOIN RENBELIX_Order o ON o.orderId = i.orderId
         JOIN tmp_order_ids t ON t.orderId = i.orderId ORDER BY i.orderId, i.orderItemId;
         SELECT st.shipTrackingId, st.carrierId, st.trackingNumber, st.shipDate FROM RENBELIX_ShipTracking st
@@ -875,9 +889,9 @@ CREATE PROCEDURE RENBELIX_Order_Item_Insert(IN orderId INT, IN productId INT, IN
     IN originalPrice DECIMAL(19,4), IN quantity INT, IN customField LONGTEXT)
 BEGIN
     INSERT INTO RENBELIX_Order_Item (orderId, productId, sku, productName, productTypeId, imageId, shipEstimate, quantity, price,
-        originalPrice, customField, attributeValueIds, attributes)
+        originalPrice, customField, attributeValueIds, attributes, billingCycle)
     SELECT orderId, p.productId, p.sku, p.productName, p.productTypeId, p.defaultImageId, e.estimate, quantity, price,
-        originalPrice, customField, NULLIF(attributeValueIds, ''), RENBELIX_AttributeText(attributeValueIds)
+        originalPrice, customField, NULLIF(attributeValueIds, ''), RENBELIX_AttributeText(attributeValueIds), p.billingCycle
     FROM RENBELIX_Product p JOIN RENBELIX_Ship_Estimate_lkp e ON e.shipEstimateId = p.shipEstimateId WHERE p.productId = productId;
     UPDATE RENBELIX_Product p SET p.quantity = p.quantity - quantity, p.soldCount = p.soldCount + quantity WHERE p.productId = productId;
     UPDATE RENBELIX_Product_Attribute_Value v SET v.quantity = v.quantity - quantity
@@ -947,6 +961,50 @@ BEGIN
         SET n = n + 1;
     END WHILE;
     SELECT o.orderNumber FROM RENBELIX_Order o WHERE o.orderId = id;
+END //
+
+-- The child order of a recurring item for one billing cycle: the parent's user and shipping method, one line for the
+-- item at the given price; returns its order number.
+CREATE PROCEDURE RENBELIX_Order_AddRecurring(IN orderItemId INT, IN price DECIMAL(19,4), IN customField LONGTEXT, IN email VARCHAR(256),
+    IN shipAddress LONGTEXT, IN billAddress LONGTEXT, IN checkoutPaymentTypeId INT, IN checkoutPaymentType VARCHAR(50),
+    IN creditCard LONGTEXT, IN totals LONGTEXT, IN orderStatusId INT)
+BEGIN
+    DECLARE id INT;
+    DECLARE parentId INT;
+    DECLARE parentUser VARCHAR(256);
+    DECLARE parentShipping VARCHAR(150);
+    DECLARE parentIp VARCHAR(50);
+    SELECT o.orderId, u.userName, o.shippingMethod, o.userIp INTO parentId, parentUser, parentShipping, parentIp
+        FROM RENBELIX_Order_Item i JOIN RENBELIX_Order o ON o.orderId = i.orderId JOIN RENBELIX_User u ON u.userId = o.userId
+        WHERE i.orderItemId = orderItemId;
+    CALL RENBELIX_Order_Create(parentUser, email, parentIp, 0, parentShipping, shipAddress, billAddress,
+        checkoutPaymentTypeId, creditCard, totals, NULL, orderStatusId, id);
+    UPDATE RENBELIX_Order o SET o.parentOrderId = parentId WHERE o.orderId = id;
+    INSERT INTO RENBELIX_Order_Item (orderId, productId, sku, productName, productTypeId, imageId, shipEstimate, quantity, price,
+        originalPrice, customField, attributeValueIds, attributes)
+    SELECT id, i.productId, i.sku, i.productName, i.productTypeId, i.imageId, i.shipEstimate, 1, price, price, customField,
+        i.attributeValueIds, i.attributes FROM RENBELIX_Order_Item i WHERE i.orderItemId = orderItemId;
+    SELECT o.orderNumber FROM RENBELIX_Order o WHERE o.orderId = id;
+END //
+
+-- Recurring items: those due for billing, and the next billing date of one.
+CREATE PROCEDURE RENBELIX_Order_Item_GetAllRecurringToProcess(IN now_ DATETIME)
+BEGIN
+    SELECT i.orderItemId, i.orderId, i.productId, i.imageId, i.quantity, i.sku, i.productName, i.productTypeId,
+        i.shipEstimate, i.price, i.originalPrice, i.customField, o.userId, i.attributes, i.shipTrackingId, i.billingCycle,
+        i.nextBillingDate
+    FROM RENBELIX_Order_Item i JOIN RENBELIX_Order o ON o.orderId = i.orderId
+    WHERE i.billingCycle IS NOT NULL AND i.nextBillingDate <= now_ ORDER BY i.orderItemId;
+END //
+
+CREATE PROCEDURE RENBELIX_Order_Item_UpdateRecurringBilling(IN orderItemId INT, IN nextBillingDate DATETIME)
+BEGIN
+    UPDATE RENBELIX_Order_Item i SET i.nextBillingDate = nextBillingDate WHERE i.orderItemId = orderItemId;
+END //
+
+CREATE PROCEDURE RENBELIX_GiftCertificate_Add(IN orderItemId INT, IN code VARCHAR(50), IN amount DECIMAL(19,4), IN note LONGTEXT)
+BEGIN
+    INSERT INTO RENBELIX_GiftCertificate (orderItemId, code, amount, note, created) VALUES (orderItemId, code, amount, note, NOW());
 END //
 
 -- Order items
@@ -1711,8 +1769,9 @@ DELIMITER ;
 
 -- The lookup rows that the code's constants and enums name.
 INSERT INTO RENBELIX_OrderStatus_lkp (orderStatusId, name) VALUES (1, 'Order Received'), (2, 'Credit Card Authorization'),
-    (3, 'Credit Card Capture'), (5, 'Shipping'), (7, 'Completed'), (10, 'Google Checkout Authorization'),
-    (18, 'Awaiting PayPal Payment'), (25, 'PayPal Express Capture'), (90, 'Canceled'), (98, 'Problem'), (99, 'Under Review');
+    (3, 'Credit Card Capture'), (4, 'Gift Certificate Creation'), (5, 'Shipping'), (6, 'Recurring Billing Update'), (7, 'Completed'),
+    (10, 'Google Checkout Authorization'), (11, 'Google Checkout Ship and Archive'), (18, 'Awaiting PayPal Payment'),
+    (25, 'PayPal Express Capture'), (90, 'Canceled'), (99, 'Problem');
 INSERT INTO RENBELIX_CheckoutPaymentType_lkp (checkoutPaymentTypeId, type) VALUES (1, 'CreditCard'), (2, 'PaypalExpress'),
     (3, 'GoogleCheckout'), (4, 'Null'), (5, 'PaypalStandard'), (6, 'OfflineCreditCard'), (7, 'OfflinePayment');
 INSERT INTO RENBELIX_CreditCard_Type_lkp (creditCardTypeId, type, shortType, enabled) VALUES (1, 'Visa', 'VI', TRUE),
@@ -1725,8 +1784,10 @@ INSERT INTO RENBELIX_TaxType_lkp (taxTypeId, type, isExempt) VALUES (1, 'Taxable
 INSERT INTO RENBELIX_ShipType_lkp (shipTypeId, type, isDownloadable) VALUES (1, 'Ship', FALSE), (2, 'Download/Service', TRUE);
 INSERT INTO RENBELIX_OrderPipeline_Processor (orderPipelineProcessorId, name, orderStatusIdSource, isDownloadBypass, isWebDriven, displayName)
 VALUES (1, 'OrderEmail', 1, FALSE, FALSE, 'Send order e-mail'), (2, 'CreditCardAuthorization', 2, FALSE, FALSE, 'Authorize credit card'),
-    (3, 'CreditCardCapture', 3, FALSE, TRUE, 'Capture credit card'), (5, 'Ship', 5, TRUE, TRUE, 'Ship order'),
-    (10, 'GoogleCheckout', 10, FALSE, FALSE, 'Charge Google Checkout order'), (25, 'PaypalExpress', 25, FALSE, FALSE, 'Capture PayPal payment');
+    (3, 'CreditCardCapture', 3, FALSE, TRUE, 'Capture credit card'), (4, 'CreateGiftCertificate', 4, FALSE, FALSE, 'Create gift certificates'),
+    (5, 'Ship', 5, TRUE, TRUE, 'Ship order'), (6, 'RecurringBillingUpdate', 6, FALSE, FALSE, 'Update recurring billing'),
+    (10, 'GoogleCheckout', 10, FALSE, FALSE, 'Charge Google Checkout order'),
+    (11, 'GoogleCheckoutShip', 11, FALSE, FALSE, 'Ship and archive Google Checkout order'), (25, 'PaypalExpress', 25, FALSE, FALSE, 'Capture PayPal payment');
 INSERT INTO RENBELIX_Country_lkp (countryId, name, codeISO3166, sortOrder) VALUES (1, 'United States', 'US', 1), (2, 'Canada', 'CA', 2),
     (3, 'United Kingdom', 'GB', 3), (4, 'Ireland', 'IE', 4), (5, 'Germany', 'DE', 5), (6, 'France', 'FR', 6), (7, 'Australia', 'AU', 7);
 INSERT INTO RENBELIX_ShipCarrier_lkp (carrierId, name, trackingUrlFormat) VALUES

@@ -20,6 +20,11 @@ INSERT INTO RENBELIX_Product (productId, sku, productName, shortDescription, qua
     (1, 'SHIRT-001', 'Classic Shirt', 'A cotton shirt.', 50, 25.0000, 30.0000, NULL, 10.0000, 1, 1, 1, 1, 1, 1, 0.5, 1, 12, 1, 10, 1, 1, NOW(), TRUE, 1, TRUE),
     (2, 'BOOK-001', 'Store Handbook', 'How to run a store.', 20, 40.0000, 45.0000, 35.0000, 15.0000, 2, 1, 1, 1, 1, 2, 2, 1, 9, 1, 6, 1, 2, NOW(), TRUE, 2, FALSE),
     (3, 'EBOOK-001', 'Store Handbook (e-book)', 'The handbook as a PDF.', NULL, 20.0000, NULL, NULL, NULL, 2, 1, 1, 2, 2, 1, NULL, NULL, NULL, NULL, NULL, NULL, 3, NOW(), TRUE, NULL, FALSE);
+-- A gift certificate, and a newsletter billed every billingCycle months.
+INSERT INTO RENBELIX_Product (productId, sku, productName, shortDescription, quantity, price, manufacturerId, statusId, productTypeId,
+    shipTypeId, shipEstimateId, taxTypeId, sortOrder, timeCreated, billingCycle) VALUES
+    (4, 'GIFT-CERTIFICATE', 'Gift Certificate', 'A gift certificate sent by e-mail.', NULL, 25.0000, 2, 1, 3, 2, 2, 2, 4, NOW(), NULL),
+    (5, 'NEWSLETTER-MONTHLY', 'Store Newsletter', 'The store newsletter, billed monthly.', NULL, 5.0000, 2, 1, 1, 2, 2, 1, 5, NOW(), 1);
 INSERT INTO RENBELIX_Product_Category (productId, categoryId, isFeatured, featuredSortOrder) VALUES (1, 2, TRUE, 1), (2, 3, FALSE, 0), (3, 3, FALSE, 0);
 INSERT INTO RENBELIX_Product_Image (productId, imageId, imageTitle, sortOrder) VALUES (1, 1, 'Red', 1), (1, 2, 'Blue', 2), (2, 2, 'Cover', 1);
 INSERT INTO RENBELIX_Product_Descriptor (productId, title, descriptor, isBulletedList, sortOrder) VALUES
@@ -47,12 +52,24 @@ INSERT INTO RENBELIX_Order_Item (orderId, productId, sku, productName, productTy
     (1, 2, 'BOOK-001', 'Store Handbook', 1, 2, 'Ships in 1-2 days', 1, 35.0000, 35.0000, NULL, NULL, NULL);
 INSERT INTO RENBELIX_Order_Total (orderId, name, note, amount, sortOrder) VALUES (1, 'Subtotal', NULL, 85.0000, 1),
     (1, 'Shipping', 'UPS Ground', 7.5000, 2), (1, 'Tax', NULL, 0, 3), (1, 'Order Total', NULL, 92.5000, 4);
+-- The demo user's newsletter subscription, whose next billing is due.
+INSERT INTO RENBELIX_Address (addressId, userId, isBilling, isDefaultShipping, firstName, lastName, companyName, address, address2, city,
+    state, zipcode, countryId, phone, phoneExt) VALUES
+    (5, NULL, FALSE, FALSE, 'Dana', 'Demo', NULL, '1 Main Street', NULL, 'Springfield', 'IL', '62701', 1, '555-0100', NULL),
+    (6, NULL, FALSE, FALSE, 'Dana', 'Demo', NULL, '1 Main Street', NULL, 'Springfield', 'IL', '62701', 1, '555-0100', NULL);
+INSERT INTO RENBELIX_Order (orderId, orderNumber, userId, created, orderStatusId, shippingMethod, email, userIp, shippingAddressId,
+    billingAddressId, checkoutPaymentTypeId) VALUES (2, '100002', 1, NOW() - INTERVAL 35 DAY, 7, 'Download/Service', 'demo@example.com',
+    '127.0.0.1', 5, 6, 1);
+INSERT INTO RENBELIX_Order_Item (orderId, productId, sku, productName, productTypeId, imageId, shipEstimate, quantity, price, originalPrice,
+    billingCycle, nextBillingDate) VALUES (2, 5, 'NEWSLETTER-MONTHLY', 'Store Newsletter', 1, NULL, 'Instant download', 1, 5.0000, 5.0000,
+    1, NOW() - INTERVAL 5 DAY);
+INSERT INTO RENBELIX_Order_Total (orderId, name, note, amount, sortOrder) VALUES (2, 'Subtotal', NULL, 5.0000, 1), (2, 'Order Total', NULL, 5.0000, 2);
 INSERT INTO RENBELIX_Order_Note (orderId, note, created) VALUES (1, 'Paid by bank transfer.', NOW() - INTERVAL 1 DAY);
 INSERT INTO RENBELIX_PaymentTransaction (orderId, paymentGatewayTypeId, paymentTransactionTypeId, transactionDate, amount, response,
     authorizationCode, success) VALUES (1, 5, 2, NOW() - INTERVAL 1 DAY, 92.5000, 'Approved', 'TRANSFER-1', TRUE);
 
 INSERT INTO RENBELIX_Template (name, template, timeUpdated, DisplayName) VALUES
-    ('OrderReceived', '<subject>Your %Store.Name% order %Order.OrderNumber%</subject><p>Thank you for your order.</p>%Order.DetailHtml%', NOW(), 'Order received'),
+    ('OrderReceived', '<subject>Your order %Order.OrderNumber%</subject><p>Thank you for your order at %Site.URL%.</p>%Order.DetailHtml%', NOW(), 'Order received'),
     ('OrderShipped', '<subject>Order %Order.OrderNumber% has shipped</subject><p>Tracking: %Order.ShipTrackings%</p>', NOW(), 'Order shipped'),
     ('PaymentFailure', '<subject>Payment failed for order %Order.OrderNumber%</subject><p>The payment of order %Order.OrderNumber% failed.</p>', NOW(), 'Payment failure');
 

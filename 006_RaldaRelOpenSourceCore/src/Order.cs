@@ -917,7 +917,7 @@ namespace RaldaRel.OpenSource.Core
         /// tables (however many Address.SetTableRelations consumes), then CheckoutPaymentType. The
         /// relation names must stay identical to the ones LoadFromDataRow looks up.
         /// </summary>
-        private static void SetOrderDBRelations(DataSet ds)
+        protected static void SetOrderDBRelations(DataSet ds)
         {
             int tableIndex = 0;
             ds.Tables[tableIndex++].TableName = "Order";
@@ -983,6 +983,24 @@ namespace RaldaRel.OpenSource.Core
             object id = database.ExecuteScalar(commandWrapper);
 
             return id.ToString(); 
+        }
+
+        /// <summary>
+        /// Creates the child order of a recurring item for one billing cycle: one line for the item at the given price,
+        /// the parent order's user and shipping method. Returns its order number.
+        /// </summary>
+        public static string AddRecurring(string host, int orderItemId, decimal price, string customField, string email,
+                Address shippingAddress, Address billingAddress, CheckoutPaymentTypeEnum checkoutPaymentType, CreditCard creditCard,
+                List<OrderTotal> orderTotals, int orderStatusId)
+        {
+            Database database = DBController.CreateDatabase(host);
+            DbCommand dbCommand = database.GetStoredProcCommand("RENBELIX_Order_AddRecurring",
+                orderItemId, price, customField, email,
+                ConvertAddressValues(shippingAddress), ConvertAddressValues(billingAddress),
+                (int)checkoutPaymentType, "Recurring",
+                CheckoutPaymentType.IsCreditCardPayment(checkoutPaymentType) ? ConvertCreditCardValues(creditCard) : null,
+                ConvertOrderTotalValues(orderTotals), orderStatusId);
+            return database.ExecuteScalar(dbCommand).ToString();
         }
 
         /// <summary>

@@ -27,6 +27,9 @@ namespace RaldaRel.OpenSource.Core
         private decimal price;
         private decimal originalPrice;
 
+        private int? billingCycle;
+        private DateTime? nextBillingDate;
+
         private ShipTracking shipTracking;
 
         #endregion
@@ -142,6 +145,22 @@ namespace RaldaRel.OpenSource.Core
         #endregion
         #endregion
 
+        /// <summary>
+        /// The billing cycle of a recurring item, in months; null for other items.
+        /// </summary>
+        public int? BillingCycle
+        {
+            get { return billingCycle; }
+        }
+
+        /// <summary>
+        /// When a recurring item is billed next.
+        /// </summary>
+        public DateTime? NextBillingDate
+        {
+            get { return nextBillingDate; }
+        }
+
         public OrderItem() { }
 
         /// <summary>
@@ -194,6 +213,12 @@ namespace RaldaRel.OpenSource.Core
             this.attributesString = row["attributes"] as string;
             attributes = GetAttributesFromString(attributesString);
 
+            if (row.Table.Columns.Contains("billingCycle"))
+            {
+                this.billingCycle = DBHelper.ToNullableInt(row["billingCycle"]);
+                this.nextBillingDate = DBHelper.ToNullableDateTime(row["nextBillingDate"]);
+            }
+
             // Tracking is attached only when the DataSet defines this relation. Only the first
             // related parent row is kept, and none leaves tracking null.
             if (row.Table.DataSet.Relations.Contains("orderitem_shiptracking"))
@@ -223,7 +248,42 @@ namespace RaldaRel.OpenSource.Core
             this.customField = value;
         }
 
+        /// <summary>
+        /// Issues a gift certificate worth the item's total price, with a new code; the item's custom field (what the
+        /// buyer wrote for it) is its note.
+        /// </summary>
+        public void CreateGiftCertificate(string host)
+        {
+            Database database = DBController.CreateDatabase(host);
+            database.ExecuteNonQuery(database.GetStoredProcCommand("RENBELIX_GiftCertificate_Add",
+                new object[] { this.orderItemId, Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant(), this.TotalPrice, this.customField }));
+        }
+
+        /// <summary>
+        /// Moves a recurring item's next billing date one cycle on, from the last one or, the first time, from now;
+        /// other items stay as they are.
+        /// </summary>
+        public void UpdateRecurringBillingFields(string host)
+        {
+            if (null == this.billingCycle)
+                return;
+            this.nextBillingDate = RaldaRel.Commercial.Core.BillingCycle.GetNextBillingDate(this.nextBillingDate ?? DateTime.Now, this.billingCycle.Value);
+            Database database = DBController.CreateDatabase(host);
+            database.ExecuteNonQuery(database.GetStoredProcCommand("RENBELIX_Order_Item_UpdateRecurringBilling",
+                new object[] { this.orderItemId, this.nextBillingDate }));
+        }
+
         #region Static
+        /// <summary>
+        /// Gets a site's recurring items whose next billing date has come.
+        /// </summary>
+        public static List<OrderItem> GetAllRecurringToProcess(string host, DateTime now)
+        {
+            Database database = DBController.CreateDatabase(host);
+            DataSet ds = database.ExecuteDataSet(database.GetStoredProcCommand("RENBELIX_Order_Item_GetAllRecurringToProcess", now));
+            return new RecordList<OrderItem>(ds.Tables[0]);
+        }
+
         /// <summary>
         /// Parses "key:value" pairs separated by commas; "Color:Red,Size:M" gives (Color, Red) and
         /// (Size, M). Entries without exactly one colon, such as "a:b:c", are skipped. Null or

@@ -26,5 +26,23 @@ namespace RaldaRel.OpenSource.Core
         {
             get { return (string)this["culture"]; }
         }
+
+        /// <summary>
+        /// The address the site's mail comes from and goes to for the staff.
+        /// </summary>
+        [ConfigurationProperty("siteEmailAddress")]
+        public string SiteEmailAddress
+        {
+            get { return (string)this["siteEmailAddress"]; }
+        }
+
+        /// <summary>
+        /// The site's address, such as "http://localhost:8080/".
+        /// </summary>
+        [ConfigurationProperty("url")]
+        public string URL
+        {
+            get { return (string)this["url"]; }
+        }
     }
 }

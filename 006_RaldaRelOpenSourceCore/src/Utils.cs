@@ -180,6 +180,17 @@ namespace RaldaRel.OpenSource.Core
         }
 
         /// <summary>
+        /// Gets the Site.* tokens of a site's mail from its site configuration.
+        /// </summary>
+        public static NameValueCollection GetSiteTokens(SiteConfigurationSection section)
+        {
+            NameValueCollection tokens = new NameValueCollection();
+            tokens.Add("Site.URL", section.URL);
+            tokens.Add("Site.EmailAddress", section.SiteEmailAddress);
+            return tokens;
+        }
+
+        /// <summary>
         /// Gets the Store.* tokens of a site from its store configuration.
         /// </summary>
         public static NameValueCollection GetStoreTokens(string host)

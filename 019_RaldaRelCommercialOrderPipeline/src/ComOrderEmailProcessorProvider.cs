@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
 using RaldaRel.OpenSource.Core;
-using RaldaRel.OpenSource.OrderPipeline;
 using RaldaRel.Commercial.Core;
 using ComOrder = RaldaRel.Commercial.Core.ComOrder;
 

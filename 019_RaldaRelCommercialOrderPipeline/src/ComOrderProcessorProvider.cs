@@ -6,7 +6,6 @@ using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
 using RaldaRel.OpenSource.Core;
-using RaldaRel.OpenSource.OrderPipeline;
 using RaldaRel.Commercial.Core;
 using ComOrder = RaldaRel.Commercial.Core.ComOrder;
 
@@ -24,6 +23,14 @@ namespace RaldaRel.Commercial.OrderPipeline {
     /// </summary>
     protected abstract void ProcessComOrder(
         string host, ComOrder order, IConfigurationSource cfgSrc);
+
+    /// <summary>
+    /// The commercial step of an order that is a commercial order.
+    /// </summary>
+    protected override void ProcessOrder(string host, Order order, IConfigurationSource cfgSrc)
+    {
+      ProcessComOrder(host, (ComOrder)order, cfgSrc);
+    }
     protected override int ProcessOrders(string host, 
         IConfigurationSource cfgSrc, int orderStatusIdSource) 
     {

@@ -1,6 +1,8 @@
 using System;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
+using RaldaRel.OpenSource.Payment;
 using RaldaRel.Commercial.Payment;
 using System.Configuration.Provider;
 using System.Collections.Specialized;

@@ -3,6 +3,7 @@ using System;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 using RaldaRel.Commercial.Payment;
 using System.Collections.Specialized;
 using System.Configuration.Provider;

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Web.Configuration;
 
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 
 namespace RaldaRel.Commercial.OrderPipeline
 {
@@ -23,10 +24,10 @@ namespace RaldaRel.Commercial.OrderPipeline
         public static void Start()
         {
             // start the order process thread
-            OrderPipelineServiceConfigurationSection opscs = (OrderPipelineServiceConfigurationSection)ConfigurationController.GetSection("orderPipelineServiceConfiguration");
+            OrderPipelineServiceConfigurationSection opscs = (OrderPipelineServiceConfigurationSection)ConfigurationManager.GetSection("orderPipelineServiceConfiguration");
             Start(opscs.Providers);
             // start the task thread
-            TaskConfigurationSection tcs = (TaskConfigurationSection)ConfigurationController.GetSection("taskConfiguration");
+            TaskConfigurationSection tcs = (TaskConfigurationSection)ConfigurationManager.GetSection("taskConfiguration");
             Start(tcs.Providers);
         }
 

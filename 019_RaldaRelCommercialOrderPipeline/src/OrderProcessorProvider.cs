@@ -1,5 +1,6 @@
 using System;
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;

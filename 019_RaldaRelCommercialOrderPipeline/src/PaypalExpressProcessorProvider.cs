@@ -3,6 +3,7 @@ using System;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 using RaldaRel.Commercial.Payment;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Collections.Specialized;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 using System.Configuration.Provider;
 
 namespace RaldaRel.Commercial.OrderPipeline

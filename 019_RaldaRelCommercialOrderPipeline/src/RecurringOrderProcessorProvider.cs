@@ -5,6 +5,7 @@ using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 
 namespace RaldaRel.Commercial.OrderPipeline
 {

@@ -43,7 +43,7 @@ namespace RaldaRel.Commercial.OrderPipeline
                     startRunAt = DateTime.Today.AddMinutes(this.startat.Value);
                 }
 
-                if (RaldaRel.Commercial.Core.Task.IsScheduledToRun(host, this.Name, this.taskRunInterval, startRunAt))
+                if (RaldaRel.OpenSource.Core.Task.IsScheduledToRun(host, this.Name, this.taskRunInterval, startRunAt))
                     this.RunTask(host, cfgSrc);
                 // Returns 1 even when the task was not due.
                 return 1;

@@ -1,6 +1,6 @@
 # Shared part of the payment and carrier stand-ins: an HTTP server on 127.0.0.1 whose requests go to an answer
-# function, and the control request "POST /control/approve-next" with which a test sets the next payment answer
-# approved (a payment stand-in answers unpaid otherwise).
+# function, and the control request "POST /control/approve-next[?key=...]" with which a test sets the next payment
+# answer approved, or the next one for a key such as an order number (a payment stand-in answers unpaid otherwise).
 import http.server
 import socketserver
 import threading
@@ -10,18 +10,25 @@ from decimal import Decimal
 
 
 class Approvals:
-    """Whether the next payment answer is approved; only the control request sets it, and one answer uses it."""
+    """Whether the next payment answer (for a key) is approved; only the control request sets it, and one answer uses it."""
 
     def __init__(self):
         self.lock = threading.Lock()
         self.next = False
+        self.keys = set()
 
-    def approve_next(self):
+    def approve_next(self, key=None):
         with self.lock:
-            self.next = True
+            if key:
+                self.keys.add(key)
+            else:
+                self.next = True
 
-    def take(self):
+    def take(self, key=None):
         with self.lock:
+            if key in self.keys:
+                self.keys.discard(key)
+                return True
             approved, self.next = self.next, False
             return approved
 
@@ -38,7 +45,7 @@ def serve(port, answer):
             url = urllib.parse.urlsplit(self.path)
             body = self.rfile.read(int(self.headers.get("Content-Length") or 0))
             if method == "POST" and url.path == "/control/approve-next":
-                approvals.approve_next()
+                approvals.approve_next(form(url.query).get("key"))
                 status, content_type, text = 200, "text/plain", "OK"
             else:
                 status, content_type, text = answer(method, url.path, url.query, body, self.headers)

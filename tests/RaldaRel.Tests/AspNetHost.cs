@@ -53,10 +53,14 @@ namespace RaldaRel.Tests
             return (AspNetHost)ApplicationHost.CreateApplicationHost(typeof(AspNetHost), "/", dir);
         }
 
-        /// <summary>Writes a key file as the installer does.</summary>
+        static string keyFile;
+
+        /// <summary>Writes a key file as the installer does, one for every host, as they share the database's encrypted cards.</summary>
         static string CreateKeyFile(string dir)
         {
-            string file = Path.Combine(dir, "RaldarelMaster.key");
+            if (keyFile != null)
+                return keyFile;
+            string file = keyFile = Path.Combine(dir, "RaldarelMaster.key");
             using (var rijndael = System.Security.Cryptography.Rijndael.Create())
             using (var stream = File.Create(file))
                 new Microsoft.Practices.EnterpriseLibrary.Security.Cryptography.KeyReaderWriter().Write(stream,

@@ -97,10 +97,16 @@ namespace RaldaRel.Tests
                 Assert.Equal("e-mailed", order.OrderNotes.Single().Note);
                 Assert.Empty(order.GetOrderPipelineActions());
 
+                foreach (int status in new[] { 4, 6, 5 })
+                {
+                    order.SetToNextStatusInPipeline(null);
+                    order = Order.Get(order.OrderNumber);
+                    Assert.Equal(status, order.OrderStatus.StatusId);
+                }
+                Assert.Equal("Ship", order.GetOrderPipelineActions().Single().Name);
                 order.SetToNextStatusInPipeline(null);
                 order = Order.Get(order.OrderNumber);
-                Assert.Equal(5, order.OrderStatus.StatusId);
-                Assert.Equal("Ship", order.GetOrderPipelineActions().Single().Name);
+                Assert.Equal(3, order.OrderStatus.StatusId);
                 order.SetToNextStatusInPipeline(null);
                 Assert.Equal(7, Order.Get(order.OrderNumber).OrderStatus.StatusId);
                 Assert.Contains(Order.GetByStatus(SiteNavigation.DefaultHost, 7), o => o.OrderNumber == order.OrderNumber);
@@ -114,10 +120,10 @@ namespace RaldaRel.Tests
             {
                 string buyer = "dl" + Guid.NewGuid().ToString("N");
                 Order.Add(buyer, buyer + "@example.com", "Download/Service", Home(), Home(), CheckoutPaymentTypeEnum.OfflinePayment, null,
-                    new List<OrderTotal> { new OrderTotal("Order Total", 20m) }, new List<CartItem> { new CartItem("EBOOK-001", "", 1, null) }, "DL-" + buyer, 2);
+                    new List<OrderTotal> { new OrderTotal("Order Total", 20m) }, new List<CartItem> { new CartItem("EBOOK-001", "", 1, null) }, "DL-" + buyer, 6);
                 Order order = Order.GetByCustomField("DL-" + buyer);
                 order.SetToNextStatusInPipeline(null);
-                Assert.Equal(7, Order.Get(order.OrderNumber).OrderStatus.StatusId);
+                Assert.Equal(3, Order.Get(order.OrderNumber).OrderStatus.StatusId);
             });
         }
 

@@ -121,11 +121,11 @@ namespace RaldaRel.Tests
             {
                 string folder = Environment.GetEnvironmentVariable("MAIL_FOLDER") ?? "/tmp/raldarel-mail";
                 int before = Directory.GetFiles(folder).Length;
-                var tokens = new System.Collections.Specialized.NameValueCollection { { "Order.OrderNumber", "100001" }, { "Store.Name", "Demo" }, { "Order.DetailHtml", "<b>items</b>" } };
+                var tokens = new System.Collections.Specialized.NameValueCollection { { "Order.OrderNumber", "100001" }, { "Site.URL", "http://demo.example/" }, { "Order.DetailHtml", "<b>items</b>" } };
                 EmailManager.Send(SiteNavigation.DefaultHost, "OrderReceived", tokens, "shop@example.com", new[] { "buyer@example.com" }, null);
                 string mail = File.ReadAllText(Directory.GetFiles(folder).OrderBy(File.GetLastWriteTime).Last());
                 Assert.Equal(before + 1, Directory.GetFiles(folder).Length);
-                Assert.Contains("Subject: Your Demo order 100001", mail);
+                Assert.Contains("Subject: Your order 100001", mail);
                 Assert.Contains("buyer@example.com", mail);
             });
         }
