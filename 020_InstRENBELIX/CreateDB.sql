@@ -140,7 +140,60 @@ CREATE TABLE RENBELIX_Product (
     useAttributeImageInCart BOOLEAN NOT NULL DEFAULT FALSE,
     soldCount INT NOT NULL DEFAULT 0,
     billingCycle INT NULL,
+    activeIndex INT NOT NULL DEFAULT 0,
     FULLTEXT KEY (sku, productName, shortDescription)
+);
+
+-- Products bought in the same orders, and the users' visits
+CREATE TABLE RENBELIX_Product_AlsoBought (
+    productId INT NOT NULL,
+    alsoBoughtProductId INT NOT NULL,
+    orderCount INT NOT NULL,
+    PRIMARY KEY (productId, alsoBoughtProductId)
+);
+
+CREATE TABLE RENBELIX_UserTrack (
+    userTrackId INT AUTO_INCREMENT PRIMARY KEY,
+    userName VARCHAR(256) NOT NULL,
+    url VARCHAR(1000) NOT NULL,
+    created DATETIME NOT NULL
+);
+
+-- Uploaded product files for the bulk import
+CREATE TABLE RENBELIX_BulkImport (
+    bulkImportId INT AUTO_INCREMENT PRIMARY KEY,
+    data LONGTEXT NOT NULL,
+    created DATETIME NOT NULL,
+    completed DATETIME NULL,
+    total INT NULL,
+    successful INT NULL,
+    log LONGTEXT NULL
+);
+
+-- Mail campaigns, the posts they carry and the queued e-mails
+CREATE TABLE RENBELIX_EmailCampaign (
+    emailCampaignId INT AUTO_INCREMENT PRIMARY KEY,
+    name VARCHAR(150) NOT NULL,
+    templateName VARCHAR(150) NOT NULL
+);
+
+CREATE TABLE RENBELIX_Html (
+    htmlId INT AUTO_INCREMENT PRIMARY KEY,
+    timeCreated DATETIME NOT NULL,
+    createdByUserId INT NOT NULL,
+    title VARCHAR(256) NOT NULL,
+    data LONGTEXT NOT NULL,
+    url VARCHAR(500) NOT NULL
+);
+
+CREATE TABLE RENBELIX_Email (
+    emailId INT AUTO_INCREMENT PRIMARY KEY,
+    toAddress VARCHAR(256) NOT NULL,
+    templateName VARCHAR(150) NULL,
+    emailCampaignId INT NULL,
+    htmlId INT NULL,
+    created DATETIME NOT NULL,
+    sent DATETIME NULL
 );
 
 CREATE TABLE RENBELIX_Product_Review_Status_lkp (productReviewStatusId INT PRIMARY KEY, status VARCHAR(50) NOT NULL);
@@ -185,7 +238,10 @@ CREATE TABLE RENBELIX_Product_Descriptor (
 CREATE TABLE RENBELIX_Attribute (
     attributeId INT AUTO_INCREMENT PRIMARY KEY,
     name VARCHAR(100) NOT NULL UNIQUE,
-    isRequired BOOLEAN NOT NULL DEFAULT TRUE
+    isRequired BOOLEAN NOT NULL DEFAULT TRUE,
+    displayName VARCHAR(100) NULL,
+    selectionTypeId INT NOT NULL DEFAULT 1,
+    sortOrder INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE RENBELIX_Product_Attribute (
@@ -231,7 +287,8 @@ CREATE TABLE RENBELIX_User (
     newsLetter BOOLEAN NOT NULL DEFAULT FALSE,
     referralId INT NULL,
     otherReferralSource VARCHAR(256) NULL,
-    billingAddressId INT NULL
+    billingAddressId INT NULL,
+    userAlias VARCHAR(100) NULL
 );
 
 CREATE TABLE RENBELIX_Address (
@@ -1148,6 +1205,34 @@ BEGIN
     JOIN RENBELIX_Product p ON p.productId = pc.productId WHERE p.sku = sku ORDER BY c.fullPath;
 END //
 
+CREATE PROCEDURE RENBELIX_Category_Get(IN categoryId INT)
+BEGIN
+    DECLARE isFeatured BOOLEAN DEFAULT FALSE;
+    DECLARE featuredSortOrder INT DEFAULT 0;
+    SELECT c.categoryId, c.parentCategoryId, c.name, c.description, c.fullPath, isFeatured, featuredSortOrder
+    FROM RENBELIX_Category c WHERE c.categoryId = categoryId;
+END //
+
+-- A category under a parent (a top category when null); its full path joins the names with "/". Returns its id.
+CREATE PROCEDURE RENBELIX_Category_Add(IN parentCategoryId INT, IN name VARCHAR(150), IN description LONGTEXT, IN sortOrder INT)
+BEGIN
+    DECLARE parentPath VARCHAR(1000);
+    SELECT c.fullPath INTO parentPath FROM RENBELIX_Category c WHERE c.categoryId = parentCategoryId;
+    INSERT INTO RENBELIX_Category (parentCategoryId, name, description, fullPath, sortOrder)
+    VALUES (parentCategoryId, name, description, IF(parentPath IS NULL, name, CONCAT(parentPath, '/', name)), sortOrder);
+    SELECT LAST_INSERT_ID();
+END //
+
+-- Each category's count of active products, its subcategories' included.
+CREATE PROCEDURE RENBELIX_Category_UpdateProductCount()
+BEGIN
+    UPDATE RENBELIX_Category c JOIN (SELECT c2.categoryId, COUNT(DISTINCT p.productId) AS n FROM RENBELIX_Category c2
+        LEFT JOIN RENBELIX_Category sub ON sub.fullPath = c2.fullPath OR sub.fullPath LIKE CONCAT(c2.fullPath, '/%')
+        LEFT JOIN RENBELIX_Product_Category pc ON pc.categoryId = sub.categoryId
+        LEFT JOIN RENBELIX_Product p ON p.productId = pc.productId AND p.statusId = 1 GROUP BY c2.categoryId) t
+        ON t.categoryId = c.categoryId SET c.productCount = t.n;
+END //
+
 -- A category's products counted with its subcategories'.
 CREATE PROCEDURE RENBELIX_Category_GetStatistics(IN categoryId INT)
 BEGIN
@@ -1592,6 +1677,85 @@ BEGIN
     WHERE p.productId = productId;
     CALL RENBELIX_Product_SetDetails(productId, categoriesValues, imageIds, imageTitleValues, descriptorTitleValues, descriptorDescriptionValues,
         isBulletedListValues, attributeValues);
+END //
+
+-- The nightly and top-seller upkeep of the products: the units each sold in the last 30 days (activeIndex), the sort
+-- order by it (top sellers first), and the products bought in the same orders.
+CREATE PROCEDURE RENBELIX_Product_ActiveIndexUpdate()
+BEGIN
+    UPDATE RENBELIX_Product p SET p.activeIndex = (SELECT COALESCE(SUM(i.quantity), 0) FROM RENBELIX_Order_Item i
+        JOIN RENBELIX_Order o ON o.orderId = i.orderId WHERE i.productId = p.productId AND o.created >= NOW() - INTERVAL 30 DAY
+        AND o.orderStatusId <> 90);
+END //
+
+CREATE PROCEDURE RENBELIX_Product_SortOrderDailyUpdate()
+BEGIN
+    UPDATE RENBELIX_Product p JOIN (SELECT p2.productId, ROW_NUMBER() OVER (ORDER BY p2.activeIndex DESC, p2.sortOrder, p2.productId) AS n
+        FROM RENBELIX_Product p2) r ON r.productId = p.productId SET p.sortOrder = r.n;
+END //
+
+CREATE PROCEDURE RENBELIX_Product_Populate_AlsoBought()
+BEGIN
+    DELETE FROM RENBELIX_Product_AlsoBought;
+    INSERT INTO RENBELIX_Product_AlsoBought (productId, alsoBoughtProductId, orderCount)
+    SELECT a.productId, b.productId, COUNT(DISTINCT a.orderId) FROM RENBELIX_Order_Item a
+        JOIN RENBELIX_Order_Item b ON b.orderId = a.orderId AND b.productId <> a.productId GROUP BY a.productId, b.productId;
+END //
+
+-- Visits are kept for 30 days.
+CREATE PROCEDURE RENBELIX_UserTrack_DailyCleanUp()
+BEGIN
+    DELETE FROM RENBELIX_UserTrack WHERE created < NOW() - INTERVAL 30 DAY;
+END //
+
+CREATE PROCEDURE RENBELIX_Attribute_GetAll()
+BEGIN
+    SELECT a.attributeId, a.name, a.isRequired FROM RENBELIX_Attribute a ORDER BY a.sortOrder, a.name;
+END //
+
+CREATE PROCEDURE RENBELIX_Attribute_Get(IN attributeId INT)
+BEGIN
+    SELECT a.attributeId, a.name, a.isRequired FROM RENBELIX_Attribute a WHERE a.attributeId = attributeId;
+END //
+
+CREATE PROCEDURE RENBELIX_Attribute_Add(IN name VARCHAR(100), IN displayName VARCHAR(100), IN isRequired BOOLEAN, IN selectionTypeId INT,
+    IN sortOrder INT)
+BEGIN
+    INSERT INTO RENBELIX_Attribute (name, displayName, isRequired, selectionTypeId, sortOrder)
+    VALUES (name, displayName, isRequired, selectionTypeId, sortOrder);
+    SELECT LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE RENBELIX_BulkImport_GetNew()
+BEGIN
+    SELECT b.bulkImportId, b.data FROM RENBELIX_BulkImport b WHERE b.completed IS NULL ORDER BY b.bulkImportId;
+END //
+
+CREATE PROCEDURE RENBELIX_BulkImport_MarkAsCompleted(IN bulkImportId INT, IN total INT, IN successful INT, IN log LONGTEXT)
+BEGIN
+    UPDATE RENBELIX_BulkImport b SET b.completed = NOW(), b.total = total, b.successful = successful, b.log = log
+    WHERE b.bulkImportId = bulkImportId;
+END //
+
+CREATE PROCEDURE RENBELIX_Email_GetSomeForSending()
+BEGIN
+    SELECT e.emailId, e.toAddress, e.templateName, e.emailCampaignId, e.htmlId FROM RENBELIX_Email e WHERE e.sent IS NULL
+    ORDER BY e.emailId LIMIT 100;
+END //
+
+CREATE PROCEDURE RENBELIX_Email_MarkSent(IN emailId INT)
+BEGIN
+    UPDATE RENBELIX_Email e SET e.sent = NOW() WHERE e.emailId = emailId;
+END //
+
+CREATE PROCEDURE RENBELIX_EmailCampaign_Get(IN emailCampaignId INT)
+BEGIN
+    SELECT c.emailCampaignId, c.name, c.templateName FROM RENBELIX_EmailCampaign c WHERE c.emailCampaignId = emailCampaignId;
+END //
+
+CREATE PROCEDURE RENBELIX_UserInfo_Get(IN userId INT)
+BEGIN
+    SELECT u.userId, COALESCE(u.userAlias, u.userName) AS userAlias FROM RENBELIX_User u WHERE u.userId = userId;
 END //
 
 CREATE PROCEDURE RENBELIX_Product_AllProductCount()

@@ -17,7 +17,7 @@ INSERT INTO RENBELIX_Category (categoryId, parentCategoryId, name, description, 
 INSERT INTO RENBELIX_Product (productId, sku, productName, shortDescription, quantity, price, retailPrice, salePrice, cost, manufacturerId,
     statusId, productTypeId, shipTypeId, shipEstimateId, taxTypeId, weight, weightMeasureId, length, height, width, dimensionMeasureId,
     sortOrder, timeCreated, showIfOutofStock, defaultImageId, useAttributeImageInCart) VALUES
-    (1, 'SHIRT-001', 'Classic Shirt', 'A cotton shirt.', 50, 25.0000, 30.0000, NULL, 10.0000, 1, 1, 1, 1, 1, 1, 0.5, 1, 12, 1, 10, 1, 1, NOW(), TRUE, 1, TRUE),
+    (1, 'SHIRT-001', 'Classic Shirt', 'A cotton shirt.', 500, 25.0000, 30.0000, NULL, 10.0000, 1, 1, 1, 1, 1, 1, 0.5, 1, 12, 1, 10, 1, 1, NOW(), TRUE, 1, TRUE),
     (2, 'BOOK-001', 'Store Handbook', 'How to run a store.', 20, 40.0000, 45.0000, 35.0000, 15.0000, 2, 1, 1, 1, 1, 2, 2, 1, 9, 1, 6, 1, 2, NOW(), TRUE, 2, FALSE),
     (3, 'EBOOK-001', 'Store Handbook (e-book)', 'The handbook as a PDF.', NULL, 20.0000, NULL, NULL, NULL, 2, 1, 1, 2, 2, 1, NULL, NULL, NULL, NULL, NULL, NULL, 3, NOW(), TRUE, NULL, FALSE);
 -- A gift certificate, and a newsletter billed every billingCycle months.
@@ -32,7 +32,7 @@ INSERT INTO RENBELIX_Product_Descriptor (productId, title, descriptor, isBullete
 INSERT INTO RENBELIX_Attribute (attributeId, name, isRequired) VALUES (1, 'Color', TRUE), (2, 'Size', TRUE);
 INSERT INTO RENBELIX_Product_Attribute (productAttributeId, productId, attributeId, sortOrder) VALUES (1, 1, 1, 1), (2, 1, 2, 2);
 INSERT INTO RENBELIX_Product_Attribute_Value (productAttributeValueId, productAttributeId, value, priceAdjustment, quantity, imageId, sortOrder) VALUES
-    (1, 1, 'Red', 0, 30, 1, 1), (2, 1, 'Blue', 0, 0, 2, 2), (3, 2, 'M', 0, NULL, NULL, 1), (4, 2, 'XL', 2.5000, NULL, NULL, 2);
+    (1, 1, 'Red', 0, 500, 1, 1), (2, 1, 'Blue', 0, 0, 2, 2), (3, 2, 'M', 0, NULL, NULL, 1), (4, 2, 'XL', 2.5000, NULL, NULL, 2);
 
 INSERT INTO RENBELIX_User (userId, userName, email, created, newsLetter, referralId) VALUES (1, 'demo', 'demo@example.com', NOW(), TRUE, 2);
 INSERT INTO RENBELIX_Address (addressId, userId, isBilling, isDefaultShipping, firstName, lastName, companyName, address, address2, city,
@@ -78,3 +78,24 @@ INSERT INTO RENBELIX_Block (blockId, blockTypeId, data, name) VALUES
     (2, 2, '<PageBlockContainerData xmlns:xsi="http://www.w3.org/2001/XMLSchema-instance" xmlns:xsd="http://www.w3.org/2001/XMLSchema"><Content>%%1%%</Content><LeftMasterColumnDisabled>false</LeftMasterColumnDisabled><RightMasterColumnDisabled>false</RightMasterColumnDisabled><TopMasterColumnDisabled>false</TopMasterColumnDisabled><BottomMasterColumnDisabled>false</BottomMasterColumnDisabled></PageBlockContainerData>', 'HomePage');
 INSERT INTO RENBELIX_Block_Reference (BlockId, Name, RefCount) VALUES (1, 'WelcomeText', 1);
 INSERT INTO RENBELIX_Page (pageId, name, deletable, blockId) VALUES (1, 'Home', FALSE, 2);
+
+-- A mail campaign with its template and post, and one queued e-mail of it.
+INSERT INTO RENBELIX_Template (name, template, timeUpdated, DisplayName) VALUES ('Newsletter',
+    '<subject>%Post.Title%</subject><p>Dear %ToEmailAddress%,</p>%Post.Content%<p><a href="%Post.Url%">Read it at %Store.Name%</a> (%Post.UserAlias%, %Post.TimeCreated%)</p>',
+    NOW(), 'Newsletter');
+UPDATE RENBELIX_User SET userAlias = 'Dana from the store' WHERE userId = 1;
+INSERT INTO RENBELIX_EmailCampaign (emailCampaignId, name, templateName) VALUES (1, 'Spring news', 'Newsletter');
+INSERT INTO RENBELIX_Html (htmlId, timeCreated, createdByUserId, title, data, url) VALUES (1, NOW() - INTERVAL 1 DAY, 1, 'Spring is here',
+    '<p>New shirts are in: <img src="~dbimage.axd?id=1" /></p>', '~Store/Category/Apparel/Shirts.aspx');
+INSERT INTO RENBELIX_Email (toAddress, emailCampaignId, htmlId, created) VALUES ('reader@example.com', 1, 1, NOW());
+
+-- A new product file for the bulk import: a header, a product with an image of this store and an attribute row,
+-- and a second product (tab-separated, 19 columns).
+INSERT INTO RENBELIX_BulkImport (data, created) VALUES (CONCAT_WS(CHAR(10),
+    CONCAT_WS(CHAR(9), 'Category', 'Name', 'SKU', 'Description', 'Quantity', 'Price', 'Manufacturer', 'Weight', 'Images', 'Attribute',
+        'Value', 'Attribute image', 'Price adjustment', 'Attribute quantity', 'Retail price', 'Sale price', 'Cost', 'Column 17', 'Column 18'),
+    CONCAT_WS(CHAR(9), 'Home:Kitchen', 'Tea Towel', 'TOWEL-001', 'A cotton tea towel.', '40', '6.50', 'Acme Apparel', '0.2',
+        'http://127.0.0.1:8080/dbimage.axd?id=1', '', '', '', '', '', '8.00', '', '3.00', '', ''),
+    CONCAT_WS(CHAR(9), '', '', '', '', '', '', '', '', '', 'Color', 'White', '', '0', '25', '', '', '', '', ''),
+    CONCAT_WS(CHAR(9), 'Home:Garden', 'Watering Can', 'CAN-001', 'A steel watering can.', '10', '18.00', 'Garden Goods', '1.5', '', '',
+        '', '', '', '', '', '15.00', '9.00', '', '')), NOW());

@@ -42,6 +42,14 @@ namespace RaldaRel.OpenSource.Core
         }
 
         /// <summary>
+        /// The full path with ":" between the names, as a bulk import names categories ("Apparel:Shirts").
+        /// </summary>
+        public string FullCategoryPath
+        {
+            get { return fullPath.Replace('/', ':'); }
+        }
+
+        /// <summary>
         /// The full path of the parent category; empty for a top category.
         /// </summary>
         public string ParentFullPath
@@ -109,6 +117,40 @@ namespace RaldaRel.OpenSource.Core
                     top.Add(category);
             }
             return top.ToArray();
+        }
+
+        /// <summary>
+        /// Gets every category of a site.
+        /// </summary>
+        public static List<Category> GetAllByHost(string host)
+        {
+            Database db = DBController.CreateDatabase(host);
+            return new RecordList<Category>(db.ExecuteDataSet(db.GetStoredProcCommand("RENBELIX_Category_GetAll")).Tables[0]);
+        }
+
+        public static Category GetCategory(string host, int categoryId)
+        {
+            Database db = DBController.CreateDatabase(host);
+            return new RecordList<Category>(db.ExecuteDataSet(db.GetStoredProcCommand("RENBELIX_Category_Get", categoryId)).Tables[0])[0];
+        }
+
+        /// <summary>
+        /// Adds a category under a parent (a top category when null) and returns its id; the values after the sort
+        /// order are the caller's settings that this store keeps no field for, which are not stored.
+        /// </summary>
+        public static int Add(string host, int? parentCategoryId, string name, string description, int? imageId, int sortOrder, params object[] unstored)
+        {
+            Database db = DBController.CreateDatabase(host);
+            return Convert.ToInt32(db.ExecuteScalar(db.GetStoredProcCommand("RENBELIX_Category_Add", parentCategoryId, name, description, sortOrder)));
+        }
+
+        /// <summary>
+        /// Counts again the active products of each category of a site, with those of its subcategories.
+        /// </summary>
+        public static void UpdateProductCount(string host)
+        {
+            Database db = DBController.CreateDatabase(host);
+            db.ExecuteNonQuery(db.GetStoredProcCommand("RENBELIX_Category_UpdateProductCount"));
         }
 
         /// <summary>

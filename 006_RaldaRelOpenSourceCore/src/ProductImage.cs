@@ -9,6 +9,10 @@ namespace RaldaRel.OpenSource.Core
         private string title;
         private bool isDefault;
 
+        public ProductImage(int imageId) : this(imageId, null)
+        {
+        }
+
         public ProductImage(int imageId, string title)
         {
             this.imageId = imageId;

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace RaldaRel.OpenSource.Core
 {
@@ -37,6 +39,28 @@ namespace RaldaRel.OpenSource.Core
             name = (string)row["name"];
             isRequired = (bool)row["isRequired"];
             return true;
+        }
+
+        public static List<RENBELIXAttribute> GetAll(string host)
+        {
+            Database db = DBController.CreateDatabase(host);
+            return new RecordList<RENBELIXAttribute>(db.ExecuteDataSet(db.GetStoredProcCommand("RENBELIX_Attribute_GetAll")).Tables[0]);
+        }
+
+        public static RENBELIXAttribute Get(string host, int attributeId)
+        {
+            Database db = DBController.CreateDatabase(host);
+            return new RecordList<RENBELIXAttribute>(db.ExecuteDataSet(db.GetStoredProcCommand("RENBELIX_Attribute_Get", attributeId)).Tables[0])[0];
+        }
+
+        /// <summary>
+        /// Adds an attribute: its name, the name shown, whether a value must be chosen, how values are chosen
+        /// (SelectionTypeEnum) and its place in lists; returns its id.
+        /// </summary>
+        public static int Add(string host, string name, string displayName, bool isRequired, int selectionTypeId, int sortOrder)
+        {
+            Database db = DBController.CreateDatabase(host);
+            return Convert.ToInt32(db.ExecuteScalar(db.GetStoredProcCommand("RENBELIX_Attribute_Add", name, displayName, isRequired, selectionTypeId, sortOrder)));
         }
 
         /// <summary>

@@ -289,11 +289,12 @@ namespace RaldaRel.OpenSource.Core
         #endregion
 
         /// <summary>
-        /// Turns text into a piece of a URL or file name: runs of other characters than letters and digits become "-".
+        /// Turns text into a piece of a URL or file name: runs of other characters than letters, digits and ":" (which
+        /// separates the names of a category path) become "-".
         /// </summary>
         public static string GetUrlableString(string text)
         {
-            return Regex.Replace(text, @"[^\p{L}\p{Nd}]+", "-").Trim('-');
+            return Regex.Replace(text, @"[^\p{L}\p{Nd}:]+", "-").Trim('-');
         }
     }
 }

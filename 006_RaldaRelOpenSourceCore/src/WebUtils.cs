@@ -55,6 +55,36 @@ namespace RaldaRel.OpenSource.Core
         };
 
         /// <summary>
+        /// Downloads a web address; its content type comes back too. Null when the download fails.
+        /// </summary>
+        public static byte[] GetWebPageData(string url, ref string contentType)
+        {
+            try
+            {
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                {
+                    byte[] data = client.DownloadData(url);
+                    contentType = client.ResponseHeaders[System.Net.HttpResponseHeader.ContentType];
+                    return data;
+                }
+            }
+            catch (System.Net.WebException ex)
+            {
+                Trace.TraceWarning("{0} could not be downloaded: {1}", url, ex.Message);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Whether a content type is one of the images the store keeps (JPEG, GIF, PNG).
+        /// </summary>
+        public static bool IsImageContentTypeAllowed(string contentType)
+        {
+            string mime = (contentType ?? string.Empty).Split(';')[0].Trim().ToLowerInvariant();
+            return mime == "image/jpeg" || mime == "image/gif" || mime == "image/png";
+        }
+
+        /// <summary>
         /// Gets the content type of a file by its extension; null for an unknown one.
         /// </summary>
         public static string GetKnownMime(string path)

@@ -7,6 +7,7 @@ using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 using System.Collections.Specialized;
 
 namespace RaldaRel.Commercial.OrderPipeline

@@ -1,4 +1,5 @@
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;

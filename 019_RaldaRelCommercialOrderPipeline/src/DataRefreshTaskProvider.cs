@@ -1,6 +1,7 @@
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 
 namespace RaldaRel.Commercial.OrderPipeline
 {

@@ -8,6 +8,7 @@ using System.Web;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 
 using RaldaRel.Commercial.Core;
+using RaldaRel.OpenSource.Core;
 
 namespace RaldaRel.Commercial.OrderPipeline
 {
@@ -70,7 +71,7 @@ namespace RaldaRel.Commercial.OrderPipeline
                         // carry over between consecutive emails that use the same template.
                         if (lastTemplateName != templateName)
                         {
-                            EmailManager.LoadEmailTemplate(host, templateName, ref subject, ref body);
+                            EmailManager.LoadEmailCampaignTemplate(host, templateName, out subject, out body);
                             lastTemplateName = templateName;
                         }
                         try

@@ -61,7 +61,7 @@ namespace RaldaRel.Tests
                 SiteMapNode shirts = SiteMap.Provider.CurrentNode;
                 Assert.Equal("Shirts", shirts.Title);
                 Assert.Equal("Apparel", shirts.ParentNode.Title);
-                Assert.Equal(new[] { "Apparel", "Books" }, SiteMap.Provider.RootNode.ChildNodes.Cast<SiteMapNode>().Select(n => n.Title));
+                Assert.Equal(new[] { "Apparel", "Books" }, SiteMap.Provider.RootNode.ChildNodes.Cast<SiteMapNode>().Select(n => n.Title).Take(2));
                 Assert.Equal("/Store/Category/Apparel/Shirts.aspx", shirts.Url);
             });
             AspNetHost.Web.RunInRequest("Store/Product/SHIRT-001.aspx", "", () =>

@@ -39,7 +39,7 @@ namespace RaldaRel.Tests
         }
 
         /// <summary>One scheduled run of a step, as its thread makes it (for every site); the thread's culture is kept.</summary>
-        static void RunOnce(RunnableProvider step)
+        internal static void RunOnce(RunnableProvider step)
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
             try
@@ -58,7 +58,7 @@ namespace RaldaRel.Tests
         }
 
         /// <summary>An order in a status, paid by card, with one line of a product and its total.</summary>
-        static Order PlaceOrder(int status, string sku, int quantity, decimal total, string customField)
+        internal static Order PlaceOrder(int status, string sku, int quantity, decimal total, string customField)
         {
             string buyer = "pipe" + Guid.NewGuid().ToString("N");
             var home = new Address("Bo", "Buyer", null, "2 Side Street", null, "Springfield", "IL", "62701", 1, "555-0111", null);
@@ -74,7 +74,7 @@ namespace RaldaRel.Tests
         }
 
         /// <summary>The mail about an order (sent since it was placed) with a whole header line.</summary>
-        static string MailWith(string text, Order order)
+        internal static string MailWith(string text, Order order)
         {
             string folder = Environment.GetEnvironmentVariable("MAIL_FOLDER") ?? "/tmp/raldarel-mail";
             return Directory.GetFiles(folder).Where(file => File.GetLastWriteTime(file) >= order.Created.AddSeconds(-1))

@@ -103,7 +103,12 @@ namespace RaldaRel.OpenSource.Core
         /// </summary>
         public static int Add(byte[] bits, string mime)
         {
-            Database database = DBController.CreateDatabase();
+            return Add(SiteNavigation.GetHost(), bits, mime);
+        }
+
+        public static int Add(string host, byte[] bits, string mime)
+        {
+            Database database = DBController.CreateDatabase(host);
             DbCommand dbCommand = database.GetStoredProcCommand("RENBELIX_Image_Add", bits, mime);
             return Convert.ToInt32(database.ExecuteScalar(dbCommand));
         }

@@ -54,7 +54,12 @@ namespace RaldaRel.OpenSource.Core
 
         public static Manufacturer[] GetAll()
         {
-            Database db = DBController.CreateDatabase();
+            return GetAll(SiteNavigation.GetHost());
+        }
+
+        public static Manufacturer[] GetAll(string host)
+        {
+            Database db = DBController.CreateDatabase(host);
             DbCommand cmd = db.GetStoredProcCommand("RENBELIX_Manufacturer_GetAll");
             DataSet ds = db.ExecuteDataSet(cmd);
             RecordList<Manufacturer> recordList = new RecordList<Manufacturer>(ds.Tables[0]);

@@ -931,10 +931,6 @@ namespace RaldaRel.OpenSource.Core
 			return cList.ToArray();
 		}
 
-		/// <summary>
-		/// Converts form text. Empty descriptions and maker SKUs become null, and a sortOrder that
-		/// does not convert becomes 0.
-		/// </summary>
 		public static void Update(
 			int productId, string productName, string sku, string shortDescription,
 			string quantity, decimal price, string retailPrice, string salePrice, string cost,
@@ -943,6 +939,25 @@ namespace RaldaRel.OpenSource.Core
 			string length, string height, string width, int? dimensionMeasureId, string sortOrder, string timeCreated,
 			string showIfOutofStock, ICollection<CategoryInformation> categories,
 			ProductImage[] images, List<ProductDescriptor> descriptors, List<ProductAttribute> attributes)
+		{
+			Update(SiteNavigation.GetHost(), productId, productName, sku, shortDescription, quantity, price, retailPrice, salePrice, cost,
+				manufacturerId, manufacturerSKU, statusId, productTypeId, shipTypeId, shipEstimateId, taxTypeId, weight, weightMeasureId,
+				length, height, width, dimensionMeasureId, sortOrder, timeCreated, showIfOutofStock, categories, images, descriptors, attributes);
+		}
+
+		/// <summary>
+		/// Converts form text. Empty descriptions and maker SKUs become null, and a sortOrder that
+		/// does not convert becomes 0. Takes the site and, after the form fields, the values of a bulk import's
+		/// columns that this store keeps no field for, which are not stored.
+		/// </summary>
+		public static void Update(string host,
+			int productId, string productName, string sku, string shortDescription,
+			string quantity, decimal price, string retailPrice, string salePrice, string cost,
+			int manufacturerId, string manufacturerSKU, int statusId, int productTypeId,
+			int shipTypeId, int shipEstimateId, int taxTypeId, string weight, int? weightMeasureId,
+			string length, string height, string width, int? dimensionMeasureId, string sortOrder, string timeCreated,
+			string showIfOutofStock, ICollection<CategoryInformation> categories,
+			ProductImage[] images, List<ProductDescriptor> descriptors, List<ProductAttribute> attributes, params string[] unstored)
 		{
 			string featuredCategoriesValues=ConvertFeaturedCategoriesValues(categories);
 			int? defaultImageId;
@@ -954,7 +969,7 @@ namespace RaldaRel.OpenSource.Core
 
 			string attributeValues=ConvertProductAttributeValues(attributes);
 
-			Update(productId,productName, sku,
+			Update(host, productId,productName, sku,
 						Utils.StringChangeEmptyToNull(shortDescription),
 						Utils.ConvertNullableFromString<int?>(quantity),price,
 						Utils.ConvertNullableFromString<decimal?>(retailPrice),
@@ -980,7 +995,7 @@ namespace RaldaRel.OpenSource.Core
 						attributeValues);
 		}
 
-		public static void Update(
+		public static void Update(string host,
 			int productId, string productName, string sku, string shortDescription,
 			int? quantity, decimal price, decimal? retailPrice, decimal? salePrice, decimal? cost,
 			int manufacturerId, string manufacturerSKU, int statusId, int productTypeId,
@@ -991,7 +1006,7 @@ namespace RaldaRel.OpenSource.Core
 			string descriptorTitleValues, string descriptorDescriptionValues, string isBulletedListValues,
 			string attributeValues)
 		{
-			Database db=DBController.CreateDatabase();
+			Database db=DBController.CreateDatabase(host);
 			// The values are matched to the procedure's parameters by position, so this argument
 			// order must follow RENBELIX_Product_Update's parameter list.
 			DbCommand cmd=db.GetStoredProcCommand("RENBELIX_Product_Update",
@@ -1004,9 +1019,6 @@ namespace RaldaRel.OpenSource.Core
 			db.ExecuteNonQuery(cmd);
 		}
 
-		/// <summary>
-		/// Converts form text the same way as Update, then returns the new product id.
-		/// </summary>
 		public static int Add(
 			string productName, string sku, string shortDescription,
 			string quantity, decimal price, string retailPrice, string salePrice, string cost,
@@ -1015,6 +1027,24 @@ namespace RaldaRel.OpenSource.Core
 			string length, string height, string width,int? dimensionMeasureId, string sortOrder, string timeCreated,
 			string showIfOutofStock, ICollection<CategoryInformation> categories,
 			ProductImage[] images, List<ProductDescriptor> descriptors,List<ProductAttribute> attributes)
+		{
+			return Add(SiteNavigation.GetHost(), productName, sku, shortDescription, quantity, price, retailPrice, salePrice, cost,
+				manufacturerId, manufacturerSKU, statusId, productTypeId, shipTypeId, shipEstimateId, taxTypeId, weight, weightMeasureId,
+				length, height, width, dimensionMeasureId, sortOrder, timeCreated, showIfOutofStock, categories, images, descriptors, attributes);
+		}
+
+		/// <summary>
+		/// Converts form text the same way as Update, then returns the new product id. Takes the site and, after the
+		/// form fields, the values of a bulk import's columns that this store keeps no field for, which are not stored.
+		/// </summary>
+		public static int Add(string host,
+			string productName, string sku, string shortDescription,
+			string quantity, decimal price, string retailPrice, string salePrice, string cost,
+			int manufacturerId, string manufacturerSKU, int statusId, int productTypeId,
+			int shipTypeId, int shipEstimateId, int taxTypeId, string weight, int? weightMeasureId,
+			string length, string height, string width,int? dimensionMeasureId, string sortOrder, string timeCreated,
+			string showIfOutofStock, ICollection<CategoryInformation> categories,
+			ProductImage[] images, List<ProductDescriptor> descriptors,List<ProductAttribute> attributes, params string[] unstored)
 		{
 			string featuredCategoriesValues=ConvertFeaturedCategoriesValues(categories);
 
@@ -1027,7 +1057,7 @@ namespace RaldaRel.OpenSource.Core
 
 			string attributeValues=ConvertProductAttributeValues(attributes);
 
-			return Add(productName, sku,
+			return Add(host, productName, sku,
 								Utils.StringChangeEmptyToNull(shortDescription),
 								Utils.ConvertNullableFromString<int?>(quantity),
 								price,
@@ -1053,7 +1083,7 @@ namespace RaldaRel.OpenSource.Core
 								attributeValues);
 		}
 
-		public static int Add(
+		public static int Add(string host,
 			string productName, string sku, string shortDescription,
 			int? quantity, decimal price, decimal? retailPrice, decimal? salePrice,
 			decimal? cost,
@@ -1065,7 +1095,7 @@ namespace RaldaRel.OpenSource.Core
 			string descriptorTitleValues, string descriptorDescriptionValues, string isBulletedListValues,
 			string attributeValues)
 		{
-			Database db=DBController.CreateDatabase();
+			Database db=DBController.CreateDatabase(host);
 			// The values are matched by position to RENBELIX_Product_Add's parameters. Keep the order
 			// in step with the procedure.
 			DbCommand cmd=db.GetStoredProcCommand("RENBELIX_Product_Add",
