@@ -28,7 +28,6 @@ namespace RaldaRel.OpenSource.Tax
                 List<Condition> conditions = fields.Skip(2).Select(field => ParseCondition(field)).ToList();
                 taxRates.Add(new TableBasedTaxRate(fields[0].Trim(), conditions, decimal.Parse(fields[1], CultureInfo.InvariantCulture)));
             }
-            config.Remove("taxTable");
 
             base.Initialize(name, config);
         }

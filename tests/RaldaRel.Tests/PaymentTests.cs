@@ -18,10 +18,10 @@ namespace RaldaRel.Tests
     {
         const string Host = SiteNavigation.DefaultHost;
 
-        /// <summary>The control request of a payment stand-in: its next answer is approved.</summary>
-        static void ApproveNext(int port)
+        /// <summary>The control request of a payment stand-in: its next answer (for a key, such as an order number) is approved.</summary>
+        internal static void ApproveNext(int port, string key = null)
         {
-            new WebClient().UploadString("http://127.0.0.1:" + port + "/control/approve-next", "");
+            new WebClient().UploadString("http://127.0.0.1:" + port + "/control/approve-next" + (key == null ? "" : "?key=" + key), "");
         }
 
         /// <summary>A demo order paid by card, read back as the pipeline reads it.</summary>

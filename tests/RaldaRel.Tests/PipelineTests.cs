@@ -81,11 +81,6 @@ namespace RaldaRel.Tests
                 .Select(File.ReadAllText).FirstOrDefault(mail => mail.Contains(text + order.OrderNumber + "\r\n"));
         }
 
-        static void ApproveNext(int port, string key)
-        {
-            new WebClient().UploadString("http://127.0.0.1:" + port + "/control/approve-next?key=" + key, "");
-        }
-
         [Fact]
         public void StartRunsEachConfiguredStepOnItsOwnThreadAndStopEndsThem()
         {
@@ -112,7 +107,7 @@ namespace RaldaRel.Tests
             AspNetHost.Web.RunInRequest("checkout.aspx", "", () =>
             {
                 Order approved = PlaceOrder(2, "SHIRT-001", 1, 25m, null), declined = PlaceOrder(2, "SHIRT-001", 1, 25m, null);
-                ApproveNext(8441, approved.OrderNumber);
+                PaymentTests.ApproveNext(8441, approved.OrderNumber);
                 RunOnce(Step("CreditCardAuthorization"));
 
                 Order order = Order.Get(Host, approved.OrderId);
@@ -139,7 +134,7 @@ namespace RaldaRel.Tests
                 var authorization = new PaymentTransaction { PaymentGatewayType = PaymentGatewayType.Google_Checkout, PaymentTransactionType = PaymentTransactionType.Authorize,
                     Amount = 35m, TransactionDate = DateTime.Now, Success = true };
                 authorization.Add(Host, order.OrderNumber);
-                ApproveNext(8443, googleOrder);
+                PaymentTests.ApproveNext(8443, googleOrder);
                 RunOnce(Step("GoogleCheckout"));
                 order = Order.Get(Host, order.OrderId);
                 Assert.Equal(7, order.OrderStatus.StatusId);

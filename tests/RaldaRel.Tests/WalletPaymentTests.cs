@@ -19,11 +19,6 @@ namespace RaldaRel.Tests
     {
         const string Host = SiteNavigation.DefaultHost;
 
-        static void ApproveNext(int port)
-        {
-            new WebClient().UploadString("http://127.0.0.1:" + port + "/control/approve-next", "");
-        }
-
         /// <summary>An order placed with a wallet's order number in its custom field, with the wallet's authorization stored.</summary>
         static Order WalletOrder(PaymentGatewayType gateway, CheckoutPaymentTypeEnum payment)
         {
@@ -66,14 +61,14 @@ namespace RaldaRel.Tests
                 string reply;
                 Assert.False(provider.GetPDTDetails(tx, out values, out reply));
                 Assert.StartsWith("FAIL", reply);
-                ApproveNext(8442);
+                PaymentTests.ApproveNext(8442);
                 Assert.True(provider.GetPDTDetails(tx, out values, out reply));
                 Assert.Equal(number, values["custom"]);
                 Assert.Equal("55.00", values["mc_gross"]);
 
                 string ipn = "txn_id=" + tx + "&receiver_email=sales%40example.com&mc_gross=55.00&custom=" + number;
                 Assert.False(provider.VerifyIPN(ipn, out values));
-                ApproveNext(8442);
+                PaymentTests.ApproveNext(8442);
                 Assert.True(provider.VerifyIPN(ipn, out values));
                 Assert.Equal(number, values["custom"]);
             });
@@ -93,7 +88,7 @@ namespace RaldaRel.Tests
                 PaymentTransaction declined = provider.Capture(order);
                 Assert.False(declined.Success);
                 Assert.Equal("The charge was declined.", declined.Error);
-                ApproveNext(8443);
+                PaymentTests.ApproveNext(8443);
                 PaymentTransaction capture = provider.Capture(order);
                 Assert.True(capture.Success);
                 Assert.Equal(PaymentGatewayType.Google_Checkout, capture.PaymentGatewayType);
@@ -132,7 +127,7 @@ namespace RaldaRel.Tests
                 Assert.Equal("Failure", refused.Response);
                 Assert.Equal("The transaction cannot complete.", refused.Error);
 
-                ApproveNext(8442);
+                PaymentTests.ApproveNext(8442);
                 PaymentTransaction capture = provider.Capture(order);
                 Assert.True(capture.Success);
                 Assert.Equal(PaymentTransactionType.Capture, capture.PaymentTransactionType);
