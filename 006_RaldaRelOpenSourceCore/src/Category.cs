@@ -135,8 +135,8 @@ namespace RaldaRel.OpenSource.Core
         }
 
         /// <summary>
-        /// Adds a category under a parent (a top category when null) and returns its id; the values after the sort
-        /// order are the caller's settings that this store keeps no field for, which are not stored.
+        /// Adds a category under a parent (a top category when null) and returns its id; the image and the values after
+        /// the sort order are the caller's settings that this store keeps no field for, which are not stored.
         /// </summary>
         public static int Add(string host, int? parentCategoryId, string name, string description, int? imageId, int sortOrder, params object[] unstored)
         {
