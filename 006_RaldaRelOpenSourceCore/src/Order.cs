@@ -854,12 +854,20 @@ namespace RaldaRel.OpenSource.Core
 
         public static List<Order> GetByStatus(string host, int orderStatusId)
         {
+            return GetByStatus<Order>(host, orderStatusId);
+        }
+
+        /// <summary>
+        /// Gets a site's orders in a status as orders of a derived type.
+        /// </summary>
+        protected static List<T> GetByStatus<T>(string host, int orderStatusId) where T : Order, new()
+        {
             Database database = DBController.CreateDatabase(host);
             DbCommand commandWrapper = database.GetStoredProcCommand("RENBELIX_Order_SearchByStatus", orderStatusId);
             DataSet ds = database.ExecuteDataSet(commandWrapper);
             SetOrderDBRelations(ds);
 
-            return (new RecordList<Order>(ds.Tables[0])); 
+            return (new RecordList<T>(ds.Tables[0])); 
         }
 
         public static void SetStatus(int orderId, int orderStatusId, string note)
@@ -917,7 +925,7 @@ namespace RaldaRel.OpenSource.Core
         /// tables (however many Address.SetTableRelations consumes), then CheckoutPaymentType. The
         /// relation names must stay identical to the ones LoadFromDataRow looks up.
         /// </summary>
-        protected static void SetOrderDBRelations(DataSet ds)
+        private static void SetOrderDBRelations(DataSet ds)
         {
             int tableIndex = 0;
             ds.Tables[tableIndex++].TableName = "Order";

@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using System.Data;
-using System.Data.Common;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using RaldaRel.OpenSource.Core;
 
 namespace RaldaRel.Commercial.Core
@@ -16,10 +13,7 @@ namespace RaldaRel.Commercial.Core
         /// </summary>
         public new static List<ComOrder> GetByStatus(string host, int orderStatusId)
         {
-            Database database = DBController.CreateDatabase(host);
-            DataSet ds = database.ExecuteDataSet(database.GetStoredProcCommand("RENBELIX_Order_SearchByStatus", orderStatusId));
-            SetOrderDBRelations(ds);
-            return new RecordList<ComOrder>(ds.Tables[0]);
+            return GetByStatus<ComOrder>(host, orderStatusId);
         }
     }
 }

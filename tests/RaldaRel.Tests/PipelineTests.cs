@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Configuration.Provider;
-using System.Data.SqlClient;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -175,19 +174,8 @@ namespace RaldaRel.Tests
                 RunOnce(Step("CreateGiftCertificate"));
                 Assert.Equal(6, StatusOf(order));
 
-                using (var connection = new SqlConnection(ConfigurationController.SiteConfigurationController.GetSiteConnectionString(Host)))
-                using (var command = new SqlCommand("SELECT amount, note FROM RENBELIX_GiftCertificate WHERE orderItemId = @id", connection))
-                {
-                    command.Parameters.AddWithValue("@id", order.OrderItems.Single().OrderItemId);
-                    connection.Open();
-                    using (var reader = command.ExecuteReader())
-                    {
-                        Assert.True(reader.Read());
-                        Assert.Equal(50m, reader.GetDecimal(0));
-                        Assert.Equal("For Ann, with love", reader.GetString(1));
-                        Assert.False(reader.Read());
-                    }
-                }
+                Assert.Equal("50.0000|For Ann, with love", TaskTests.Sql("SELECT GROUP_CONCAT(CONCAT(amount, '|', note) SEPARATOR ';') " +
+                    "FROM RENBELIX_GiftCertificate WHERE orderItemId = @p0", order.OrderItems.Single().OrderItemId));
             });
         }
 

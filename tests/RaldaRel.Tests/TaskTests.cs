@@ -29,7 +29,7 @@ namespace RaldaRel.Tests
         }
 
         /// <summary>Runs SQL with @p0, @p1... on the demo store's database; the first value of the first row.</summary>
-        static object Sql(string sql, params object[] values)
+        internal static object Sql(string sql, params object[] values)
         {
             using (var connection = new SqlConnection(ConfigurationController.SiteConfigurationController.GetSiteConnectionString(Host)))
             using (var command = new SqlCommand(sql, connection))
