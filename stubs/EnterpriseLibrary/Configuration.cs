@@ -83,11 +83,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
             return (T)BaseGet(name);
         }
 
-        public void Add(T element)
-        {
-            BaseAdd(element);
-        }
-
         public new IEnumerator<T> GetEnumerator()
         {
             for (int i = 0; i < Count; i++)

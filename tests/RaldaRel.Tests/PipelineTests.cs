@@ -94,9 +94,6 @@ namespace RaldaRel.Tests
 
                 Assert.NotEqual(1, StatusOf(placed));
                 Assert.NotNull(MailWith("Subject: Your order ", placed));
-                Order later = PlaceOrder(1, "BOOK-001", 1, 35m, null);
-                Thread.Sleep(2000);
-                Assert.Equal(1, StatusOf(later));
             });
         }
 

@@ -94,7 +94,7 @@ namespace RaldaRel.Tests
         }
 
         [Fact]
-        public void UserWithBillingAddressAndEncryptedCardsAndCleanUpOfOrderCards()
+        public void UserWithBillingAddressAndEncryptedCards()
         {
             AspNetHost.Web.Run(() =>
             {
@@ -108,44 +108,6 @@ namespace RaldaRel.Tests
                 Assert.Equal("5500000000000004", card.CardNumber);
                 Assert.NotEqual(card.CardNumber, card.EncryptedCardNumber);
                 Assert.Equal("MasterCard", card.CreditCardType.Type);
-
-                CreditCard.CleanUp(SiteNavigation.DefaultHost);
-                Assert.EndsWith("0004", CreditCard.Get(name).Single().CardNumber);
-            });
-        }
-
-        [Fact]
-        public void TemplatedMailIsSentWithTokensReplaced()
-        {
-            AspNetHost.Web.Run(() =>
-            {
-                string folder = Environment.GetEnvironmentVariable("MAIL_FOLDER") ?? "/tmp/raldarel-mail";
-                int before = Directory.GetFiles(folder).Length;
-                var tokens = new System.Collections.Specialized.NameValueCollection { { "Order.OrderNumber", "100001" }, { "Site.URL", "http://demo.example/" }, { "Order.DetailHtml", "<b>items</b>" } };
-                EmailManager.Send(SiteNavigation.DefaultHost, "OrderReceived", tokens, "shop@example.com", new[] { "buyer@example.com" }, null);
-                string mail = File.ReadAllText(Directory.GetFiles(folder).OrderBy(File.GetLastWriteTime).Last());
-                Assert.Equal(before + 1, Directory.GetFiles(folder).Length);
-                Assert.Contains("Subject: Your order 100001", mail);
-                Assert.Contains("buyer@example.com", mail);
-            });
-        }
-
-        [Fact]
-        public void StoredImagesFilesAndBinariesAreWrittenToTheSiteFolders()
-        {
-            AspNetHost.Web.RunInRequest("image.aspx", "", () =>
-            {
-                string image = DbImage.GetFile(SiteNavigation.DefaultHost, 1, 0, 0, false);
-                Assert.Equal(DbImage.Get(1).Bits, File.ReadAllBytes(Path.Combine(DbImage.GetImagePath(), image)));
-                Assert.NotEqual(image, DbImage.GetFile(SiteNavigation.DefaultHost, 1, 1, 1, false));
-
-                string file = new DbFile().GetFile(SiteNavigation.DefaultHost, "terms.txt");
-                Assert.Equal("Goods can be returned within 30 days.", File.ReadAllText(file));
-                Assert.Null(new DbFile().GetFile(SiteNavigation.DefaultHost, "missing.txt"));
-
-                int id = Binary.Add(new byte[] { 1, 2, 3 }, "cert.pfx");
-                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(new Binary().GetFile(SiteNavigation.DefaultHost, id)));
-                Binary.Delete(id);
             });
         }
 

@@ -19,7 +19,8 @@ namespace RaldaRel.Tests
             int status;
             string html = host.Get("tabs.aspx", "", out status);
             Assert.True(200 == status, html);
-            Assert.Contains("TabHelper.onTabClick(this,1)", html);
+            Assert.Matches("class=\"TabActive\"[^>]*onTabClick\\(this,1\\)", html);
+            Assert.Matches("display:none;\"><div>\\s*one", html);
         }
     
         [Fact]
