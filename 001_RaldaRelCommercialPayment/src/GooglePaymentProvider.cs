@@ -47,9 +47,8 @@ namespace RaldaRel.Commercial.Payment
 
             if (enabled)
             {
-                // bool.TryParse sets its out value to false on failure, so a missing or malformed
-                // "useSandBox" switches to Production rather than keeping the sandbox default.
-                bool.TryParse(config["useSandBox"], out useSandBox);
+                // A missing or malformed "useSandBox" keeps the sandbox default.
+                if (!bool.TryParse(config["useSandBox"], out useSandBox)) useSandBox = true;
 
                 merchantId = config["merchantId"];
                 // Credentials are required only when enabled; a disabled provider never reads

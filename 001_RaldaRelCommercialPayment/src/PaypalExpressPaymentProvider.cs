@@ -34,7 +34,7 @@ namespace RaldaRel.Commercial.Payment
 
             base.Initialize(name, config);
 
-            bool.TryParse(config["useSandBox"], out useSandBox);
+            if (!bool.TryParse(config["useSandBox"], out useSandBox)) useSandBox = true;
             apiUsername = config["apiUsername"];
             if (string.IsNullOrEmpty(apiUsername))
                 throw new ProviderException("API Username is empty");

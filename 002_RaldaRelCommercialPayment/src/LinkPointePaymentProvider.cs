@@ -171,7 +171,7 @@ namespace RaldaRel.Commercial.Payment
             writer.WriteEndElement();
 
             writer.WriteStartElement("payment");
-            writer.WriteElementString("chargetotal", Utils.Round(order.OrderTotalAmount).ToString());
+            writer.WriteElementString("chargetotal", Utils.Round(order.OrderTotalAmount).ToString(System.Globalization.CultureInfo.InvariantCulture));
             writer.WriteEndElement();
 
             writer.WriteStartElement("creditcard");
@@ -254,15 +254,17 @@ namespace RaldaRel.Commercial.Payment
         private string MakeRequest(string request)
         {
             var cert = new X509CertificateCollection();
-            cert.Add(new X509Certificate2(keyFileSpec, certPassword, X509KeyStorageFlags.PersistKeySet));
 
             Byte[] buffer = Encoding.UTF8.GetBytes(request);
             
             StringBuilder messageData = new StringBuilder();
             Byte[] buffer2 = new Byte[2048];
             
+            // The certificate's key is not persisted, and is released when the request ends.
+            using (X509Certificate2 certificate = new X509Certificate2(keyFileSpec, certPassword))
             using (TcpClient client = new TcpClient(linkPointHost, port))
             {
+                cert.Add(certificate);
                 using(SslStream stream = new SslStream(client.GetStream(), false, new RemoteCertificateValidationCallback(ValidateServerCertificate), null))
                 {
                     stream.AuthenticateAsClient(linkPointHost, cert, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);

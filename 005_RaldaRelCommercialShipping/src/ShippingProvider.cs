@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Collections.Specialized;
 using System.Configuration.Provider;
 using System.IO;
@@ -92,8 +93,8 @@ namespace RaldaRel.Commercial.Shipping
 				{
 					throw new ProviderException("Ship From Country Code is empty");
 				}
-				decimal.TryParse(config["handlingFee"], out handlingFee);
-				decimal.TryParse(config["markupPercentage"], out markupPercentage);
+				decimal.TryParse(config["handlingFee"], NumberStyles.Number, CultureInfo.InvariantCulture, out handlingFee);
+				decimal.TryParse(config["markupPercentage"], NumberStyles.Number, CultureInfo.InvariantCulture, out markupPercentage);
 				// A missing setting means no method is enabled, so every rate is filtered out.
 				enabledMethods = config["enabledShippingMethods"] == null ? new string[0] : config["enabledShippingMethods"].Split(',');
 			}
@@ -179,9 +180,8 @@ namespace RaldaRel.Commercial.Shipping
 					// name, including case and any spaces around the comma-split config entries.
 					if (enabledMethods.Contains(method.Name))
 					{
-						// The price is parsed with the server's current culture, so it depends on
-						// the decimal separator the service returns matching that culture.
-						decimal price = decimal.Parse(method.Price);
+						// The service writes the price with a decimal point whatever the server's culture.
+						decimal price = decimal.Parse(method.Price, CultureInfo.InvariantCulture);
 						// Markup applies to the carrier price only, not to the handling fee. With
 						// price 10, fee 4 and markup 10, the total is 10 + 4 + 1 = 15 before
 						// rounding.
@@ -291,8 +291,8 @@ namespace RaldaRel.Commercial.Shipping
 				{
 					throw new ProviderException("Ship From Country Code is empty");
 				}
-				decimal.TryParse(config["handlingFee"], out handlingFee);
-				decimal.TryParse(config["markupPercentage"], out markupPercentage);
+				decimal.TryParse(config["handlingFee"], NumberStyles.Number, CultureInfo.InvariantCulture, out handlingFee);
+				decimal.TryParse(config["markupPercentage"], NumberStyles.Number, CultureInfo.InvariantCulture, out markupPercentage);
 				enabledMethods = config["enabledShippingMethods"] == null ? new string[0] : config["enabledShippingMethods"].Split(',');
 			}
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -82,9 +83,10 @@ namespace RaldaRel.Commercial.Shipping
                     throw new ProviderException("Ship From Country Code is empty");
                 }
 
-                // A missing or unparsable handling fee or markup becomes 0, not an error.
-                decimal.TryParse(config["handlingFee"], out this.handlingFee);
-                decimal.TryParse(config["markupPercentage"], out this.markupPercentage);
+                // A missing or unparsable handling fee or markup becomes 0, not an error. Both are
+                // written with a decimal point whatever the culture.
+                decimal.TryParse(config["handlingFee"], NumberStyles.Number, CultureInfo.InvariantCulture, out this.handlingFee);
+                decimal.TryParse(config["markupPercentage"], NumberStyles.Number, CultureInfo.InvariantCulture, out this.markupPercentage);
 
                 // Names are split on commas alone and never trimmed, so they must match the
                 // codeName values exactly, spaces included.
@@ -166,12 +168,10 @@ namespace RaldaRel.Commercial.Shipping
                     new { Code = shipment.Element("Service").Element("Code").Value, Price = shipment.Element("TotalCharges").Element("MonetaryValue").Value });
                 foreach (var shippingMethod in shippingMethods)
                 {
-                    // This indexer throws KeyNotFoundException for a service code missing from
-                    // codeName, and the catch below then drops every rate gathered so far, since
-                    // result is sorted and returned as it stands.
-                    if (enabledMethods.Contains(codeName[shippingMethod.Code]))
+                    // A service code missing from codeName is skipped.
+                    if (codeName.ContainsKey(shippingMethod.Code) && enabledMethods.Contains(codeName[shippingMethod.Code]))
                     {
-                        var price = decimal.Parse(shippingMethod.Price);
+                        var price = decimal.Parse(shippingMethod.Price, CultureInfo.InvariantCulture);
                         // Each enabled service's price is the quoted charge plus the flat handling
                         // fee plus the markup taken on the quoted charge alone, then rounded. With
                         // a quote of 20.00, a fee of 4.00 and a markup of 10, that is 20.00 + 4.00
@@ -251,7 +251,7 @@ namespace RaldaRel.Commercial.Shipping
             strg.AppendFormat(headerFormat, EscapeXml(accessKey), EscapeXml(userId), EscapeXml(password));
             // Every value placed in the template is escaped first, so that <, >, &, quotes and
             // apostrophes in settings or addresses cannot break the XML.
-            strg.AppendFormat(xmlFormat, EscapeXml(shipFromPostalCode), EscapeXml(shipFromCountryCode), EscapeXml(package.ToZipcode), EscapeXml(package.ToCountryCode), weight.ToString());
+            strg.AppendFormat(xmlFormat, EscapeXml(shipFromPostalCode), EscapeXml(shipFromCountryCode), EscapeXml(package.ToZipcode), EscapeXml(package.ToCountryCode), weight.ToString(CultureInfo.InvariantCulture));
 
             byte[] byte1 = ascii.GetBytes(strg.ToString());
             request.ContentLength = byte1.Length;

@@ -63,20 +63,15 @@ namespace RaldaRel.OpenSource.Core
             // database share one started listener.
             string connectionString = SiteConfigurationController.GetSiteConnectionString(host);
 
-            // Unlocked fast path, so SqlDependency.Start may run more than once for the same
-            // string when requests race; only the dictionary write is guarded.
-            if (startedSqlDependency.ContainsKey(connectionString) == false)
+            // The dictionary is read and written only under the lock, as requests may race.
+            lock (startedSqlDependency)
             {
-                // SqlDependency.Start must have run for this connection string before a
-                // SqlCacheDependency built from a command on it will receive change notifications.
-                SqlDependency.Start(connectionString);
-
-                lock (startedSqlDependency)
+                if (startedSqlDependency.ContainsKey(connectionString) == false)
                 {
-                    // Checked again under the lock because another thread may have added the key
-                    // since the first test; Add would throw on a duplicate.
-                    if (startedSqlDependency.ContainsKey(connectionString) == false)
-                        startedSqlDependency.Add(connectionString, true);
+                    // SqlDependency.Start must have run for this connection string before a
+                    // SqlCacheDependency built from a command on it will receive change notifications.
+                    SqlDependency.Start(connectionString);
+                    startedSqlDependency.Add(connectionString, true);
                 }
             }
 

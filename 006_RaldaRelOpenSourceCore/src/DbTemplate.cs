@@ -122,8 +122,9 @@ namespace RaldaRel.OpenSource.Core
             DbTemplate cat = null;
             using (IDataReader reader = database.ExecuteReader(cmd))
             {
-                reader.Read();
-                cat = new DbTemplate((int)reader["templateId"], (string)reader["name"], (string)reader["template"],
+                // With no row the method returns null.
+                if (reader.Read())
+                    cat = new DbTemplate((int)reader["templateId"], (string)reader["name"], (string)reader["template"],
                         (DateTime)reader["timeUpdated"], reader["DisplayName"] as string);
             }
 

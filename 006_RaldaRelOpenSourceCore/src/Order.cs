@@ -1115,7 +1115,7 @@ namespace RaldaRel.OpenSource.Core
                 sb.Append(Utils.EscapeSeparators(ot.Name) + ";");
                 sb.Append(Utils.EscapeSeparators(Utils.ToDBNullString(ot.Note)) + ";");
 
-                sb.Append(ot.Amount.ToString());
+                sb.Append(ot.Amount.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
 
             return sb.ToString();

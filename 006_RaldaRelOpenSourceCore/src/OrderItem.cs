@@ -205,10 +205,10 @@ namespace RaldaRel.OpenSource.Core
 
             this.customField = row["customField"] as string;
 
-            // userId is read only when the query returns that column; otherwise it stays null. If
-            // the column is present but DBNull, the cast throws.
+            // userId is read only when the query returns that column; otherwise, or when it is
+            // DBNull, it stays null.
             if (row.Table.Columns.Contains("userId"))
-                this.userId = (int)row["userId"];
+                this.userId = DBHelper.ToNullableInt(row["userId"]);
 
             this.attributesString = row["attributes"] as string;
             attributes = GetAttributesFromString(attributesString);

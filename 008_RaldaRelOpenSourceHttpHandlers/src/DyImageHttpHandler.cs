@@ -30,7 +30,7 @@ namespace RaldaRel.OpenSource.HttpHandlers
             if (!string.IsNullOrEmpty(textName))
             {
                 var configXml = Core.WebUtils.LoadThemeConfigXml(Core.UIConfigurationSection.GetSection().ParentThemes);
-                var node = configXml.DocumentElement.SelectSingleNode(string.Format("TextResources/Text[@name='{0}']/{1}", textName, Core.SiteConfigurationSection.GetSection().Culture));
+                var node = configXml.DocumentElement.SelectSingleNode(string.Format("TextResources/Text[@name={0}]/{1}", ToXPathLiteral(textName), Core.SiteConfigurationSection.GetSection().Culture));
                 if (node != null)
                 {
                     text = node.InnerText;
@@ -180,13 +180,28 @@ namespace RaldaRel.OpenSource.HttpHandlers
                     }
                 }
 
-                Bitmap image = Core.DynamicImage.GetRoundedRectangle(settings);
-                image.Save(fullFileName, ImageFormat.Png);
+                using (settings.TextFont)
+                using (Bitmap image = Core.DynamicImage.GetRoundedRectangle(settings))
+                {
+                    image.Save(fullFileName, ImageFormat.Png);
+                }
             }
 
             ctx.Response.ContentType = "image/x-png";
             Core.WebUtils.SetCacheable(ctx.Response.Cache);
             ctx.Response.TransmitFile(fullFileName);
+        }
+
+        /// <summary>
+        /// Writes a value as an XPath string literal: in single or double quotes, or joined by concat() when it holds both.
+        /// </summary>
+        private static string ToXPathLiteral(string value)
+        {
+            if (!value.Contains("'"))
+                return "'" + value + "'";
+            if (!value.Contains("\""))
+                return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
 
         public bool IsReusable

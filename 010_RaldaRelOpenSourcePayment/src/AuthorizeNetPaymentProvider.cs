@@ -38,9 +38,8 @@ namespace RaldaRel.OpenSource.Payment
             {
                 throw new ProviderException("Login ID is empty");
             }
-            // TryParse sets testTransaction to false when the setting is missing or not a valid
-            // boolean, so live mode is used unless "true" is given.
-            bool.TryParse(config["testTransaction"], out testTransaction);
+            // A missing or invalid setting keeps test mode; live mode needs "false".
+            if (!bool.TryParse(config["testTransaction"], out testTransaction)) testTransaction = true;
             transactionKey = config["transactionKey"];
             gatewayUrl = config["gatewayUrl"];
             if (string.IsNullOrEmpty(transactionKey))
@@ -90,9 +89,8 @@ namespace RaldaRel.OpenSource.Payment
             NameValueCollection form = GetCommonForm();
             form.Add("x_type", "PRIOR_AUTH_CAPTURE");
             // Rounded to two decimals, e.g. 12.345 becomes 12.34 under the default banker's
-            // rounding; ToString uses the current culture, so a comma decimal separator would be
-            // sent in some cultures.
-            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString());
+            // rounding, and written with a decimal point whatever the culture.
+            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
             form.Add("x_trans_id", refDetail[0]);
 
             string httpError = null;
@@ -108,6 +106,10 @@ namespace RaldaRel.OpenSource.Payment
                 // Any transport failure is turned into error text rather than thrown;
                 // responseString stays null, so the transaction below is marked unsuccessful.
                 httpError = ex.Message;
+            }
+            finally
+            {
+                client.Dispose();
             }
 
             Core.PaymentTransaction transaction = new Core.PaymentTransaction();
@@ -212,8 +214,8 @@ namespace RaldaRel.OpenSource.Payment
             NameValueCollection form = GetCommonForm();
             form.Add("x_type", authorizeOnly ? "AUTH_ONLY" : "AUTH_CAPTURE");
             // Rounded to two decimals, e.g. 12.345 becomes 12.34 under the default banker's
-            // rounding; ToString uses the current culture's decimal separator.
-            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString());
+            // rounding, and written with a decimal point whatever the culture.
+            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
             form.Add("x_card_num", order.CreditCard.CardNumber);
             // Month and year are joined with no separator, e.g. month "07" and year "25" give
             // "0725"; the result depends on how the card stores these values.
@@ -248,6 +250,10 @@ namespace RaldaRel.OpenSource.Payment
             catch (Exception ex)
             {
                 httpError = ex.Message;
+            }
+            finally
+            {
+                client.Dispose();
             }
 
             Core.PaymentTransaction transaction = new Core.PaymentTransaction();

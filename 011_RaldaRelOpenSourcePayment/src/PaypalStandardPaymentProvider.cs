@@ -31,9 +31,8 @@ namespace RaldaRel.OpenSource.Payment
 
             bool.TryParse(config["enabled"], out this.enabled);
 
-            // TryParse writes false when the key is missing or not a boolean, so the initial true
-            // is replaced and the live endpoint is used.
-            bool.TryParse(config["useSandBox"], out this.useSandBox);
+            // A missing or invalid key keeps the sandbox; the live endpoint needs "false".
+            if(!bool.TryParse(config["useSandBox"], out this.useSandBox)) this.useSandBox = true;
             this.gatewayUrl = config["gatewayUrl"];
 
             // Credentials are read and required only for an enabled provider; a disabled one keeps
@@ -108,7 +107,7 @@ namespace RaldaRel.OpenSource.Payment
             .Append("&business=").Append(HttpUtility.UrlEncode(this.businessEmail));
 
             // Math.Round uses banker's rounding, so 10.125 becomes 10.12 and 10.135 becomes 10.14.
-            builder.AppendFormat("&amount={0}", Math.Round(order.OrderTotalAmount, 2));
+            builder.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "&amount={0}", Math.Round(order.OrderTotalAmount, 2));
             builder.AppendFormat("&item_name=Order Number {0}", orderNumber);
             // The order number goes in custom so that later confirmations can be matched back to
             // the order.

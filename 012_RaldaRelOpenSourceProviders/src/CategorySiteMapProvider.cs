@@ -176,10 +176,17 @@ namespace RaldaRel.OpenSource.Providers
                     // The product is placed under its first category only, and that lookup can
                     // itself rebuild the category tree.
                     NodeHolder parent = FindNodeHolder(categoryUrl);
+                    if(null == parent)
+                        return null; // the category might have been removed
                     node = new NodeHolder(new SiteMapNode(this, url, SiteNavigation.ResolveUrl(url), sku), parent);
                     // This adds the product to the cached category node's children, so it then
-                    // shows up in that category's child list.
-                    parent.Children.Add(node);
+                    // shows up in that category's child list. Requests share that node, so its
+                    // children change under a lock, and a node left by an expired entry is replaced.
+                    lock(parent.Children)
+                    {
+                        parent.Children.RemoveAll(child => child.Node.Key == url);
+                        parent.Children.Add(node);
+                    }
 
                     HttpContext.Current.Cache.Insert(siteMapProduct + url, node, null, DateTime.Now.AddHours(cacheTimeByHour), Cache.NoSlidingExpiration);
                 }
@@ -193,9 +200,9 @@ namespace RaldaRel.OpenSource.Providers
         {
             string relativePath = SiteNavigation.GetRelativePathToApplicatonRoot(rawUrl);
 
-            // The greedy match keeps everything up to the last ".aspx" and drops the rest. For
+            // The match keeps everything up to the first ".aspx" and drops the rest. For
             // example, "Store/Category/Shoes.aspx?page=2" becomes "store/category/shoes.aspx".
-            Match match = Regex.Match(relativePath.ToLower(), @"^(?<header>.+\.aspx)");
+            Match match = Regex.Match(relativePath.ToLower(), @"^(?<header>.+?\.aspx)");
             if(match.Success)
                 return match.Groups["header"].Value;
 
@@ -249,17 +256,20 @@ namespace RaldaRel.OpenSource.Providers
             if(null == nodeHolder)
                 return null;
 
-            // A leaf returns null rather than an empty collection.
-            if(nodeHolder.Children.Count == 0)
-                return null;
-
-            SiteMapNodeCollection smnc = new SiteMapNodeCollection(nodeHolder.Children.Count);
-            foreach(NodeHolder node2 in nodeHolder.Children)
+            lock(nodeHolder.Children)
             {
-                smnc.Add(node2.Node);
-            }
+                // A leaf returns null rather than an empty collection.
+                if(nodeHolder.Children.Count == 0)
+                    return null;
 
-            return smnc;
+                SiteMapNodeCollection smnc = new SiteMapNodeCollection(nodeHolder.Children.Count);
+                foreach(NodeHolder node2 in nodeHolder.Children)
+                {
+                    smnc.Add(node2.Node);
+                }
+
+                return smnc;
+            }
         }
 
         protected override SiteMapNode GetRootNodeCore()
@@ -272,6 +282,8 @@ namespace RaldaRel.OpenSource.Providers
         public override SiteMapNode GetParentNode(SiteMapNode node)
         {
             NodeHolder currentNode = FindNodeHolder(node.Key);
+            if(null == currentNode)
+                return null; // might have been removed
             if(null != currentNode.Parent)
             {
                 return currentNode.Parent.Node;

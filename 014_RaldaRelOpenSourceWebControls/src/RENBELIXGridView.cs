@@ -69,13 +69,13 @@ namespace RaldaRel.OpenSource.WebControls
             }
 
             /// <summary>
-            /// Numbers continue across pages: with PageSize 25 on PageIndex 2, DataItemIndex 0
-            /// shows "51.".
+            /// Numbers continue across pages: with PageSize 25 on PageIndex 2, RowIndex 0 shows
+            /// "51.". RowIndex counts within the page; DataItemIndex may already hold the page offset.
             /// </summary>
             private void BindRowNumber(object sender, EventArgs e) {
                 Label lbl = (Label)sender;
                 GridViewRow gviewRow = (GridViewRow)lbl.NamingContainer;
-                object oRowNo = DataBinder.Eval(gviewRow, "DataItemIndex");
+                object oRowNo = DataBinder.Eval(gviewRow, "RowIndex");
                 
                 GridView tv = ((GridView)(gviewRow.NamingContainer));
 
@@ -203,9 +203,9 @@ namespace RaldaRel.OpenSource.WebControls
                     }
                     else if (e.Row.RowType == DataControlRowType.DataRow)
                     {
-                        // Even RowIndex gets the alternating class, so styling starts with the
-                        // first data row.
-                        e.Row.Cells[iColIndex].CssClass = (e.Row.RowIndex % 2 == 0) ? "sortalternatingrowstyle" : "sortrowstyle";
+                        // Odd RowIndex gets the alternating class, as the grid's own alternating
+                        // rows do.
+                        e.Row.Cells[iColIndex].CssClass = (e.Row.RowIndex % 2 == 1) ? "sortalternatingrowstyle" : "sortrowstyle";
                     }
                 }                
             }

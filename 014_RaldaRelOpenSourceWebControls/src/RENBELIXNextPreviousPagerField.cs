@@ -11,7 +11,7 @@ namespace RaldaRel.OpenSource.WebControls {
     /// address, so other query parameters survive paging.
     /// </summary>
     public class RENBELIXNextPreviousPagerField : NextPreviousPagerField {
-        private string _QueryStringField;
+        private string _QueryStringField = "pageno";
 
         [System.ComponentModel.DefaultValue("pageno")]
         public string QueryStringField {

@@ -8,7 +8,7 @@ namespace RaldaRel.OpenSource.WebControls {
     /// </summary>
     public class RENBELIXNumericPagerField : NumericPagerField {
 
-        private string _QueryStringField;
+        private string _QueryStringField = "pageno";
 
         [System.ComponentModel.DefaultValue("pageno")]
         public string QueryStringField {

@@ -554,6 +554,9 @@ namespace RaldaRel.OpenSource.Core {
 			}
 			set {
 				if ((this._BlockId != value)) {
+					if (this._Block.HasLoadedOrAssignedValue) {
+						throw new System.Data.Linq.ForeignKeyReferenceAlreadyHasValueException();
+					}
 					this.SendPropertyChanging();
 					this._BlockId = value;
 					this.SendPropertyChanged("BlockId");

@@ -56,7 +56,7 @@ namespace RaldaRel.Commercial.OrderPipeline
             {
                 allLines = new List<string[]>();
                 // Blank lines are dropped and the first line is taken as the header. A file with
-                // only a header is never imported or marked completed.
+                // only a header is marked completed with nothing imported.
                 string[] lines = item.Data.Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
 
                 for (int i = 1; i < lines.Length; i++)
@@ -66,6 +66,8 @@ namespace RaldaRel.Commercial.OrderPipeline
 
                 if (allLines.Count > 0)
                     this.Import(host, item.BulkImportId, allLines);
+                else
+                    BulkImport.MarkAsCompleted(host, item.BulkImportId, 0, 0, string.Empty);
             }
 
         }

@@ -37,8 +37,8 @@ namespace RaldaRel.Commercial.OrderPipeline
                 case "ShipAndArchive":
                     if (provider.Ship(order))
                         provider.Archive(order);
-                    // When shipping returns false the order still advances, because no exception
-                    // is thrown and no transaction is recorded.
+                    else
+                        throw new ApplicationException("Google Checkout did not accept the delivery");
                     break;
                 default:
                     throw new OrderProcessorExecption(String.Format("Google Checkout processor configuration issue. Action ({0}) is not recognized", this.action));

@@ -71,33 +71,34 @@ namespace RaldaRel.OpenSource.Core
                           ICollection<string> bcc  //can be null
                           )
         {
-            MailMessage mail = new MailMessage();
-
-            mail.From = new MailAddress(from);
-
-            foreach (string e in to)
+            using (MailMessage mail = new MailMessage())
+            using (SmtpClient client = new SmtpClient(null))
             {
-                mail.To.Add(e);
-            }
+                mail.From = new MailAddress(from);
 
-            if (null != bcc)
-            {
-                foreach (string e in bcc)
+                foreach (string e in to)
                 {
-                    mail.Bcc.Add(e);
+                    mail.To.Add(e);
                 }
+
+                if (null != bcc)
+                {
+                    foreach (string e in bcc)
+                    {
+                        mail.Bcc.Add(e);
+                    }
+                }
+
+
+                mail.Subject = Utils.ReplaceTokens(subject, tokensToReplace);
+
+
+                mail.Body = Utils.ReplaceTokens(content, tokensToReplace);
+
+                mail.IsBodyHtml = true;
+
+                client.Send(mail);
             }
-
-
-            mail.Subject = Utils.ReplaceTokens(subject, tokensToReplace);
-
-
-            mail.Body = Utils.ReplaceTokens(content, tokensToReplace);
-
-            mail.IsBodyHtml = true;
-
-            SmtpClient client = new SmtpClient(null);
-            client.Send(mail);
         }
 
         #endregion

@@ -26,7 +26,7 @@ namespace RaldaRel.OpenSource.Core
 
         public static string GetDbImageHttpHandlerUrl(int? imageId)
         {
-            return GetImageUrl(imageId, 0, 0);
+            return GetDbImageHttpHandlerUrl(imageId, 0, 0);
         }
 
         public static string GetDbImageHttpHandlerUrl(int? imageId, int width, int height)

@@ -130,12 +130,14 @@ textColor, borderColor, backColor, backgroundColor, gradient, cornerSize, fntFam
                 }
 
 
-                System.Drawing.Bitmap img = DynamicImage.GetRoundedRectangle(settings);
-
-                ImageCodecInfo[] info = ImageCodecInfo.GetImageEncoders();
-                EncoderParameters par = new EncoderParameters(1);
-                par.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
-                img.Save(fileName, info[1], par);
+                using (settings.TextFont)
+                using (System.Drawing.Bitmap img = DynamicImage.GetRoundedRectangle(settings))
+                {
+                    ImageCodecInfo[] info = ImageCodecInfo.GetImageEncoders();
+                    EncoderParameters par = new EncoderParameters(1);
+                    par.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
+                    img.Save(fileName, info[1], par);
+                }
             }
 
             ctx.Response.ContentType = "image/jpeg";

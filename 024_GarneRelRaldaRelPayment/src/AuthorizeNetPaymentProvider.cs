@@ -39,9 +39,8 @@ namespace GarneRel.RaldaRel.Payment
             login = config["login"];
             if (String.IsNullOrEmpty(login))
                 throw new ProviderException("Login ID is empty");
-            // A missing or unparsable value makes TryParse write false, so the field's true
-            // initializer never survives this line and the live gateway becomes the default.
-            bool.TryParse(config["testTransaction"], out testTransaction);
+            // A missing or unparsable value keeps test mode; the live gateway needs "false".
+            if (!bool.TryParse(config["testTransaction"], out testTransaction)) testTransaction = true;
             transactionKey = config["transactionKey"];
             if (String.IsNullOrEmpty(transactionKey))
                 throw new ProviderException("Transaction Key is empty");
@@ -90,7 +89,7 @@ namespace GarneRel.RaldaRel.Payment
             // Rounded to two places, so 12.345 becomes 12.34 (banker's rounding, the Math.Round
             // default). ToString follows the current culture, so a comma decimal separator would
             // change the sent text.
-            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString());
+            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
             form.Add("x_trans_id", ids[0]);
             //Post and get the responses
             string errors = null;
@@ -240,7 +239,7 @@ namespace GarneRel.RaldaRel.Payment
             WebClient request = new WebClient();            
             NameValueCollection form = GetCommonForm();
             form.Add("x_type", authorizeOnly ? "AUTH_ONLY" : "AUTH_CAPTURE");
-            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString());
+            form.Add("x_amount", Math.Round(order.OrderTotalAmount, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
             form.Add("x_card_num", order.CreditCard.CardNumber);
             // Month and year are joined with nothing between them, so each must already be in the
             // form the gateway expects, such as "05" and "27" giving "0527".

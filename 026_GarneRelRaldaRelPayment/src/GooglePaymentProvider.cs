@@ -34,11 +34,9 @@ namespace GarneRel.RaldaRel.Payment
 
             base.Initialize(name, config);
 
-            // A missing or unparseable value makes TryParse set the field to false, so the initial
-            // true of useSandBox does not survive. Production is used unless the setting says
-            // true.
+            // A missing or unparseable useSandBox keeps the sandbox; Production needs "false".
             bool.TryParse(config["enabled"], out enabled); ;
-            bool.TryParse(config["useSandBox"], out useSandBox);
+            if (!bool.TryParse(config["useSandBox"], out useSandBox)) useSandBox = true;
 
             merchantId = config["merchantId"];
             // Credentials are required only when the provider is enabled. A disabled provider may

@@ -176,18 +176,26 @@ namespace Garnerel.RaldaRel.Providers
                         NodeHolder productHolder = (NodeHolder)HttpContext.Current.Cache[siteMapProduct + url];
                         if (productHolder == null)
                         {
-                            // The product is placed under its first category only. An empty array
-                            // throws here.
+                            // The product is placed under its first category only; an unknown
+                            // product, or one in no category, has no node.
                             Category[] categories = Product.GetCategories(sku);
+                            if (0 == categories.Length)
+                                return null;
                             string categoryUrl = ToCategoryUrl(categories[0].ParentFullPath, categories[0].Name);
-                            // The recursive lookup can return null if the category URL is not in
-                            // the tree, and the next two lines then throw.
+                            // The recursive lookup returns null if the category URL is not in the
+                            // tree.
                             NodeHolder categoryHolder = FindNodeHolder(categoryUrl);
+                            if (null == categoryHolder)
+                                return null;
                             productHolder = new NodeHolder(new SiteMapNode(this, url, SiteNavigation.ResolveUrl(url), sku), categoryHolder);
-                            // This adds the product to the cached category's child list. When the
-                            // product entry expires, the next request adds another child node for
-                            // the same product.
-                            categoryHolder.Children.Add(productHolder);
+                            // This adds the product to the cached category's child list, under a
+                            // lock as requests share it. When the product entry expires, the next
+                            // request replaces the product's node there.
+                            lock (categoryHolder.Children)
+                            {
+                                categoryHolder.Children.RemoveAll(child => child.Node.Key == url);
+                                categoryHolder.Children.Add(productHolder);
+                            }
 
                             HttpContext.Current.Cache.Insert(siteMapProduct + url, productHolder, null, DateTime.Now.AddHours(cacheTimeByHour), Cache.NoSlidingExpiration );
                         }
@@ -200,14 +208,14 @@ namespace Garnerel.RaldaRel.Providers
         }
 
         /// <summary>
-        /// Reduces a URL to its lower-cased path up to the last ".aspx", relative to the
+        /// Reduces a URL to its lower-cased path up to the first ".aspx", relative to the
         /// application root. For example, "Category/Shoes.aspx?page=2" becomes
         /// "category/shoes.aspx". Returns null when there is no ".aspx".
         /// </summary>
         private string FormulizeUrl(string rawUrl)
         {
             string relativePath = SiteNavigation.GetRelativePathToApplicatonRoot(rawUrl);
-            Match match = Regex.Match(relativePath.ToLower(), @"^(?<header>.+\.aspx)");
+            Match match = Regex.Match(relativePath.ToLower(), @"^(?<header>.+?\.aspx)");
             if (match.Success)
                 return match.Groups["header"].Value;
 
@@ -288,17 +296,20 @@ namespace Garnerel.RaldaRel.Providers
             NodeHolder holder = FindNodeHolder(node.Key);
             if (null == holder)
                 return null;
-            // An empty child list is reported as null, not as an empty collection.
-            if (holder.Children.Count == 0)
-                return null;
-
-            SiteMapNodeCollection childNodes = new SiteMapNodeCollection(holder.Children.Count);
-            foreach (NodeHolder child in holder.Children)
+            lock (holder.Children)
             {
-                childNodes.Add(child.Node);
-            }
+                // An empty child list is reported as null, not as an empty collection.
+                if (holder.Children.Count == 0)
+                    return null;
 
-            return childNodes;
+                SiteMapNodeCollection childNodes = new SiteMapNodeCollection(holder.Children.Count);
+                foreach (NodeHolder child in holder.Children)
+                {
+                    childNodes.Add(child.Node);
+                }
+
+                return childNodes;
+            }
         }
 
         protected override SiteMapNode GetRootNodeCore()
@@ -312,6 +323,8 @@ namespace Garnerel.RaldaRel.Providers
             // The node key is looked up again, so category nodes are taken from the current cached
             // tree.
             NodeHolder holder = FindNodeHolder(node.Key);
+            if (null == holder)
+                return null;
 
             if (null != holder.Parent)
             {

@@ -125,9 +125,9 @@ namespace GarneRel.RaldaRel.WebControls
                     }
                     else if (e.Row.RowType == DataControlRowType.DataRow)
                     {
-                        // Even RowIndex gets the alternating class, so row 0 is styled as
-                        // alternating.
-                        e.Row.Cells[i].CssClass = e.Row.RowIndex%2 == 0
+                        // Odd RowIndex gets the alternating class, as the grid's own alternating
+                        // rows do.
+                        e.Row.Cells[i].CssClass = e.Row.RowIndex%2 == 1
                                                   ? "sortalternatingrowstyle"
                                                   : "sortrowstyle";
                     }
@@ -170,9 +170,10 @@ namespace GarneRel.RaldaRel.WebControls
             {
                 Label l = (Label)sender;
                 GridViewRow row = (GridViewRow)l.NamingContainer;
-                object rowNumber = DataBinder.Eval(row, "DataItemIndex");
+                object rowNumber = DataBinder.Eval(row, "RowIndex");
                 GridView gv = (GridView)row.NamingContainer;
-                // With PageSize 25 on PageIndex 2, DataItemIndex 0 shows "51.".
+                // With PageSize 25 on PageIndex 2, RowIndex 0 shows "51.". RowIndex counts within
+                // the page; DataItemIndex may already hold the page offset.
                 l.Text = string.Format("{0}.", gv.PageSize * gv.PageIndex + Convert.ToInt32(rowNumber) + 1); 
             }
         }

@@ -234,13 +234,15 @@ namespace GarneRel.RaldaRel.WebControls
                     View mv = new View();
                     mv.Controls.Add(tabs[i]);
                     activeMultiView.Controls.Add(mv);
-                    // The last Active tab wins. With none active, MultiView shows no view until a
-                    // tab is clicked.
+                    // The last Active tab wins. With none active, the first view is shown, as the
+                    // header marks the first tab active.
                     if (tabs[i].Active)
                     {
                         activeMultiView.ActiveViewIndex = i;
                     }
                 }
+                if (activeMultiView.ActiveViewIndex < 0 && tabs.Count > 0)
+                    activeMultiView.ActiveViewIndex = 0;
                 tabCanvas.Controls.Add(activeMultiView);
             }
 
@@ -288,6 +290,7 @@ namespace GarneRel.RaldaRel.WebControls
 
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
             HiddenField hidActiveTab = (HiddenField)this.FindControl("hidActive");
 
 
@@ -303,7 +306,8 @@ namespace GarneRel.RaldaRel.WebControls
             script += string.Format("var hidActive = document.getElementById('{0}');\n", hidActiveTab.ClientID);
             script += "hidActive.value = tabIndex;\n}\n";
             // The key is fixed per page type, so with several TabStrips only the first one's
-            // script block is registered.
+            // script block is registered; a click writes its index into its own strip's hidden
+            // field (Tab.js).
             this.Page.ClientScript.RegisterClientScriptBlock(typeof(Page),
                 "TabScript_Dynamic", script,true  );
 

@@ -151,6 +151,21 @@ namespace RaldaRel.Tests
             }
         }
 
+        /// <summary>Runs code with the current thread in another culture, such as a server's whose decimal separator is a comma.</summary>
+        public static T InCulture<T>(string culture, Func<T> func)
+        {
+            System.Globalization.CultureInfo saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(culture);
+            try
+            {
+                return func();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+            }
+        }
+
         public override object InitializeLifetimeService()
         {
             return null;

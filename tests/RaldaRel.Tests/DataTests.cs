@@ -56,7 +56,7 @@ namespace RaldaRel.Tests
         {
             AspNetHost.Web.Run(() =>
             {
-                Assert.Throws<InvalidOperationException>(() => DbTemplate.Get("no such template"));
+                Assert.Null(DbTemplate.Get("no such template"));
                 string name = "D" + Guid.NewGuid().ToString("N");
                 DbTemplate.Add(name, "x");
                 var e = Assert.Throws<SqlException>(() => DbTemplate.Add(name, "y"));

@@ -41,6 +41,7 @@ namespace RaldaRel.Tests
             Assert.Equal(302, badColour.Status);
             Assert.EndsWith("/BadRequest.aspx", badColour.Headers["Location"]);
             Assert.Equal(302, AspNetHost.Web.Get("dyimage.axd", "type=boxHeader&text=Hi&bordercolor=..%2F..%2Fweb").Status);
+            Assert.Equal(200, AspNetHost.Web.Get("dyimage.axd", "type=button&textname=Don%27t").Status);
         }
 
         [Fact]
@@ -51,6 +52,7 @@ namespace RaldaRel.Tests
             Assert.Equal("text/plain", file.Headers["Content-Type"]);
             Assert.Equal("Goods can be returned within 30 days.", file.Text);
             Assert.Empty(AspNetHost.Web.Get("dbfile.axd", "name=missing.txt").Body);
+            AspNetHost.Web.Run(() => Assert.Equal("Goods can be returned within 30 days.", File.ReadAllText(new DbFile().GetFile(SiteNavigation.DefaultHost, "terms.txt"))));
         }
 
         [Fact]

@@ -15,11 +15,11 @@ namespace RaldaRel.Tests
             return new Address("Bo", "Buyer", null, "2 Side; Street", null, "Springfield", "IL", "62701", 1, "555-0111", null);
         }
 
-        internal static string PlaceOrder(string buyer, CheckoutPaymentTypeEnum payment)
+        internal static string PlaceOrder(string buyer, CheckoutPaymentTypeEnum payment, decimal total = 55m)
         {
             Cart.AddItem(buyer, 1, "1,4", 2, null);
             var card = new CreditCard(1, "4111111111111111", "Bo Buyer", "2030", "12", "123", "555-0111");
-            var totals = new List<OrderTotal> { new OrderTotal("Subtotal", 55m), new OrderTotal("Order Total", 55m) };
+            var totals = new List<OrderTotal> { new OrderTotal("Subtotal", total), new OrderTotal("Order Total", total) };
             return Order.Add(buyer, buyer, buyer + "@example.com", 0m, "UPS Ground", Home(), Home(), payment, card, totals, null);
         }
 
@@ -56,11 +56,12 @@ namespace RaldaRel.Tests
                 Assert.Null(Order.Get(PlaceOrder(buyer, CheckoutPaymentTypeEnum.OfflinePayment)).CreditCard);
 
                 var items = new List<CartItem> { new CartItem("BOOK-001", "", 3, "gift, wrapped") };
-                string number = Order.Add(buyer, buyer + "@example.com", "Download/Service", Home(), Home(), CheckoutPaymentTypeEnum.OfflinePayment,
-                    null, new List<OrderTotal> { new OrderTotal("Order Total", 105m) }, items, "EXT-" + buyer, 1);
+                string number = AspNetHost.InCulture("de-DE", () => Order.Add(buyer, buyer + "@example.com", "Download/Service", Home(), Home(),
+                    CheckoutPaymentTypeEnum.OfflinePayment, null, new List<OrderTotal> { new OrderTotal("Order Total", 105.50m) }, items, "EXT-" + buyer, 1));
                 Order order = Order.GetByCustomField("EXT-" + buyer);
                 Assert.Equal(number, order.OrderNumber);
                 Assert.Equal(35m, order.OrderItems.Single().Price);
+                Assert.Equal(105.50m, order.OrderTotalAmount);
                 Assert.Equal("gift, wrapped", order.OrderItems.Single().CustomField);
                 Assert.Equal(order.OrderId, Order.GetLastOrder(SiteNavigation.DefaultHost, buyer).OrderId);
             });

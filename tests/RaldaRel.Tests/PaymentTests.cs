@@ -67,6 +67,10 @@ namespace RaldaRel.Tests
                 PaymentTransaction sale = provider.Sale(order);
                 Assert.True(sale.Success);
                 Assert.Equal(55m, sale.Amount);
+
+                Order fraction = Order.Get(OrderTests.PlaceOrder("pay" + Guid.NewGuid().ToString("N"), CheckoutPaymentTypeEnum.CreditCard, 55.50m));
+                ApproveNext(8441);
+                Assert.True(AspNetHost.InCulture("de-DE", () => provider.Sale(fraction)).Success);
             });
         }
 
@@ -137,7 +141,7 @@ namespace RaldaRel.Tests
                 ApproveNext(1130);
                 Assert.True(provider.Capture(Order.Get(Host, order.OrderId)).Success);
                 ApproveNext(1130);
-                Assert.Equal("APPROVED", provider.Sale(order).Response);
+                Assert.Equal("APPROVED", AspNetHost.InCulture("de-DE", () => provider.Sale(order)).Response);
             });
         }
 

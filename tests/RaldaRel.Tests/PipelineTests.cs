@@ -140,6 +140,10 @@ namespace RaldaRel.Tests
                 ShipTracking.Add(1, "1Z999AA10123456784", DateTime.Now, shipped.OrderItems.Select(i => i.OrderItemId).ToList());
                 RunOnce(Step("GoogleCheckoutShip"));
                 Assert.Contains(Order.Get(Host, shipped.OrderId).OrderNotes, n => n.Note == "Order Processor (GoogleCheckoutShip) completed successfully.");
+
+                Order refused = PlaceOrder(11, "BOOK-001", 1, 35m, "");
+                RunOnce(Step("GoogleCheckoutShip"));
+                Assert.Equal(99, StatusOf(refused));
             });
         }
 

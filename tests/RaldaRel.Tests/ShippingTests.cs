@@ -55,6 +55,9 @@ namespace RaldaRel.Tests
                 Assert.Equal("Media Mail 11.56; Priority Mail 21.90; Express Mail 61.61", Quotes(carriers["USPS"].GetShippingMethods(package)));
                 Assert.Equal("UPS Ground 16.10; UPS Second Day Air 41.20; UPS Next Day Air 69.20", Quotes(carriers["UPS"].GetShippingMethods(package)));
                 Assert.Equal("FEDEX GROUND 16.80; FEDEX 2 DAY 44.10; PRIORITY OVERNIGHT 88.20", Quotes(carriers["FedEx"].GetShippingMethods(package)));
+                // A server whose decimal separator is a comma quotes the same.
+                Assert.Equal("Media Mail 11.56; Priority Mail 21.90; Express Mail 61.61; UPS Ground 16.10; UPS Second Day Air 41.20; UPS Next Day Air 69.20",
+                    Quotes(AspNetHost.InCulture("de-DE", () => new[] { "USPS", "UPS" }.SelectMany(name => Carriers()[name].GetShippingMethods(package)).ToList())));
 
                 List<ShippingMethod> all = ShippingService.GetAllShippingMethods(cart);
                 Assert.Equal(13, all.Count);

@@ -35,6 +35,7 @@ namespace RaldaRel.Tests
                 Cart.Migrate(visitor, visitor + "-member");
                 Assert.Null(GetCart(visitor));
                 Assert.Equal("Color: Red, Size: M", GetCart(visitor + "-member").CartItems.Single().AttributeSelectionsText);
+                Assert.Null(Cart.Get(visitor));
             });
         }
 
@@ -64,7 +65,7 @@ namespace RaldaRel.Tests
                 var size = new ProductAttribute(null, new List<ProductAttributeValue> { new ProductAttributeValue(null, "Big; tall", 5, 1.5m) });
                 var sizeAttribute = Product.Load("SHIRT-001").ProductAttributes.Single(a => a.Attribute.Name == "Size").Attribute;
                 size.Attribute = sizeAttribute;
-                int id = Product.Add("Zebra Mug " + sku, sku, "A mug", "4", 12m, "", "9.50", "", 1, "", 1, 1, 1, 1, 1, "1", 1, "", "", "", null, "7", "", "true",
+                int id = Product.Add("Zebra's Mug " + sku, sku, "A mug", "4", 12m, "", "9.50", "", 1, "", 1, 1, 1, 1, 1, "1", 1, "", "", "", null, "7", "", "true",
                     new[] { new CategoryInformation("Books", 3, true, 1) }, new[] { new ProductImage(2, "Side, view") { IsDefault = true } },
                     new List<ProductDescriptor> { new ProductDescriptor("Care", "Hand wash", false) }, new List<ProductAttribute> { size });
 
@@ -81,6 +82,9 @@ namespace RaldaRel.Tests
                 Assert.Equal(new[] { "EBOOK-001", sku }, books.Select(p => p.SKU));
                 Assert.Contains(Product.GetProducts(ProductListType.Sale, 10, 0, ProductSortBy.AlphabeticalDesc, null, null, null, true, out total), p => p.SKU == sku);
                 Assert.Equal(sku, Product.Search(0, "zebra", 10, 0, null).Single().SKU);
+                string summary = Utils.ReplaceSKUTokens(SiteNavigation.DefaultHost, "%SKU:" + sku + "%%SKU:NO-SUCH-SKU%");
+                Assert.Contains(">Zebra&#39;s Mug " + sku + "</a>", summary);
+                Assert.EndsWith("</table>", summary);
 
                 ProductReview.Add("reviewer", id, "Nice", 5, "Holds coffee.", "Rev", DateTime.Now);
                 Assert.Empty(ProductReview.GetByProductId(id));
@@ -108,6 +112,12 @@ namespace RaldaRel.Tests
                 Assert.Equal("5500000000000004", card.CardNumber);
                 Assert.NotEqual(card.CardNumber, card.EncryptedCardNumber);
                 Assert.Equal("MasterCard", card.CreditCardType.Type);
+                Assert.Equal("", card.CVV2);
+
+                string tag = Guid.NewGuid().ToString("N");
+                User.AddUser("a" + tag, false, 2, null, "Al", "Lee", null, "3 Hill Road", null, "Cork", "Cork", "T12", 4, "555", null, DateTime.Now.AddMinutes(-2));
+                User.AddUser("b" + tag, false, 2, null, "Bo", "Lee", null, "3 Hill Road", null, "Cork", "Cork", "T12", 4, "555", null, DateTime.Now.AddMinutes(-1));
+                Assert.Equal("b" + tag, User.Search(tag, DateTime.Now.AddHours(-1), DateTime.Now, 1, 0, "userName desc").Single().UserName);
             });
         }
 

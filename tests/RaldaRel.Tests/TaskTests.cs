@@ -56,7 +56,7 @@ namespace RaldaRel.Tests
                 CreditCard card = Order.Get(Host, order.OrderId).CreditCard;
                 Assert.NotEqual("4111111111111111", card.CardNumber);
                 Assert.EndsWith("1111", card.CardNumber);
-                Assert.Equal("000", card.CVV2);
+                Assert.Equal("", card.CVV2);
                 Assert.Equal("Cart.aspx", Sql("SELECT GROUP_CONCAT(url) FROM RENBELIX_UserTrack WHERE userName = @p0", user));
                 Assert.Equal(1, Convert.ToInt32(Sql("SELECT COUNT(*) FROM RENBELIX_Product_AlsoBought WHERE productId = 1 AND alsoBoughtProductId = 2")));
             });

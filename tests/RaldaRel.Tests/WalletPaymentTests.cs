@@ -44,9 +44,12 @@ namespace RaldaRel.Tests
             {
                 string number = OrderTests.PlaceOrder("paypal" + Guid.NewGuid().ToString("N"), CheckoutPaymentTypeEnum.PaypalStandard);
                 PaypalStandardPaymentProvider provider = PaypalStandardPaymentProvider.GetProvider(Host);
-                string url = provider.GetUploadOrderUrl(number);
+                string url = AspNetHost.InCulture("de-DE", () => provider.GetUploadOrderUrl(number));
                 Assert.StartsWith("http://127.0.0.1:8442/us/cgi-bin/webscr?cmd=_xclick&business=sales%40example.com&amount=55.00&item_name=Order Number " + number, url);
                 Assert.Contains("&return=" + HttpUtility.UrlEncode(SiteNavigation.PaypalPDTHandlerPage), url);
+                var unset = new PaypalStandardPaymentProvider();
+                unset.Initialize(null, new System.Collections.Specialized.NameValueCollection { { "enabled", "true" }, { "businessEmail", "sales@example.com" }, { "PDTId", "x" } });
+                Assert.StartsWith("https://www.sandbox.paypal.com/", unset.GetUploadOrderUrl(number));
 
                 // The buyer's browser: PayPal sends it back to the PDT page with the transaction id.
                 var request = (HttpWebRequest)WebRequest.Create(url);

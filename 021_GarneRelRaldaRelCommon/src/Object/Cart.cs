@@ -211,9 +211,9 @@ namespace RaldaRel.OpenSource.Core
 		/// <returns>A Cart instance.</returns>
 		public static Cart Get(string userName)
 		{
-			// The per-request cache key does not include userName. Within one request, every call
-			// returns the cart that was cached first. Needs a current HttpContext.
-			Cart cart = (Cart)HttpContext.Current.Items["Cart"];
+			// Each user's cart is kept for the rest of the request under a key with the user name.
+			// Needs a current HttpContext.
+			Cart cart = (Cart)HttpContext.Current.Items["Cart" + userName];
 			if (null == cart)
 			{
 				Database database = DBController.CreateDatabase();
@@ -231,7 +231,7 @@ namespace RaldaRel.OpenSource.Core
 				// each call for such a user queries again.
 				cart = (carts.Count == 0) ? null : carts[0];
 
-				HttpContext.Current.Items["Cart"] = cart;
+				HttpContext.Current.Items["Cart" + userName] = cart;
 			}
 
 			return cart;

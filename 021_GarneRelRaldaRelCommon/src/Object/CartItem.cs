@@ -222,8 +222,9 @@ namespace RaldaRel.OpenSource.Core
 			// ImageId
 			if (product.UseAttributeImageInCart && null != attributeSelections)
 			{
-				// The first selected value that has an image wins. If none has one, imageId is
-				// left unchanged and does not fall back to DefaultImageId.
+				// The first selected value that has an image wins. If none has one, the product's
+				// DefaultImageId is used.
+				imageId = product.DefaultImageId;
 				foreach (ProductAttributeSelection selection in attributeSelections)
 				{
 					if (selection.Value.ImageId.HasValue)

@@ -189,7 +189,7 @@ namespace RaldaRel.OpenSource.Core
                 cardholderName,
                 expireYear,
                 expireMonth,
-                cvv2,
+                string.Empty, // the card code is never stored
                 phone
                 );
             object obj = db.ExecuteScalar(cmd);
@@ -275,7 +275,7 @@ namespace RaldaRel.OpenSource.Core
                 cardholderName,
                 expireYear,
                 expireMonth,
-                cvv2,
+                string.Empty, // the card code is never stored
                 phone,
                 isDefault,
                 isCleanedUp

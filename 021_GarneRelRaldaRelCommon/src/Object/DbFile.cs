@@ -58,10 +58,8 @@ namespace RaldaRel.OpenSource.Core
 
         protected override string GetFilePath(string host)
         {
-            // Builds Files\<current site host> under the application root, taken from the current
-            // request; this needs an active HttpContext.
-            return HttpContext.Current.Request.PhysicalApplicationPath +
-                Path.Combine("Files", SiteNavigation.GetHost());
+            // Builds Files\<host> under the application root.
+            return Path.Combine(Utils.GetTemplatePath(), Path.Combine("Files", host));
         }
 
         protected override void CreateFile(string host, object key, string localFileSpec)

@@ -232,8 +232,8 @@ namespace RaldaRel.OpenSource.Core
             {
                 file = string.Format("{0}_{1}_{2}.jpg", imageId, width, height);
                 using (System.IO.MemoryStream stream = new System.IO.MemoryStream(image.Bits))
+                using (System.Drawing.Bitmap bitmapFull = new System.Drawing.Bitmap(stream))
                 {
-                    System.Drawing.Bitmap bitmapFull = new System.Drawing.Bitmap(stream);
 
                     int toWidth;
                     int toHeight;
@@ -252,12 +252,12 @@ namespace RaldaRel.OpenSource.Core
                         toWidth = height * bitmapFull.Width / bitmapFull.Height;
                         toHeight = height;
                     }
-                    System.Drawing.Bitmap bitmapToFile = new System.Drawing.Bitmap(toWidth, toHeight);
-                    Graphics g = Graphics.FromImage(bitmapToFile);
-                    g.DrawImage(bitmapFull, 0, 0, toWidth, toHeight);
-                    bitmapToFile.Save(Path.Combine(localImagePath, file), ImageFormat.Jpeg);
-                    bitmapToFile.Dispose();
-                    bitmapFull.Dispose();
+                    using (System.Drawing.Bitmap bitmapToFile = new System.Drawing.Bitmap(toWidth, toHeight))
+                    using (Graphics g = Graphics.FromImage(bitmapToFile))
+                    {
+                        g.DrawImage(bitmapFull, 0, 0, toWidth, toHeight);
+                        bitmapToFile.Save(Path.Combine(localImagePath, file), ImageFormat.Jpeg);
+                    }
                 }
             }
 

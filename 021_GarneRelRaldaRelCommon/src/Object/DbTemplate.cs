@@ -235,13 +235,14 @@ namespace GarneRel.RaldaRel.Common.Object
             DbTemplate template = null;
             using (IDataReader dr = database.ExecuteReader(dbCommand))
             {
-                // Only the first row is read. Any further rows with the same name are ignored.
-                dr.Read();
-                template = new DbTemplate(
-                    (int)dr["templateId"],
-                    (string)dr["name"],
-                    (string)dr["template"],
-                    (DateTime)dr["timeUpdated"]);
+                // Only the first row is read. Any further rows with the same name are ignored, and
+                // with no row the method returns null.
+                if (dr.Read())
+                    template = new DbTemplate(
+                        (int)dr["templateId"],
+                        (string)dr["name"],
+                        (string)dr["template"],
+                        (DateTime)dr["timeUpdated"]);
             }
 
             return template;

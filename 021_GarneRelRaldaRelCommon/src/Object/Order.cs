@@ -986,7 +986,7 @@ namespace GarneRel.RaldaRel.Common.Object
                 if (first) { first = false; } else { result.Append(rowSeparator); }
                 result.Append(Utils.EscapeSeparators(orderTotal.Name) + fieldSeparator);
                 result.Append(Utils.EscapeSeparators(Utils.ToDBNullString(orderTotal.Note)) + fieldSeparator);
-                result.Append(orderTotal.Amount);
+                result.Append(orderTotal.Amount.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             return result.ToString();
         }

@@ -174,8 +174,9 @@ namespace GarneRel.RaldaRel.Common.Object
             this.price = (decimal)row["price"];
             this.originalPrice = (decimal)row["originalPrice"];
             this.customField = row["customField"] as string;
-            // userId is read only when the column is present. Otherwise it stays null.
-            if (row.Table.Columns.Contains("userId")) this.userId = (int)row["userId"];
+            // userId is read only when the column is present. Otherwise, or when it is DBNull, it
+            // stays null.
+            if (row.Table.Columns.Contains("userId")) this.userId = DBHelper.ToNullableInt(row["userId"]);
 
             this.attributesString = row["attributes"] as string;
             this.attributes = OrderItem.GetAttributesFromString(this.attributesString);

@@ -91,7 +91,8 @@ namespace GarneRel.RaldaRel.Common.Object
         {
             Dictionary<string, string> tokenMap = new Dictionary<string, string>();
             // mapping
-            tokenMap.Add("%HTTP_SSL%", System.Web.HttpContext.Current.Request.IsSecureConnection ? "https://ssl" : "http://www");
+            // Outside a request the connection counts as not secure, as in the condition check.
+            tokenMap.Add("%HTTP_SSL%", null != System.Web.HttpContext.Current && System.Web.HttpContext.Current.Request.IsSecureConnection ? "https://ssl" : "http://www");
 
             foreach (string key in tokenMap.Keys)
             {

@@ -1121,26 +1121,28 @@ namespace RaldaRel.OpenSource.Core
 		/// <summary>
 		/// Uses the host's own configuration and URLs. The table is square, image width plus 10: a
 		/// 150px image gives a 160px table. On sale it shows the list price struck through, then
-		/// the sale price and "Save 20% off" for 100 and 80.
+		/// the sale price and "Save 20% off" for 100 and 80. An unknown SKU gives an empty string.
 		/// </summary>
 		public static string GetProductSummaryHtml(string host,string sku)
 		{
 			Product p=Load(host,sku);
+			if(null==p)
+				return string.Empty;
 			UIConfigurationSection ui=(UIConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host,"uiConfiguration");
 			int tableWidth=ui.ProductSummaryImageWidth+10;
 			return "<table style='width:"
 				+(tableWidth).ToString()+"px; height:"
 				+(tableWidth).ToString()+"px; border-bottom:1px dashed #CCCCCC; margin: 0px; padding: 10px;'><tr style='text-align:center;height:180px;'><td><a href='"
-				+SiteNavigation.GetHostRewriterUrl(host,"Product",p.SKU)+"'><img style='border: 0px;' alt='"+p.ShortDescription
-				+"' src='"+FileController.GetDbImageHttpHandlerUrl(host,p.DefaultImageId,ui.ProductSummaryImageWidth,ui.ProductSummaryImageHeight)+"' /></a></td></div>"
+				+SiteNavigation.GetHostRewriterUrl(host,"Product",p.SKU)+"'><img style='border: 0px;' alt='"+HttpUtility.HtmlAttributeEncode(p.ShortDescription)
+				+"' src='"+FileController.GetDbImageHttpHandlerUrl(host,p.DefaultImageId,ui.ProductSummaryImageWidth,ui.ProductSummaryImageHeight)+"' /></a></td></tr>"
 				+"<tr style='text-align:center; margin:4px 4px 4px 4px;'><td><div><a href='"
-				+SiteNavigation.GetHostRewriterUrl(host,"Product",p.SKU)+"'>"+p.ProductName+"</a>"
+				+SiteNavigation.GetHostRewriterUrl(host,"Product",p.SKU)+"'>"+HttpUtility.HtmlEncode(p.ProductName)+"</a>"
 				+(p.IsNew ? "<span style='padding-left:20px; font-weight:bold; color:Red;'>New</span>" : "")
 				+"</div><div>"
 				+(p.SalePrice.HasValue 
 				? string.Format("<span style='font-weight: bold; font-size: 10pt; font-family: verdana; text-decoration: line-through;'>{0:C}</span> <span style='font-weight: bold; font-size: 10pt; color: #b22222; font-family: verdana;'>{1:C} Save {2:0%} off</span>",p.Price,p.SalePrice.Value,p.SavePercentage)
 				: string.Format("<span style='font-weight: bold; font-size: 10pt; color: #b22222; font-family: verdana;'>{0:C}</span>",p.Price))
-				+"</div><td></tr></table>";
+				+"</div></td></tr></table>";
 		}
 
 		#region Helpers

@@ -313,13 +313,15 @@ namespace RaldaRel.OpenSource.Core
 			if (!string.IsNullOrEmpty(sortBy))
 			{
 				bool asc = true;
-				// Only an upper-case " DESC" suffix is recognised. For example, "email DESC" sends
-				// "email" with @asc false.
-				if (sortBy.EndsWith(" DESC"))
+				// A " DESC" or " ASC" suffix, in any case, is taken off. For example, "email DESC"
+				// sends "email" with @asc false.
+				if (sortBy.EndsWith(" DESC", StringComparison.OrdinalIgnoreCase))
 				{
 					sortBy = sortBy.Substring(0, sortBy.Length - 5);
 					asc = false;
 				}
+				else if (sortBy.EndsWith(" ASC", StringComparison.OrdinalIgnoreCase))
+					sortBy = sortBy.Substring(0, sortBy.Length - 4);
 				database.AddInParameter(command, "@orderBy", DbType.String, sortBy);
 				database.AddInParameter(command, "@asc", DbType.Boolean, asc);
 			}

@@ -1,5 +1,6 @@
 // Client side of TabStrip: hover colours and, in RenderAllTabs mode, switching the visible tab.
-// TabStrip sets MouseOverColor, InactiveColor, ActiveColor and setActiveIndex on the page.
+// TabStrip sets MouseOverColor, InactiveColor, ActiveColor and setActiveIndex (the first strip's field) on the page; a
+// click keeps the active index in the hidden field that its own strip renders after its content panel.
 var TabHelper = {
     MouseOverColor: '',
     InactiveColor: '',
@@ -33,6 +34,9 @@ var TabHelper = {
         var contentCells = canvas.getElementsByTagName('table')[0].rows[0].cells;
         for (var j = 0; j < contentCells.length; j++)
             contentCells[j].style.display = j == tabIndex ? 'inline' : 'none';
-        TabHelper.setActiveIndex(tabIndex);
+        var hidden = canvas.nextSibling;
+        while (hidden.nodeType != 1)
+            hidden = hidden.nextSibling;
+        hidden.value = tabIndex;
     }
 };
