@@ -659,7 +659,7 @@ namespace RaldaRel.OpenSource.Core
 		public static List<Product> Load(List<int> productIds)
 		{
 			Database db=DBController.CreateDatabase();
-			DbCommand cmd=db.GetStoredProcCommand("RENBELIX_Product_GetProducts",Utils.ConvertIdsToSting(productIds));
+			DbCommand cmd=db.GetStoredProcCommand("RENBELIX_Product_GetProducts",Utils.ConvertIdsToString(productIds));
 			DataSet ds=db.ExecuteDataSet(cmd);
 			SetProductTableRelations(ds);
 			return new RecordList<Product>(ds.Tables["Product"]);

@@ -97,7 +97,7 @@ namespace GarneRel.RaldaRel.Common.Object
             {
                 Database db = DBController.CreateDatabase();
                 // All order item ids travel as one string argument.
-                DbCommand dbCommand = db.GetStoredProcCommand("RENBELIX_ShipTracking_Add", carrierId, trackingNumber, shipDate, Utils.ConvertIdsToSting(orderItemids));
+                DbCommand dbCommand = db.GetStoredProcCommand("RENBELIX_ShipTracking_Add", carrierId, trackingNumber, shipDate, Utils.ConvertIdsToString(orderItemids));
                 db.ExecuteNonQuery(dbCommand);
             }
         }
@@ -117,7 +117,7 @@ namespace GarneRel.RaldaRel.Common.Object
             if (orderItemids.Count > 0)
             {
                 Database db = DBController.CreateDatabase();
-                DbCommand dbCommand = db.GetStoredProcCommand("RENBELIX_ShipTracking_Update", shipTrackingId, carrierId, trackingNumber, shipDate, Utils.ConvertIdsToSting(orderItemids));
+                DbCommand dbCommand = db.GetStoredProcCommand("RENBELIX_ShipTracking_Update", shipTrackingId, carrierId, trackingNumber, shipDate, Utils.ConvertIdsToString(orderItemids));
                 db.ExecuteNonQuery(dbCommand);
             }
         }

@@ -99,7 +99,7 @@ namespace RaldaRel.OpenSource.Core
                 // Order item ids travel as one converted string, so the stored procedure must
                 // parse that same format.
                 System.Data.Common.DbCommand dbCommand = database.GetStoredProcCommand("RENBELIX_ShipTracking_Add",
-                    carrierId, trackingNumber, shipDate, Utils.ConvertIdsToSting( orderItemids ) );
+                    carrierId, trackingNumber, shipDate, Utils.ConvertIdsToString( orderItemids ) );
 
                 database.ExecuteNonQuery(dbCommand);
             }
@@ -119,7 +119,7 @@ namespace RaldaRel.OpenSource.Core
             {
                 Database database = DBController.CreateDatabase();
                 System.Data.Common.DbCommand dbCommand = database.GetStoredProcCommand("RENBELIX_ShipTracking_Update",
-                    shipTrackingId, carrierId, trackingNumber, shipDate, Utils.ConvertIdsToSting(orderItemids));
+                    shipTrackingId, carrierId, trackingNumber, shipDate, Utils.ConvertIdsToString(orderItemids));
 
                 database.ExecuteNonQuery(dbCommand);
             }

@@ -75,7 +75,7 @@ namespace RaldaRel.OpenSource.Core
         /// <summary>
         /// Joins ids with ','.
         /// </summary>
-        public static string ConvertIdsToSting(IEnumerable<int> ids)
+        public static string ConvertIdsToString(IEnumerable<int> ids)
         {
             return string.Join(",", ids);
         }
