@@ -6,7 +6,7 @@ export MONO_IOMAP=all PATH="$PWD/stubs/sqlcmd:$PATH"
 stubs/scripts/services.sh || { echo "0 passed, 1 failed"; exit 1; }
 mariadb -e "DROP DATABASE IF EXISTS raldarel_test"
 for d in $(mariadb -N -e "SHOW DATABASES LIKE 'rr\\_inst\\_%'"); do mariadb -e "DROP DATABASE \`$d\`"; done
-sqlcmd -E -S localhost -v DatabaseName="raldarel_test" -i 020_InstRENBELIX/CreateDB.sql -b && sqlcmd -E -S localhost -d raldarel_test -i 020_InstRENBELIX/CreateDemoStore.sql -b || { echo "0 passed, 1 failed"; exit 1; }
+sqlcmd -E -S localhost -v DatabaseName="raldarel_test" -i InstRENBELIX/CreateDB.sql -b && sqlcmd -E -S localhost -d raldarel_test -i InstRENBELIX/CreateDemoStore.sql -b || { echo "0 passed, 1 failed"; exit 1; }
 out=$(mktemp)
 dotnet test RaldaRel.slnx 2>&1 | tee "$out"
 rc=${PIPESTATUS[0]}
