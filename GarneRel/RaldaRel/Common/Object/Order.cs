@@ -887,7 +887,7 @@ namespace GarneRel.RaldaRel.Common.Object
         /// <summary>
         ///  This function is only for website migration
         /// </summary>
-        public static string AddByMigraton(string userName,
+        public static string AddByMigration(string userName,
             string email, 
             string userIp,
             string orderNumber,

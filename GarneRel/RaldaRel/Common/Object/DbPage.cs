@@ -169,7 +169,7 @@ namespace GarneRel.RaldaRel.Common.Object
         {
             Database d = DBController.CreateDatabase();
             DbCommand comm = d.GetStoredProcCommand("RENBELIX_Page_Add", name);
-            return System.Convert.ToInt32((object)d.ExecuteScalar(comm));
+            return System.Convert.ToInt32(d.ExecuteScalar(comm));
         }
 
         public static void Delete(int pageId)

@@ -86,7 +86,7 @@ namespace RaldaRel.OpenSource.Core
             Database d = DBController.CreateDatabase();
             DbCommand comm = d.GetStoredProcCommand("RENBELIX_Role_Add", name, discountRate, minOrderAmount);
             // A null scalar becomes 0.
-            return System.Convert.ToInt32((object)d.ExecuteScalar(comm));
+            return System.Convert.ToInt32(d.ExecuteScalar(comm));
         }
 
 		/// <summary>
