@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Specialized;
 
 
-namespace Garnerel.RaldaRel.Providers
+namespace GarneRel.RaldaRel.Providers
 {
     /// <summary>
     /// Site map for category and product pages, built from the category tree and kept in the
