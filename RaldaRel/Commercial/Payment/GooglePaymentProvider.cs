@@ -127,7 +127,7 @@ namespace RaldaRel.Commercial.Payment
         /// <returns></returns>
         public static GooglePaymentProvider GetProvider(string host)
         {
-            GooglePaymentServiceConfigurationSection config = (GooglePaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, "googlePaymentServiceConfiguration");
+            GooglePaymentServiceConfigurationSection config = (GooglePaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, GooglePaymentServiceConfigurationSection.SectionName);
             if (config == null)
             {
                 return null;
