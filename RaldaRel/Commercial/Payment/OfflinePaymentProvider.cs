@@ -35,7 +35,7 @@ namespace RaldaRel.Commercial.Payment
 
         public static OfflinePaymentProvider GetProvider(string host)
         {
-            OfflinePaymentServiceConfigurationSection config = (OfflinePaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, "offlinePaymentServiceConfiguration");
+            OfflinePaymentServiceConfigurationSection config = (OfflinePaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, OfflinePaymentServiceConfigurationSection.SectionName);
             // Returns null when the host has no offlinePaymentServiceConfiguration section;
             // callers must handle that.
             if (config == null) return null;
@@ -43,8 +43,7 @@ namespace RaldaRel.Commercial.Payment
             // Each host's section names its own default provider, so different sites can get
             // differently configured instances.
             System.Configuration.ProviderSettings defaultProvider = config.Providers[config.DefaultProvider];
-            OfflinePaymentProvider provider = (OfflinePaymentProvider)ProvidersHelper.InstantiateProvider(defaultProvider, typeof(OfflinePaymentProvider));
-            return provider;
+            return (OfflinePaymentProvider)ProvidersHelper.InstantiateProvider(defaultProvider, typeof(OfflinePaymentProvider));
         }
 
         #endregion
