@@ -76,8 +76,7 @@ namespace RaldaRel.Commercial.Payment
         /// </summary>
         public override List<ProviderAttribute> GetConfigurationSettings()
         {
-            List<ProviderAttribute> settings = new List<ProviderAttribute>();
-            return settings;
+            return new List<ProviderAttribute>();
         }
         #endregion
     }
