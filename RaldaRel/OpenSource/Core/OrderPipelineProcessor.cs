@@ -95,7 +95,7 @@ namespace RaldaRel.OpenSource.Core {
         public static List<OrderPipelineProcessor> GetConfiguredProcessors(string host, string orderPipeline) {
             List<OrderPipelineProcessor> processors = new List<OrderPipelineProcessor>();
             Dictionary<string, OrderPipelineProcessor> dict = GetAll(host);
-            OrderPipelineConfigurationSection section = (OrderPipelineConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, "orderPipelineConfiguration");
+            OrderPipelineConfigurationSection section = (OrderPipelineConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, OrderPipelineConfigurationSection.SectionName);
             foreach (OrderPipelineConfigurationElement element in section.ProcessorConfigurations) {
                 // Pipeline names match without regard to case, and only the first matching element
                 // is used.
