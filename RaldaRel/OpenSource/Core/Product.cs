@@ -1128,7 +1128,7 @@ namespace RaldaRel.OpenSource.Core
 			Product p=Load(host,sku);
 			if(null==p)
 				return string.Empty;
-			UIConfigurationSection ui=(UIConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host,"uiConfiguration");
+			UIConfigurationSection ui=(UIConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, UIConfigurationSection.SectionName);
 			int tableWidth=ui.ProductSummaryImageWidth+10;
 			return "<table style='width:"
 				+(tableWidth).ToString()+"px; height:"
