@@ -16,7 +16,7 @@ namespace RaldaRel.OpenSource.Payment
 
         public static CreditCardPaymentProvider GetProvider(string host)
         {
-            CreditCardPaymentServiceConfigurationSection cfg = (CreditCardPaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, "creditCardPaymentServiceConfiguration");
+            CreditCardPaymentServiceConfigurationSection cfg = (CreditCardPaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, CreditCardPaymentServiceConfigurationSection.SectionName);
 
             if (null == cfg)
                 return NullCreditCardPaymentProvider.CreateInstance();
