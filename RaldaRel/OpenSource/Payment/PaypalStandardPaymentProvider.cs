@@ -85,7 +85,7 @@ namespace RaldaRel.OpenSource.Payment
         public static PaypalStandardPaymentProvider GetProvider(string host)
         {
             // Returns null when the host has no payment section, and callers must handle that.
-            PaypalStandardPaymentServiceConfigurationSection section = (PaypalStandardPaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, "paypalStandardPaymentServiceConfiguration");
+            PaypalStandardPaymentServiceConfigurationSection section = (PaypalStandardPaymentServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(host, PaypalStandardPaymentServiceConfigurationSection.SectionName);
 
             if(null == section)
                 return null;
