@@ -58,8 +58,8 @@ namespace RaldaRel.Commercial.Payment
             Boolean.TryParse(config["sendToProduction"], out sendToProduction);
             gatewayHost = config["gatewayHost"];
             
-            var KeyFile = config["keyFile"];
-            if (string.IsNullOrEmpty(KeyFile))
+            var keyFile = config["keyFile"];
+            if (string.IsNullOrEmpty(keyFile))
             {
                 throw new ProviderException("Digital Certificate file is empty");
             }
@@ -77,7 +77,7 @@ namespace RaldaRel.Commercial.Payment
             }
 
             int id;
-            if (int.TryParse(KeyFile, out id))
+            if (int.TryParse(keyFile, out id))
             {
                 keyFileSpec = new Binary().GetFile(host, id);
             }
@@ -258,7 +258,7 @@ namespace RaldaRel.Commercial.Payment
             Byte[] buffer = Encoding.UTF8.GetBytes(request);
             
             StringBuilder messageData = new StringBuilder();
-            Byte[] buffer2 = new Byte[2048];
+            Byte[] readBuffer = new Byte[2048];
             
             // The certificate's key is not persisted, and is released when the request ends.
             using (X509Certificate2 certificate = new X509Certificate2(keyFileSpec, certPassword))
@@ -274,9 +274,9 @@ namespace RaldaRel.Commercial.Payment
                     // Receive the server response.
                     Int32 bytes = -1;
 
-                    while ((bytes = stream.Read(buffer2, 0, buffer2.Length)) > 0)
+                    while ((bytes = stream.Read(readBuffer, 0, readBuffer.Length)) > 0)
                     {
-                       messageData.Append(Encoding.UTF8.GetString(buffer2, 0, bytes));
+                       messageData.Append(Encoding.UTF8.GetString(readBuffer, 0, bytes));
                     }
                 }
             }
