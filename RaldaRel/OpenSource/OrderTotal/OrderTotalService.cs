@@ -14,7 +14,7 @@ namespace RaldaRel.OpenSource.OrderTotal
     {
         public static List<Core.OrderTotal> GetOrderTotals(Cart cart, TaxLocation taxLocation)
         {
-            var config = (OrderTotalServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection("orderTotalServiceConfiguration");
+            var config = (OrderTotalServiceConfigurationSection)ConfigurationController.SiteConfigurationController.GetSection(OrderTotalServiceConfigurationSection.SectionName);
             if (null == config)
                 return null;
 
