@@ -34,9 +34,9 @@ namespace RaldaRel.Commercial.OrderPipeline {
         IConfigurationSource cfgSrc, string emailTemplate)
     {
       SiteConfigurationSection siteConfig = 
-          (SiteConfigurationSection)cfgSrc.GetSection("siteConfiguration");
+          (SiteConfigurationSection)cfgSrc.GetSection(SiteConfigurationSection.SectionName);
       StoreConfigurationSection storeConfig =
-          (StoreConfigurationSection)cfgSrc.GetSection("storeConfiguration");
+          (StoreConfigurationSection)cfgSrc.GetSection(StoreConfigurationSection.SectionName);
 
       NameValueCollection nameValues = Utils.GetSiteTokens(siteConfig);
       // Order tokens are added after the site tokens, into the same collection used to fill the

@@ -55,15 +55,15 @@ namespace RaldaRel.Commercial.OrderPipeline {
         }
         catch (Exception ex) 
         {
-          // A failing order is set to status 99 and the loop moves on to the next order; only
+          // A failing order is set to Problem and the loop moves on to the next order; only
           // OrderProcessorExecption stops the whole run.
-          Order.SetStatus(host, order.OrderId, 99, "Order Processor (" + this.Name
+          Order.SetStatus(host, order.OrderId, (int)KnownOrderStatus.Problem, "Order Processor (" + this.Name
               + string.Format(") failed due to {0}.", ex.Message));
 
           // Payment steps e-mail the site address with the order number; every other step hands
           // the exception to the "Unhandled Policy" handler.
           if (this is IPaymentProcessorProvider) {
-            var siteCfg = (SiteConfigurationSection)cfgSrc.GetSection("siteConfiguration");
+            var siteCfg = (SiteConfigurationSection)cfgSrc.GetSection(SiteConfigurationSection.SectionName);
 
             NameValueCollection nameValues = new NameValueCollection();
             nameValues.Add("Order.OrderNumber", order.OrderNumber);

@@ -45,7 +45,7 @@ namespace RaldaRel.Commercial.OrderPipeline
                 // The null check runs only after emails.Count has been read for the debug message.
                 if (null == emails || emails.Count == 0)
                     return;
-                SiteConfigurationSection configSection = (SiteConfigurationSection)cfgSrc.GetSection("siteConfiguration");
+                SiteConfigurationSection configSection = (SiteConfigurationSection)cfgSrc.GetSection(SiteConfigurationSection.SectionName);
                 string url = configSection.URL;
                 string emailFrom = configSection.SiteEmailAddress;
                 string subject = null, body = null, lastTemplateName = null, templateName = null; 

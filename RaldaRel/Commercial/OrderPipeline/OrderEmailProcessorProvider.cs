@@ -35,8 +35,8 @@ namespace RaldaRel.Commercial.OrderPipeline
         /// </summary>
         public static void SendOrderEmail(string host, Order order, IConfigurationSource cfgSrc, string emailTemplate)
         {
-            SiteConfigurationSection siteSection = (SiteConfigurationSection)cfgSrc.GetSection("siteConfiguration");
-            StoreConfigurationSection storeSection = (StoreConfigurationSection)cfgSrc.GetSection("storeConfiguration");
+            SiteConfigurationSection siteSection = (SiteConfigurationSection)cfgSrc.GetSection(SiteConfigurationSection.SectionName);
+            StoreConfigurationSection storeSection = (StoreConfigurationSection)cfgSrc.GetSection(StoreConfigurationSection.SectionName);
 
             NameValueCollection tokens = Utils.GetSiteTokens(siteSection);
             order.AddTokens(siteSection, tokens);

@@ -24,10 +24,10 @@ namespace RaldaRel.Commercial.OrderPipeline
         public static void Start()
         {
             // start the order process thread
-            OrderPipelineServiceConfigurationSection opscs = (OrderPipelineServiceConfigurationSection)ConfigurationManager.GetSection("orderPipelineServiceConfiguration");
+            OrderPipelineServiceConfigurationSection opscs = (OrderPipelineServiceConfigurationSection)ConfigurationManager.GetSection(OrderPipelineServiceConfigurationSection.SectionName);
             Start(opscs.Providers);
             // start the task thread
-            TaskConfigurationSection tcs = (TaskConfigurationSection)ConfigurationManager.GetSection("taskConfiguration");
+            TaskConfigurationSection tcs = (TaskConfigurationSection)ConfigurationManager.GetSection(TaskConfigurationSection.SectionName);
             Start(tcs.Providers);
         }
 

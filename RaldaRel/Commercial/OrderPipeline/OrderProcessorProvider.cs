@@ -78,7 +78,7 @@ namespace RaldaRel.Commercial.OrderPipeline
                     // the exception policy.
                     if (this is IPaymentProcessorProvider)
                     {
-                        SiteConfigurationSection siteSection = (SiteConfigurationSection)cfgSrc.GetSection("siteConfiguration");
+                        SiteConfigurationSection siteSection = (SiteConfigurationSection)cfgSrc.GetSection(SiteConfigurationSection.SectionName);
 
                         System.Collections.Specialized.NameValueCollection tokens = new System.Collections.Specialized.NameValueCollection();
                         tokens.Add("Order.OrderNumber", order.OrderNumber);
