@@ -297,7 +297,7 @@ namespace RaldaRel.Commercial.OrderPipeline
             if (!this.allAttributes.TryGetValue(attributeName, out attribute))
             {
                 int attributeId = RENBELIXAttribute.Add(host, attributeName, attributeName, false,
-                    1, 1);
+                    (int)SelectionTypeEnum.SingleSelectionList, 1);
                 attribute = RENBELIXAttribute.Get(host, attributeId);
                 this.allAttributes.Add(attributeName, attribute);
             }
@@ -323,8 +323,8 @@ namespace RaldaRel.Commercial.OrderPipeline
         /// </summary>
         private List<CategoryInformation> GetOrCreateCategories(string host, string categoryPath)
         {
-            CategoryInformation categoryId;
-            if (!this.allCategories.TryGetValue(categoryPath, out categoryId))
+            CategoryInformation categoryInformation;
+            if (!this.allCategories.TryGetValue(categoryPath, out categoryInformation))
             {
                 string[] categoryParts = categoryPath.Split(new char[] { ':'});
                 string parentPath = string.Empty;
@@ -334,7 +334,7 @@ namespace RaldaRel.Commercial.OrderPipeline
                 {
                     parentPath = (string.IsNullOrEmpty(parentPath) ? string.Empty : parentPath + ':') + part;
 
-                    if (!this.allCategories.TryGetValue(parentPath, out categoryId))
+                    if (!this.allCategories.TryGetValue(parentPath, out categoryInformation))
                     {
                         int newCategoryId = Category.Add(host, parentId, part, null, null, 0, 2, true, null, null, null, null);
                         Category c = Category.GetCategory(host, newCategoryId);
@@ -348,16 +348,16 @@ namespace RaldaRel.Commercial.OrderPipeline
                     }
                     else
                     {
-                        parentId = categoryId.Id;
+                        parentId = categoryInformation.Id;
                     }
 
                     
                 }
 
-                categoryId = this.allCategories[categoryPath];
+                categoryInformation = this.allCategories[categoryPath];
             }
 
-            return new List<CategoryInformation>() { categoryId };
+            return new List<CategoryInformation>() { categoryInformation };
         }
     }
 }
